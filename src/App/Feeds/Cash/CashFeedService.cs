@@ -1,0 +1,58 @@
+namespace App.Feeds.Cash
+{
+    using NortaZa;
+    using Components;
+    using Microsoft.Practices.ServiceLocation;
+    using PipeServer;
+    using PipeTransport;
+    using Records;
+    using System;
+
+    /// <summary>
+    /// Pipe server for the cash feed. Each handler gets a hand receiver as its sink, and the record
+    /// data is built from the cash header constants.
+    /// </summary>
+    internal class CashFeedService : PipeServerBase, ICashFeedService, IComponent, IDisposable
+    {
+        #region Public Properties
+
+        public override string Name => Constants.KeyTournament;
+
+        #endregion Public Properties
+
+        #region Protected Methods
+
+        /// <summary>
+        /// The handler travels to the receiver inside the module, and the receiver logs raw
+        /// messages through it.
+        /// </summary>
+        protected override MessageSink CreateSink(PipeHandler handler)
+        {
+            var appService = new PipeServerModule();
+            appService.SetHandler(handler);
+            appService.SetDataType(Constants.KeyTournament);
+            var tournamentDBDataWriter = ServiceLocator.Current.GetInstance<IHandReceiver>();
+            tournamentDBDataWriter.Initialize(appService);
+            return tournamentDBDataWriter;
+        }
+
+        protected override RecordData CreateProtocol()
+        {
+            var recordData = new RecordData();
+            recordData.SetRecordDate(Constants.CashRecordDate);
+            recordData.SetRecordAuthor(Constants.CashRecordAuthor);
+            recordData.SetRecordTitle(Constants.CashRecordTitle);
+            recordData.SetRecordSubtitle(Constants.CashRecordSubtitle);
+            recordData.SetRecordNotes(Constants.CashRecordNotes);
+            return recordData;
+        }
+
+        protected override string PipeName => Constants.KeyMMDatabaseCashPath;
+
+        protected override uint BufferSize => 16384u;
+
+        protected override int RetryDelay => 5000;
+
+        #endregion Protected Methods
+    }
+}

@@ -1,0 +1,35 @@
+using mGaocdfyHGu39SD0HrA;
+using kd1Vh9f45CsdpqwHqeN;
+using nXD6gcfhrjlTpeE2nCh;
+using Yq3NJQflg5FS6Sa5Elp;
+using AutoImport;
+using HandHistoryPlugin;
+using System;
+using System.Runtime.CompilerServices;
+using Resources;
+
+namespace ParserFactories
+{
+    internal class ParserFactory : ParserFactoryBase
+    {
+        /// <summary>
+        /// Each call returns a new component for the mode, and any kind besides the three handled
+        /// throws ArgumentException instead of falling back to a default.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public IHandParser CreateParser(ParserKind enumTrackingDecompilerType)
+        {
+            switch (enumTrackingDecompilerType)
+            {
+                case ParserKind.Disabled:
+                    return new vac8mFfuap3CkkColJM();
+                case ParserKind.Enabled:
+                    return new AutoImportInstaller();
+                case ParserKind.SilentMode:
+                    return new HandHistoryInstaller();
+                default:
+                    throw new ArgumentException(StringTable.ebv4ZCnsrS(53788));
+            }
+        }
+    }
+}

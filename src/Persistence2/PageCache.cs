@@ -1,0 +1,226 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Xml;
+using Kovf2RRzonZQM4FG4R0;
+using Diagnostics2;
+using Microsoft.Practices.ServiceLocation;
+using Documents;
+using Persistence;
+using FlGjYCRKF7gRZ87mGw3;
+using Errors;
+
+namespace Persistence2;
+
+internal class PageCache : FileStoreBase, IResultWriter
+{
+	/// <summary>
+	/// Shared by all instances and keyed by full file path; entries go only through ClearCache.
+	/// </summary>
+	private static ConcurrentDictionary<string, XmlDocument> documents;
+
+	/// <summary>
+	/// EnsureDirectories does not call this, so an override changes only where Save writes.
+	/// </summary>
+	protected virtual string GetDirectory()
+	{
+		return Resources.StringTable.ebv4ZCnsrS(34598);
+	}
+
+	public static void EnsureDirectories()
+	{
+		EnsureDirectory(Resources.StringTable.ebv4ZCnsrS(34598));
+		EnsureDirectory(Resources.StringTable.ebv4ZCnsrS(34628));
+	}
+
+	public void Save(PageDocument convertedResult)
+	{
+		// A null result writes nothing and logs nothing.
+		if (convertedResult == null)
+		{
+			return;
+		}
+		string text = Path.Combine(GetDirectory(), string.Format(Resources.StringTable.ebv4ZCnsrS(34668), convertedResult.GetTitle(), Resources.StringTable.ebv4ZCnsrS(34686)));
+		try
+		{
+			SaveContext context = new SaveContext();
+			DirectoryInfo directoryInfo = new DirectoryInfo(GetDirectory());
+			if (!directoryInfo.Exists)
+			{
+				directoryInfo.Create();
+			}
+			// Checks the cache before the disk. A cached document is returned by reference and
+			// edited in place below.
+			context.document = LoadDocument(text);
+			// First save of this path writes the content as given (renumbered when NeedsTransform
+			// is set) and does not add it to the cache.
+			if (context.document == null)
+			{
+				if (convertedResult.GetNeedsTransform())
+				{
+					convertedResult.SetContent(ApplyRevision(convertedResult.GetContent()));
+				}
+				File.WriteAllText(text, convertedResult.GetContent());
+				Log2.JV4NpA2bpH(LogSource.FDGgRrJexm(), Resources.StringTable.ebv4ZCnsrS(34696) + text + Resources.StringTable.ebv4ZCnsrS(34728));
+				return;
+			}
+			XmlDocument xmlDocument = new XmlDocument
+			{
+				PreserveWhitespace = true
+			};
+			xmlDocument.LoadXml(convertedResult.GetContent());
+			XmlNode xmlNode = xmlDocument.SelectSingleNode(Resources.StringTable.ebv4ZCnsrS(34784));
+			// Each header value is copied only when both documents have the node and the texts
+			// differ.
+			CopyNodeText(xmlDocument, context.document, Resources.StringTable.ebv4ZCnsrS(34800));
+			CopyNodeText(xmlDocument, context.document, Resources.StringTable.ebv4ZCnsrS(34818));
+			CopyNodeText(xmlDocument, context.document, Resources.StringTable.ebv4ZCnsrS(34846));
+			CopyNodeText(xmlDocument, context.document, Resources.StringTable.ebv4ZCnsrS(34870));
+			// Appends an article once per id, so saving the same article again adds nothing.
+			if (!ContainsArticle(context.document, convertedResult.GetArticleId()))
+			{
+				XmlNode newChild = context.document.ImportNode(xmlNode, deep: true);
+				context.document.DocumentElement.AppendChild(newChild);
+			}
+			if (convertedResult.GetNeedsTransform())
+			{
+				// Counted after the append, so a new article's revision is included; the title is
+				// synced only when the count is 1.
+				int num = GetRevisionCount(context.document);
+				SetRevision(context.document, num);
+				if (convertedResult.GetSyncTitle() && num == 1)
+				{
+					SyncTitle(context.document);
+				}
+			}
+			// The cache holds the merged document even if the write below fails.
+			documents.AddOrUpdate(text, context.document, context.KeepDocument);
+			File.WriteAllText(text, context.document.InnerXml);
+			Log2.KLONKumlsb(LogSource.FDGgRrJexm(), this, Resources.StringTable.ebv4ZCnsrS(34884) + convertedResult.GetArticleId() + Resources.StringTable.ebv4ZCnsrS(34900) + text + Resources.StringTable.ebv4ZCnsrS(34932));
+		}
+		catch (Exception ex)
+		{
+			Log2.Error(LogSource.FDGgRrJexm(), this, string.Format(Resources.StringTable.ebv4ZCnsrS(34940), convertedResult.GetTitle()), ex);
+		}
+	}
+
+	private static void EnsureDirectory(string path)
+	{
+		if (Directory.Exists(path))
+		{
+			return;
+		}
+		try
+		{
+			Directory.CreateDirectory(path);
+			Log2.KLONKumlsb(LogSource.FDGgRrJexm(), typeof(PageCache), Resources.StringTable.ebv4ZCnsrS(35020) + path);
+		}
+		catch (Exception ex)
+		{
+			Log2.Error(LogSource.FDGgRrJexm(), typeof(PageCache), Resources.StringTable.ebv4ZCnsrS(35040) + path + Resources.StringTable.ebv4ZCnsrS(32480), ex);
+		}
+	}
+
+	private XmlDocument LoadDocument(string path)
+	{
+		if (documents.ContainsKey(path))
+		{
+			return documents[path];
+		}
+		if (File.Exists(path))
+		{
+			XmlDocument xmlDocument = new XmlDocument
+			{
+				PreserveWhitespace = true
+			};
+			xmlDocument.Load(path);
+			return xmlDocument;
+		}
+		return null;
+	}
+
+	private string ApplyRevision(string xml)
+	{
+		try
+		{
+			XmlDocument xmlDocument = new XmlDocument();
+			xmlDocument.PreserveWhitespace = true;
+			XmlDocument xmlDocument2 = xmlDocument;
+			xmlDocument2.LoadXml(xml);
+			int value = GetRevisionCount(xmlDocument2);
+			SetRevision(xmlDocument2, value);
+			return xmlDocument2.InnerXml;
+		}
+		catch (Exception ex)
+		{
+			Log2.Error(LogSource.FDGgRrJexm(), this, Resources.StringTable.ebv4ZCnsrS(35126), ex);
+		}
+		// Returns the input unchanged when parsing or counting fails.
+		return xml;
+	}
+
+	private int GetRevisionCount(XmlDocument document)
+	{
+		return ServiceLocator.Current.GetInstance<IRevisionCounter>().CountRevisions(document);
+	}
+
+	private void SetRevision(XmlDocument document, int revision)
+	{
+		XmlNode xmlNode = document.SelectSingleNode(Resources.StringTable.ebv4ZCnsrS(35212));
+		// A document without the revision node keeps its text unchanged.
+		if (xmlNode != null)
+		{
+			xmlNode.InnerText = revision.ToString();
+		}
+	}
+
+	private void SyncTitle(XmlDocument document)
+	{
+		XmlNode xmlNode = document.SelectSingleNode(Resources.StringTable.ebv4ZCnsrS(34870));
+		XmlNode xmlNode2 = document.SelectSingleNode(Resources.StringTable.ebv4ZCnsrS(35230));
+		if (xmlNode2 != null && xmlNode != null)
+		{
+			xmlNode.InnerText = xmlNode2.InnerText;
+		}
+	}
+
+	private static void CopyNodeText(XmlDocument source, XmlDocument target, string xpath)
+	{
+		XmlNode xmlNode = source.SelectSingleNode(xpath);
+		XmlNode xmlNode2 = target.SelectSingleNode(xpath);
+		// Ordinal comparison, so a change in case alone is still copied.
+		if (xmlNode != null && xmlNode2 != null && !xmlNode.InnerText.Equals(xmlNode2.InnerText, StringComparison.Ordinal))
+		{
+			xmlNode2.InnerText = xmlNode.InnerText;
+		}
+	}
+
+	private static bool ContainsArticle(XmlDocument document, string articleId)
+	{
+		string xpath = string.Format(Resources.StringTable.ebv4ZCnsrS(35258), articleId);
+		return document.SelectSingleNode(xpath) != null;
+	}
+
+	public static void ClearCache()
+	{
+		documents.Clear();
+	}
+
+	static PageCache()
+	{
+		documents = new ConcurrentDictionary<string, XmlDocument>();
+	}
+
+	private sealed class SaveContext
+	{
+		public XmlDocument document;
+
+		/// <summary>
+		/// The existing entry is ignored, so the document merged by this call always replaces it.
+		/// </summary>
+		internal XmlDocument KeepDocument(string key, XmlDocument existingValue)
+		{
+			return document;
+		}
+	}
+}

@@ -1,0 +1,39 @@
+using System;
+using System.Collections.Generic;
+using System.Xml;
+using Kovf2RRzonZQM4FG4R0;
+
+namespace Revisions;
+
+internal class RevisionCounter : IRevisionCounter
+{
+	public int CountRevisions(XmlDocument document)
+	{
+		XmlNodeList nodes = document.SelectNodes(Resources.StringTable.ebv4ZCnsrS(35324));
+		HashSet<string> ids = new HashSet<string>();
+		XmlNodeList children = nodes[nodes.Count - 1].SelectNodes(Resources.StringTable.ebv4ZCnsrS(35346));
+		XmlNode currentNode = document.SelectSingleNode(Resources.StringTable.ebv4ZCnsrS(34846));
+		string current = ((currentNode == null) ? string.Empty : currentNode.InnerText);
+		foreach (XmlNode item in children)
+		{
+			string status = ((item.Attributes[Resources.StringTable.ebv4ZCnsrS(35366)] == null) ? Resources.StringTable.ebv4ZCnsrS(32668) : item.Attributes[Resources.StringTable.ebv4ZCnsrS(35366)].Value);
+			string before = ((item.Attributes[Resources.StringTable.ebv4ZCnsrS(35376)] == null) ? Resources.StringTable.ebv4ZCnsrS(32668) : item.Attributes[Resources.StringTable.ebv4ZCnsrS(35376)].Value);
+			string after = ((item.Attributes[Resources.StringTable.ebv4ZCnsrS(35386)] == null) ? Resources.StringTable.ebv4ZCnsrS(32668) : item.Attributes[Resources.StringTable.ebv4ZCnsrS(35386)].Value);
+			string id = ((item.Attributes[Resources.StringTable.ebv4ZCnsrS(30104)] == null) ? string.Empty : item.Attributes[Resources.StringTable.ebv4ZCnsrS(30104)].Value);
+			// An id is counted once when it is non-empty and its status is not the default, its
+			// after value is the default, or its before and after differ.
+			if (!string.IsNullOrEmpty(id) && (!status.Equals(Resources.StringTable.ebv4ZCnsrS(32668)) || after.Equals(Resources.StringTable.ebv4ZCnsrS(32668)) || !before.Equals(after)) && !ids.Contains(id))
+			{
+				ids.Add(id);
+			}
+		}
+		// Adds one for the current revision unless already counted: ids {a, b} with current "c"
+		// gives 3, with current "a" gives 2.
+		int count = (ids.Contains(current) ? ids.Count : (ids.Count + 1));
+		if (count <= 0)
+		{
+			return 0;
+		}
+		return count;
+	}
+}

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 using EntryModels;
 
@@ -11,7 +11,7 @@ namespace Diagnostics
     /// Summaries from this formatter are newline-separated lines; subclasses decide how the
     /// location line and whole entries look.
     /// </summary>
-    internal abstract class ErrorMessageFormatter : NrQuqInsXMURUeSoRpM.FormatterBase
+    internal abstract class ErrorMessageFormatter : NrQuqInsXMURUeSoRpM.FormatterBase, NrQuqInsXMURUeSoRpM.bs8cahniyBncxbElus3
     {
         /// <summary>
         /// A single space is used both to split recognised text and, through Separators[0], to
@@ -172,12 +172,12 @@ namespace Diagnostics
                 return string.Empty;
 
             var tables = ServiceLocator.Current.GetInstance<NrdARxnh1T1kLBbuOfO.IHandIdentityService>();
-            ReportEntry page = tables.FindEntry(b);
+            ReportEntry page = tables.FindKeyByHandle(b);
             // For a handle with no entry yet, only the balance is recorded, and no summary is
             // produced.
             if (page == null)
             {
-                tables.StoreBalance(b, num);
+                tables.AddHandleId(b, num);
                 return string.Empty;
             } // if (page == null)
 

@@ -2,7 +2,6 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Serialization;
 using System.Security.Cryptography;
-using DeployLX.Licensing.v5;
 using System.Web.Services;
 using Microsoft.CSharp;
 using log4net.Config;

@@ -39,10 +39,10 @@ namespace HandHistoryExport
             Documents.PageDocument handHistoryDetails,
             string referenceId)
         {
-            HandHistory handHistory = new HandHistoryParser().ParseFullHandHistory(handHistoryDetails.psgLngIR0i(), null, false, false);
+            HandHistory handHistory = new HandHistoryParser().ParseFullHandHistory(handHistoryDetails.GetContent(), null, false, false);
             // Seat type must be set before NormalizeSeats, which reads MaxPlayers to pick the
             // shift.
-            handHistory.GameDescription.SeatType = HandHistories.Objects.GameDescription.SeatType.FromMaxPlayers(handHistoryDetails.RMrLOtip8N(), false);
+            handHistory.GameDescription.SeatType = HandHistories.Objects.GameDescription.SeatType.FromMaxPlayers(handHistoryDetails.GetRevision(), false);
             // The owner name is set from the title before seats are shifted.
             handHistoryDetails.SetOwnerName(BuildHandTitle(handHistory));
             NormalizeSeats(handHistory);

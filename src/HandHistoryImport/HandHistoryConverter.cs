@@ -13,7 +13,7 @@ using FQ0Srh5DteEihfFZFTX;
 using Formatting;
 using Hv7TiffG7E34ljfZZNy;
 using jcUOkH5qX7AmJauLVyS;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using NrdARxnh1T1kLBbuOfO;
 using NrQuqInsXMURUeSoRpM;
 using TMmn5hR6GFbEmbSsyXC;
@@ -460,7 +460,7 @@ namespace HandHistoryImport
 					XElement xelement2 = ServiceLocator.Current.GetInstance<CacheBase>().BMieKJy5CV(result.GetEntryDescription(), result.GetEntryFooter(), arg);
 					if (xelement2 != null && xelement2.Attribute(StringTable.ebv4ZCnsrS(32010)) != null)
 					{
-						result.BDcedwAXav(this.handIdentityService.Byle1igQ9a(xelement2.Attribute(StringTable.ebv4ZCnsrS(32010)).Value).ToString());
+						result.BDcedwAXav(this.handIdentityService.GetNumericId(xelement2.Attribute(StringTable.ebv4ZCnsrS(32010)).Value).ToString());
 					}
 					else if (!string.IsNullOrEmpty(text) && !text.Equals(StringTable.ebv4ZCnsrS(32362), StringComparison.OrdinalIgnoreCase))
 					{
@@ -472,11 +472,11 @@ namespace HandHistoryImport
 			{
 				value = this.tableElement.Attribute(StringTable.ebv4ZCnsrS(32010)).Value;
 			}
-			result.SetEntryKey(this.handIdentityService.Byle1igQ9a(value).ToString());
+			result.SetEntryKey(this.handIdentityService.GetNumericId(value).ToString());
 			result.SetEntryTitle(this.GetTableTitle());
 			if (this.isTournament)
 			{
-				ReportEntry existingEntry = this.handIdentityService.zY9eMciWLl(result);
+				ReportEntry existingEntry = this.handIdentityService.FindKey(result);
 				// If the service already has an entry whose tVIeMVEsml differs, the stored value
 				// replaces the new one. This keeps hands already written under the same value.
 				if (existingEntry != null && existingEntry.tVIeMVEsml() != result.tVIeMVEsml())
@@ -524,7 +524,7 @@ namespace HandHistoryImport
 			string text = StringTable.ebv4ZCnsrS(32668);
 			string text2 = StringTable.ebv4ZCnsrS(32668);
 			string tournamentName = this.GetTournamentName();
-			string tableName = this.tableNameResolver.cFUY3mSt1i(this.reportEntry);
+			string tableName = this.tableNameResolver.FormatEntry(this.reportEntry);
 			General general = new General
 			{
 				UncalledBetEnabled = true,
@@ -623,7 +623,7 @@ namespace HandHistoryImport
 			{
 				throw new InvalidOperationException(string.Format(StringTable.ebv4ZCnsrS(33028), this.handElement.Attribute(StringTable.ebv4ZCnsrS(29856)).Value));
 			}
-			this.handIdentityService.noqeoGPSFi(this.reportEntry, number);
+			this.handIdentityService.AddId(this.reportEntry, number);
 			// The object initializer runs in order. CreateGameGeneral fills playersBySeat through
 			// CreatePlayers, and CreateRounds needs that, so these two assignments must not be
 			// swapped.
@@ -691,7 +691,7 @@ namespace HandHistoryImport
 							Player = this.playersBySeat[a.seat].Name,
 							Seat = a.seat,
 							Type = CardsType.Pocket,
-							Value = this.textTransformer.OIbex9LFM4(cardsText).Replace(StringTable.ebv4ZCnsrS(34584), StringTable.ebv4ZCnsrS(34592))
+							Value = this.textTransformer.Transform(cardsText).Replace(StringTable.ebv4ZCnsrS(34584), StringTable.ebv4ZCnsrS(34592))
 						}).ToList<Cards>();
 						round = new Round
 						{
@@ -848,7 +848,7 @@ namespace HandHistoryImport
 				// Seats without a name get a name from the table attribute and the one-based seat,
 				// since source seats count from zero.
 				Seat = seat,
-				Name = (XmlHelpers.cUv2CWkF8m(seatNode, StringTable.ebv4ZCnsrS(55408)).Attribute(StringTable.ebv4ZCnsrS(55432)) == null) ? this.handIdentityService.KUjePgRwLU(this.tableElement.Attribute(StringTable.ebv4ZCnsrS(32010)).Value, seat + 1) : HandHistoryConverter.CleanName(XmlHelpers.cUv2CWkF8m(seatNode, StringTable.ebv4ZCnsrS(55408)).Attribute(StringTable.ebv4ZCnsrS(55432)).Value),
+				Name = (XmlHelpers.cUv2CWkF8m(seatNode, StringTable.ebv4ZCnsrS(55408)).Attribute(StringTable.ebv4ZCnsrS(55432)) == null) ? this.handIdentityService.GetText(this.tableElement.Attribute(StringTable.ebv4ZCnsrS(32010)).Value, seat + 1) : HandHistoryConverter.CleanName(XmlHelpers.cUv2CWkF8m(seatNode, StringTable.ebv4ZCnsrS(55408)).Attribute(StringTable.ebv4ZCnsrS(55432)).Value),
 				Chips = decimal.Parse(XmlHelpers.cUv2CWkF8m(seatNode, StringTable.ebv4ZCnsrS(55452)).Attribute(StringTable.ebv4ZCnsrS(55466)).Value, NumberStyles.Currency, CultureInfo.InvariantCulture),
 				Dealer = (seat == dealerSeat),
 				IsHero = (heroSeat == seat)
@@ -954,7 +954,7 @@ namespace HandHistoryImport
 				string text = string.Join(StringTable.ebv4ZCnsrS(34222), actionElement.Descendants(StringTable.ebv4ZCnsrS(34228)).Select((XElement x) => x.Value).ToArray<string>());
 				if (!string.IsNullOrEmpty(text))
 				{
-					string value = this.textTransformer.OIbex9LFM4(text);
+					string value = this.textTransformer.Transform(text);
 					if (!this.shownCards.ContainsKey(num))
 					{
 						this.shownCards.Add(num, value);
@@ -1074,7 +1074,7 @@ namespace HandHistoryImport
 			{
 				Type = cardsType,
 				Player = string.Empty,
-				Value = this.textTransformer.OIbex9LFM4(arg)
+				Value = this.textTransformer.Transform(arg)
 			};
 		}
 

@@ -36,7 +36,7 @@ namespace Lifecycle
         /// </summary>
         public Observation.IObservableTarget Configure<TComponent>() where TComponent : Components.IComponent
         {
-            var component = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<TComponent>();
+            var component = CommonServiceLocator.ServiceLocator.Current.GetInstance<TComponent>();
             component.AddStateChanged(OnComponentStateChanged);
             components.Add(component);
             return this;

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using System.Security.Cryptography;
-using DeployLX.Licensing.v5;
 
 namespace Observation
 {

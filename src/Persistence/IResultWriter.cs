@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using System.Security.Cryptography;
-using DeployLX.Licensing.v5;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Runtime.Serialization.Formatters.Binary;
 

@@ -4,7 +4,7 @@ using System.IO;
 using System.Xml;
 using Kovf2RRzonZQM4FG4R0;
 using Diagnostics2;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Documents;
 using Persistence;
 using FlGjYCRKF7gRZ87mGw3;

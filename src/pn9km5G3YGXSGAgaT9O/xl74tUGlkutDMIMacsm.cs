@@ -24,7 +24,9 @@ namespace pn9km5G3YGXSGAgaT9O {
         
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public xl74tUGlkutDMIMacsm() {
-            this.Url = StringTable.ebv4ZCnsrS(5682);
+            // The setting points the client at a server; the built-in address is the fallback.
+            string url = NortaZa.AppSettings.GetLicenseServerUrl();
+            this.Url = string.IsNullOrEmpty(url) ? StringTable.ebv4ZCnsrS(5682) : url;
         }
         
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

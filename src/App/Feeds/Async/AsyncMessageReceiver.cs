@@ -3,7 +3,7 @@ namespace App.Feeds.Async
     using NortaZa;
     using Diagnostics2;
     using Errors;
-    using Microsoft.Practices.ServiceLocation;
+    using CommonServiceLocator;
     using PipeTransport;
     using System;
     using System.Threading.Tasks;

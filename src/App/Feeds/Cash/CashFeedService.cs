@@ -2,7 +2,7 @@ namespace App.Feeds.Cash
 {
     using NortaZa;
     using Components;
-    using Microsoft.Practices.ServiceLocation;
+    using CommonServiceLocator;
     using PipeServer;
     using PipeTransport;
     using Records;

@@ -1,6 +1,6 @@
 using NortaZa;
 using Components;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using PipeServer;
 using PipeTransport;
 using Records;

@@ -3,7 +3,7 @@ namespace App.Hands.Receiving
     using NortaZa;
     using Diagnostics2;
     using Errors;
-    using Microsoft.Practices.ServiceLocation;
+    using CommonServiceLocator;
     using Persistence;
     using PipeTransport;
     using System;
@@ -85,16 +85,16 @@ namespace App.Hands.Receiving
                     {
                         // If the same sequence number was cached twice, the earliest entry is used
                         // and only that one is removed.
-                        var cachedHand = _cachedHands.FirstOrDefault(x => x.Hand == tournamentDataWriter.HandNumber());
+                        var cachedHand = _cachedHands.FirstOrDefault(x => x.Hand == tournamentDataWriter.HandId());
 
                         if (cachedHand != null && cachedHand.GetElement() != null)
                         {
-                            tournamentDataWriter.UpdateTournamentPot(cachedHand.GetElement());
+                            tournamentDataWriter.SetButtonElement(cachedHand.GetElement());
                             _cachedHands.Remove(cachedHand);
                         }
                     }
 
-                    var outputData = tournamentDataWriter.WriteTournamentData();
+                    var outputData = tournamentDataWriter.BuildDocument();
 
                     var outputFormat = AppSettings.GetOutputFormat();
                     var database = AppSettings.GetDatabase();

@@ -324,7 +324,7 @@ namespace NortaZa.HandHistories.Parsers
         }
         public static void CalculateRake(HandHistory history)
         {
-            history.Rake = RakeCalculator.CalculateRake(history);
+            history.Rake = PokerHandAnalysis.PotCalculator.CalculateRake(history);
         }
         /// <summary>
         /// Seats are 1-based and wrap around the table. Seat 5 shifted by 3 at a 6-seat table gives

@@ -1,0 +1,8 @@
+using Components;
+
+namespace App.Feeds.Cash
+{
+    internal interface ICashFeedService : IComponent
+    {
+    }
+}

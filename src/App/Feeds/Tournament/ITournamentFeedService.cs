@@ -1,0 +1,8 @@
+using Components;
+
+namespace App.Feeds.Tournament
+{
+    internal interface ITournamentFeedService : IComponent
+    {
+    }
+}

@@ -1,0 +1,13 @@
+namespace DROYfonwrLjNG5QpJlE
+{
+    /// <summary>
+    /// Base of the exporters; an exporter is known by its name.
+    /// </summary>
+    internal class ExporterBase
+    {
+        protected virtual string GetName()
+        {
+            return GetType().Name;
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace FQ0Srh5DteEihfFZFTX
+{
+    internal static class UnixTimeConverter
+    {
+        /// <summary>The UTC time of a Unix time in seconds.</summary>
+        public static DateTime bLq9CdbS8h(long seconds)
+        {
+            return DateTimeOffset.FromUnixTimeSeconds(seconds).UtcDateTime;
+        }
+    }
+}

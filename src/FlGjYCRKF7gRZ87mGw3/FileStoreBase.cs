@@ -1,0 +1,9 @@
+namespace FlGjYCRKF7gRZ87mGw3
+{
+    /// <summary>
+    /// Base of the stores that save documents to files.
+    /// </summary>
+    internal abstract class FileStoreBase
+    {
+    }
+}

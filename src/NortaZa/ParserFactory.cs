@@ -1,0 +1,21 @@
+using XuOlmlfnwo4iQBk7uxU;
+
+namespace NortaZa
+{
+    /// <summary>
+    /// Keys of the services that depend on the database and the output format.
+    /// </summary>
+    internal static class ParserFactory
+    {
+        /// <summary>
+        /// The key of the result writer, and of the table-name formatter, for one database and one
+        /// output format, such as "HM2.IPoker".
+        /// </summary>
+        public static string GetOutputFileName(DataBase database, OutputFormat outputFormat)
+        {
+            return database + "." + outputFormat;
+        }
+
+        public static string KRa9KF4JmX(DataBase database, OutputFormat outputFormat) => GetOutputFileName(database, outputFormat);
+    }
+}

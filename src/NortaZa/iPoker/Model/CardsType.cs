@@ -1,0 +1,10 @@
+namespace NortaZa.iPoker.Model
+{
+    public enum CardsType
+    {
+        Pocket,
+        Flop,
+        Turn,
+        River
+    }
+}

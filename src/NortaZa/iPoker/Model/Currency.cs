@@ -1,0 +1,7 @@
+namespace NortaZa.iPoker.Model
+{
+    public enum Currency
+    {
+        USD
+    }
+}

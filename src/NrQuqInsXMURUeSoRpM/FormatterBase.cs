@@ -1,0 +1,9 @@
+namespace NrQuqInsXMURUeSoRpM
+{
+    /// <summary>
+    /// Base of the program's formatters.
+    /// </summary>
+    internal abstract class FormatterBase
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using EntryModels;
+
+namespace NrQuqInsXMURUeSoRpM
+{
+    /// <summary>
+    /// Turns an entry into its display text; the hand converter takes it as the table name.
+    /// </summary>
+    internal interface bs8cahniyBncxbElus3
+    {
+        string FormatEntry(ReportEntry entry);
+    }
+}

@@ -1,0 +1,7 @@
+namespace PipeTransport
+{
+    internal interface IHandReceiver : MessageSink
+    {
+        void Initialize(PipeServerModule configuration);
+    }
+}

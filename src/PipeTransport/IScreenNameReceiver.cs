@@ -1,0 +1,7 @@
+namespace PipeTransport
+{
+    internal interface IScreenNameReceiver : MessageSink
+    {
+        void Initialize(PipeServerModule configuration);
+    }
+}

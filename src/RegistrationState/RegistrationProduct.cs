@@ -1,0 +1,8 @@
+namespace RegistrationState
+{
+    internal enum RegistrationProduct
+    {
+        Cash,
+        Tournaments
+    }
+}

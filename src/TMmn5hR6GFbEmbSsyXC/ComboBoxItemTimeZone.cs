@@ -1,0 +1,12 @@
+using System;
+
+namespace TMmn5hR6GFbEmbSsyXC
+{
+    /// <summary>
+    /// A time-zone choice: the offset that is added to the hands' start times.
+    /// </summary>
+    internal class ComboBoxItemTimeZone
+    {
+        public TimeSpan Value { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace XuOlmlfnwo4iQBk7uxU
+{
+    /// <summary>
+    /// IPoker saves the iPoker XML document as built; BodogPoker saves a text hand history.
+    /// </summary>
+    internal enum OutputFormat
+    {
+        IPoker,
+        BodogPoker
+    }
+}

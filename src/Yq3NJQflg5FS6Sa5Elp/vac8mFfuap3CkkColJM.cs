@@ -1,0 +1,22 @@
+using Diagnostics2;
+using Errors;
+using kd1Vh9f45CsdpqwHqeN;
+
+namespace Yq3NJQflg5FS6Sa5Elp
+{
+    /// <summary>
+    /// Reading: the installer of ParserKind.Disabled; it is never enabled and installs nothing.
+    /// </summary>
+    internal class vac8mFfuap3CkkColJM : IHandParser
+    {
+        public bool IsEnabled()
+        {
+            return false;
+        }
+
+        public void Install()
+        {
+            Log2.JV4NpA2bpH(LogSource.GetCurrentMethod(), "Auto-import is disabled; nothing is installed.");
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace mGaocdfyHGu39SD0HrA
+{
+    /// <summary>
+    /// Base of the factory that makes the auto-import installer for a kind.
+    /// </summary>
+    internal abstract class ParserFactoryBase
+    {
+    }
+}

@@ -1,0 +1,62 @@
+using System;
+using System.Collections.Specialized;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using log4net.Appender;
+using log4net.Config;
+using NortaZa;
+using Persistence2;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace NortaZa.Tests
+{
+    /// <summary>
+    /// Each test starts with the program's registrations, the settings of App.config, an empty
+    /// log and a working folder of its own.
+    /// </summary>
+    public abstract class TestBase : IDisposable
+    {
+        private static readonly MemoryAppender Memory = new MemoryAppender();
+        private readonly string previousDirectory = Environment.CurrentDirectory;
+        protected readonly string Folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        internal readonly Program.Registry Registry;
+
+        static TestBase()
+        {
+            BasicConfigurator.Configure(Memory);
+        }
+
+        protected TestBase()
+        {
+            foreach (string key in ConfigurationManager.AppSettings.AllKeys)
+            {
+                Setting(key, ConfigurationManager.AppSettings[key]);
+            }
+            Registry = Program.ConfigureServices();
+            Directory.CreateDirectory(Folder);
+            Environment.CurrentDirectory = Folder;
+            PageCache.ClearCache();
+            Memory.Clear();
+        }
+
+        public void Dispose()
+        {
+            Environment.CurrentDirectory = previousDirectory;
+            Directory.Delete(Folder, true);
+        }
+
+        protected static void Setting(string key, string value)
+        {
+            ((NameValueCollection)typeof(AppSettings).GetField("Settings", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))[key] = value;
+        }
+
+        /// <summary>How many log lines hold the text.</summary>
+        protected static int Logged(string text)
+        {
+            return Memory.GetEvents().Count(e => e.RenderedMessage.Contains(text));
+        }
+    }
+}

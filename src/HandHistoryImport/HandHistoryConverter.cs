@@ -822,7 +822,7 @@ namespace HandHistoryImport
 								Player = this.playersBySeat[action.SeatNumber].Name,
 								Sum = action.Dead
 							});
-							action.No = ++this.actionNumber;
+							action.No = this.actionNumber++;
 						}
 						round.Actions.Add(action);
 					}

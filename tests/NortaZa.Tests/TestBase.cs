@@ -20,6 +20,7 @@ namespace NortaZa.Tests
     public abstract class TestBase : IDisposable
     {
         private static readonly MemoryAppender Memory = new MemoryAppender();
+        private static readonly string[][] Defaults = ConfigurationManager.AppSettings.AllKeys.Select(key => new[] { key, ConfigurationManager.AppSettings[key] }).ToArray();
         private readonly string previousDirectory = Environment.CurrentDirectory;
         protected readonly string Folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         internal readonly Program.Registry Registry;
@@ -31,9 +32,9 @@ namespace NortaZa.Tests
 
         protected TestBase()
         {
-            foreach (string key in ConfigurationManager.AppSettings.AllKeys)
+            foreach (string[] setting in Defaults)
             {
-                Setting(key, ConfigurationManager.AppSettings[key]);
+                Setting(setting[0], setting[1]);
             }
             Registry = Program.ConfigureServices();
             Directory.CreateDirectory(Folder);

@@ -15,13 +15,14 @@ namespace NortaZa.Tests
 {
     /// <summary>
     /// Each test starts with the program's registrations, the settings of App.config, an empty
-    /// log and a working folder of its own.
+    /// log and a working and application-data folder of its own.
     /// </summary>
     public abstract class TestBase : IDisposable
     {
         private static readonly MemoryAppender Memory = new MemoryAppender();
         private static readonly string[][] Defaults = ConfigurationManager.AppSettings.AllKeys.Select(key => new[] { key, ConfigurationManager.AppSettings[key] }).ToArray();
         private readonly string previousDirectory = Environment.CurrentDirectory;
+        private readonly string previousConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
         protected readonly string Folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         internal readonly Program.Registry Registry;
 
@@ -39,6 +40,8 @@ namespace NortaZa.Tests
             Registry = Program.ConfigureServices();
             Directory.CreateDirectory(Folder);
             Environment.CurrentDirectory = Folder;
+            // Mono's application-data folder, where the tracker's settings are looked for.
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Folder);
             PageCache.ClearCache();
             Memory.Clear();
         }
@@ -46,6 +49,7 @@ namespace NortaZa.Tests
         public void Dispose()
         {
             Environment.CurrentDirectory = previousDirectory;
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", previousConfigHome);
             Directory.Delete(Folder, true);
         }
 

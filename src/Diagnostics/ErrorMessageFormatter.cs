@@ -14,10 +14,10 @@ namespace Diagnostics
     internal abstract class ErrorMessageFormatter : NrQuqInsXMURUeSoRpM.FormatterBase, NrQuqInsXMURUeSoRpM.bs8cahniyBncxbElus3
     {
         /// <summary>
-        /// A single space is used both to split recognised text and, through Separators[0], to
-        /// rejoin tokens, so the two stay in step.
+        /// A colon is used both to split recognised text into its parts (which hold spaces, such as
+        /// "Player Alice") and, through Separators[0], to rejoin them, so the two stay in step.
         /// </summary>
-        protected static readonly string[] Separators = new string[] { " " };
+        protected static readonly string[] Separators = new string[] { ":" };
 
         /// <summary>
         /// Plain holder for one summary; fields never set stay null, and the handle stays 0.
@@ -151,7 +151,7 @@ namespace Diagnostics
 
         public virtual string FormatMessage(string a, IntPtr b)
         {
-            // Tokens are space-separated, and empty tokens from repeated spaces are dropped. With
+            // Tokens are colon-separated, and empty tokens from repeated colons are dropped. With
             // fewer than three tokens, the input is logged and returned unchanged.
             string[] array = (from x in a.Split(ErrorMessageFormatter.Separators, StringSplitOptions.RemoveEmptyEntries) select x.Trim()).ToArray<string>();
             if (array.Length < 3)
@@ -163,7 +163,7 @@ namespace Diagnostics
             // Only the first token starting with "Balance" (any case) is used. If there is none,
             // text stays null.
             string text = array.FirstOrDefault((string x) => x.StartsWith("Balance", StringComparison.OrdinalIgnoreCase))?.Trim();
-            text = text?.Substring(6, text.Length - 6);
+            text = text?.Substring(7, text.Length - 7);
             
             ulong num;
             // A missing, non-numeric or negative balance yields an empty string, and nothing is

@@ -80,7 +80,7 @@ namespace PipeServer
             pipe?.Dispose();
             connection?.Dispose();
             thread.Join(RetryDelay);
-            Log2.JV4NpA2bpH(LogSource.GetCurrentMethod(), Name + " stopped serving pipe " + PipeName);
+            Log2.JV4NpA2bpH(LogSource.GetCurrentMethod(), "Stopped serving pipe " + PipeName);
             stateChanged?.Invoke(this, EventArgs.Empty);
         }
 
@@ -93,7 +93,7 @@ namespace PipeServer
                 try
                 {
                     pipe = pipe ?? NewPipe();
-                    Log2.JV4NpA2bpH(LogSource.GetCurrentMethod(), Name + " listening on pipe " + PipeName);
+                    Log2.JV4NpA2bpH(LogSource.GetCurrentMethod(), "Listening on pipe " + PipeName);
                     pipe.WaitForConnection();
                     using (connection = pipe)
                     {

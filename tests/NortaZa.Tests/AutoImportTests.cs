@@ -54,7 +54,7 @@ namespace NortaZa.Tests
             using (Process program = Process.Start(start))
             {
                 var log = new StringBuilder();
-                for (string line; Regex.Matches(log.ToString(), "listening on pipe").Count < 2 && (line = program.StandardOutput.ReadLine()) != null;)
+                for (string line; Regex.Matches(log.ToString(), "Listening on pipe").Count < 2 && (line = program.StandardOutput.ReadLine()) != null;)
                 {
                     log.AppendLine(line);
                 }
@@ -73,10 +73,10 @@ namespace NortaZa.Tests
 
             Assert.Equal(Entries("other"), XElement.Load(settingsFile).Attribute(S(41268)).Value);
             Assert.Contains(S(42314) + S(54482), log);
-            Assert.Contains("listening on pipe " + Constants.KeyMMDatabaseCashPath, log);
-            Assert.Contains("listening on pipe " + Constants.KeyMMDatabaseTournamentPath, log);
-            Assert.Contains("stopped serving pipe " + Constants.KeyMMDatabaseCashPath, log);
-            Assert.Contains("stopped serving pipe " + Constants.KeyMMDatabaseTournamentPath, log);
+            Assert.Contains("Listening on pipe " + Constants.KeyMMDatabaseCashPath, log);
+            Assert.Contains("Listening on pipe " + Constants.KeyMMDatabaseTournamentPath, log);
+            Assert.Contains("Stopped serving pipe " + Constants.KeyMMDatabaseCashPath, log);
+            Assert.Contains("Stopped serving pipe " + Constants.KeyMMDatabaseTournamentPath, log);
         }
 
         [Fact]

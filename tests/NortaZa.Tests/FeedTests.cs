@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.IO.Pipes;
 using System.Linq;
 using System.Text;
-using System.Threading;
 using System.Xml.Linq;
 using App.Feeds.Cash;
 using App.Feeds.Tournament;
@@ -43,7 +42,7 @@ namespace NortaZa.Tests
             XElement[] hand = CashHand();
             Send(Constants.KeyMMDatabaseCashPath, "<Session type=\"cash\" />", hand[0], hand[1], hand[2]);
             Send(Constants.KeyMMDatabaseCashPath, hand[0], hand[1], hand[2]);
-            Thread.Sleep(3000);
+            WaitFor(() => Logged(S(31798)) >= 2);
             group.Stop();
 
             Assert.Equal(1, Logged(Constants.UnknownDataType + "cash"));
@@ -59,15 +58,10 @@ namespace NortaZa.Tests
             feed.Start();
             Send(Constants.KeyMMDatabaseTournamentPath, new XElement("ScreenNames", new XElement("ScreenName", A(30116, "Sunday Special"), A(32326, "77"), A(32348, "11"))));
             var cache = ServiceLocator.Current.GetInstance<CacheBase>();
-            XElement found = null;
-            for (int i = 0; i < 50 && found == null; i++)
-            {
-                Thread.Sleep(100);
-                found = cache.BMieKJy5CV("Sunday Special", "77", "11");
-            }
+            WaitFor(() => cache.BMieKJy5CV("Sunday Special", "77", "11") != null);
             feed.Stop();
 
-            Assert.NotNull(found);
+            Assert.NotNull(cache.BMieKJy5CV("Sunday Special", "77", "11"));
             Assert.Null(cache.BMieKJy5CV("Sunday Special", "78", null));
         }
 
@@ -98,7 +92,7 @@ namespace NortaZa.Tests
             var receiver = Receiver();
             XElement[] hand = CashHand();
             Handle(receiver, "<Session type=\"cash\" />", hand[0], hand[1], hand[2], hand[0], hand[1]);
-            Thread.Sleep(2500);
+            WaitFor(() => converters.Count > 0);
 
             Assert.Equal(1, Logged(Constants.UnknownDataType + "cash"));
             RecordingConverter converter = Assert.Single(converters);
@@ -112,7 +106,7 @@ namespace NortaZa.Tests
             XElement[] hand = CashHand();
             XElement otherTable = CashTable(new XAttribute("other", "yes"));
             Handle(receiver, hand[0], hand[1], otherTable, hand[1], hand[2]);
-            Thread.Sleep(2500);
+            WaitFor(() => converters.Count > 0);
 
             RecordingConverter converter = Assert.Single(converters);
             Assert.True(XNode.DeepEquals(XDocument.Parse(Wrap(new[] { otherTable, hand[1], hand[2] })), XDocument.Parse(converter.Xml)));
@@ -124,7 +118,7 @@ namespace NortaZa.Tests
             var receiver = Receiver();
             XElement[] hand = CashHand("1001");
             Handle(receiver, "<HandCompleted sequence=\"999\" />", "<HandCompleted sequence=\"1001\" />", hand[0], hand[1], hand[2]);
-            Thread.Sleep(2500);
+            WaitFor(() => converters.Count > 0);
 
             Assert.Equal("1001", Assert.Single(converters).Button.Attribute(Constants.KeyHandSequenceNumber).Value);
         }

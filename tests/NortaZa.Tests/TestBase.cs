@@ -4,6 +4,7 @@ using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using log4net.Appender;
 using log4net.Config;
 using NortaZa;
@@ -56,6 +57,16 @@ namespace NortaZa.Tests
         protected static void Setting(string key, string value)
         {
             ((NameValueCollection)typeof(AppSettings).GetField("Settings", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))[key] = value;
+        }
+
+        /// <summary>Waits up to ten seconds for the condition, then half a second more for stragglers.</summary>
+        protected static void WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 100 && !condition(); i++)
+            {
+                Thread.Sleep(100);
+            }
+            Thread.Sleep(500);
         }
 
         /// <summary>How many log lines hold the text.</summary>

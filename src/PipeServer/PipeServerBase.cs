@@ -68,7 +68,8 @@ namespace PipeServer
         }
 
         /// <summary>
-        /// Disposing the pipes ends a wait for a client or a read, so the loop sees the stop.
+        /// Disposing the connection ends a read; a client of its own ends the wait for a client (a
+        /// pipe disposed while it waits can crash Mono's runtime).
         /// </summary>
         public void Stop()
         {
@@ -77,9 +78,20 @@ namespace PipeServer
                 return;
             }
             isActive = false;
-            pipe?.Dispose();
             connection?.Dispose();
+            try
+            {
+                using (NamedPipeClientStream client = new NamedPipeClientStream(".", PipeName, PipeDirection.Out))
+                {
+                    client.Connect(1000);
+                }
+            }
+            catch (TimeoutException)
+            {
+                // The loop was not waiting for a client.
+            }
             thread.Join(RetryDelay);
+            pipe?.Dispose();
             Log2.JV4NpA2bpH(LogSource.GetCurrentMethod(), "Stopped serving pipe " + PipeName);
             stateChanged?.Invoke(this, EventArgs.Empty);
         }
@@ -97,6 +109,11 @@ namespace PipeServer
                     pipe.WaitForConnection();
                     using (connection = pipe)
                     {
+                        pipe = null;
+                        if (!isActive)
+                        {
+                            return;
+                        }
                         // The next instance keeps the pipe open, so a client that connects now
                         // waits for it instead of being dropped with this one.
                         pipe = NewPipe();

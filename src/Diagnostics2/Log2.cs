@@ -25,8 +25,10 @@ namespace Diagnostics2
         /// <summary>Warning, such as a missing file or an unexpected value.</summary>
         public static void Io3Nz8ZELU(MethodBase source, object owner, string message) => Write(source, owner, Level.Warn, message, null);
 
+        /// <summary>Information without an owner.</summary>
         public static void JV4NpA2bpH(MethodBase source, string message) => Write(source, null, Level.Info, message, null);
 
+        /// <summary>Warning without an owner, such as a product that is not registered.</summary>
         public static void C0qgCNU00B(MethodBase source, string message) => Write(source, null, Level.Warn, message, null);
 
         private static void Write(MethodBase source, object owner, Level level, string message, Exception exception)

@@ -122,7 +122,7 @@ namespace NortaZa.Tests
                 Act(0, 34346, 1m), Act(1, 34346, 0.5m), Act(2, 34358), Board(33334, "2c", "7h", "Td"), Board(33334, "3c", "8h", "Jd"), Win(1, 3m)) };
 
             Assert.Equal(new[] { "C2 H7 D10", "C3 H8 DJ" }, Game(Convert(Hand(A(31478, S(31502))))).Descendants("cards").Where(c => c.Attribute("type").Value == "Flop").Select(c => c.Value));
-            Assert.Single(Game(Convert(Hand())).Descendants("cards").Where(c => c.Attribute("type").Value == "Flop"));
+            Assert.Single(Game(Convert(Hand())).Descendants("cards"), c => c.Attribute("type").Value == "Flop");
             Assert.Equal(1, Logged(S(33360)));
         }
 

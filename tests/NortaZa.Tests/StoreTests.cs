@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Xml;
 using System.Xml.Linq;
 using CommonServiceLocator;
@@ -83,6 +84,28 @@ namespace NortaZa.Tests
             File.WriteAllText(SavedFile, "<s35258 />");
             writer.Save(Page(E(34784, "new")));
             Assert.Equal("<s35258 />", File.ReadAllText(SavedFile));
+        }
+
+        /// <summary>
+        /// A merge can't reach the header copy here (its XPaths select the root, which is the new
+        /// article's), so the copy is called as Save calls it.
+        /// </summary>
+        [Fact]
+        public void HeaderTextIsCopiedOnlyWhenBothDocumentsHoldItAndItDiffers()
+        {
+            XmlDocument Header(string xml)
+            {
+                var document = new XmlDocument();
+                document.LoadXml(xml);
+                return document;
+            }
+            void Copy(XmlDocument source, XmlDocument target) => typeof(PageCache).GetMethod("CopyNodeText", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { source, target, S(34800) });
+
+            XmlDocument target = Header("<s34800>Old</s34800>");
+            Copy(Header("<s34800>old</s34800>"), target);
+            Assert.Equal("old", target.DocumentElement.InnerText);
+            Copy(Header("<other>new</other>"), target);
+            Assert.Equal("old", target.DocumentElement.InnerText);
         }
 
         [Fact]

@@ -64,7 +64,7 @@ namespace H1okyLfwDCVoDV8XiwR
             }));
             hand.Hero = hand.Players[hand.HeroName];
             ReadBoards(hand, rounds.Where(round => round.No >= 2 && round.Cards != null && round.Cards.Count > 0).ToList());
-            ReadActions(hand, rounds);
+            ReadActions(hand, rounds, actions);
 
             HandHistoryUtils.AddWinningActions(hand);
             if (!keepSittingOutPlayers)
@@ -101,9 +101,9 @@ namespace H1okyLfwDCVoDV8XiwR
         /// player's total on the street, so the action's own amount is that total less what the
         /// player had put in on the street (antes aside).
         /// </summary>
-        private static void ReadActions(HandHistory hand, List<Model.Round> rounds)
+        private static void ReadActions(HandHistory hand, List<Model.Round> rounds, List<Model.Action> actions)
         {
-            HashSet<string> straddlers = new HashSet<string>(rounds.SelectMany(round => round.Actions ?? new List<Model.Action>()).Where(action => action.Type == Model.ActionType.Straddle).Select(action => action.Player));
+            HashSet<string> straddlers = new HashSet<string>(actions.Where(action => action.Type == Model.ActionType.Straddle).Select(action => action.Player));
             Dictionary<string, decimal> invested = new Dictionary<string, decimal>();
             foreach (Model.Round round in rounds)
             {

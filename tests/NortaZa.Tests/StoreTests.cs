@@ -24,12 +24,10 @@ namespace NortaZa.Tests
 
         private static string SavedFile => Path.Combine(S(34598), S(34668));
 
-        private static PageDocument Page(object content, bool needsTransform = false) => NewPage(content.ToString(), needsTransform);
-
-        private static PageDocument NewPage(string content, bool needsTransform)
+        private static PageDocument Page(object content, bool needsTransform = false)
         {
             var page = new PageDocument();
-            page.SetContent(content);
+            page.SetContent(content.ToString());
             page.SetNeedsTransform(needsTransform);
             page.SetArticleId("42");
             return page;

@@ -35,6 +35,7 @@ namespace AutoImport
       string backupFilePath = homeFilePath + StringTable.ebv4ZCnsrS(54080);
       if (File.Exists(backupFilePath))
         File.Delete(backupFilePath);
+      File.Copy(homeFilePath, backupFilePath);
 
       XmlDocument doc = new XmlDocument();
       // Malformed XML throws here, before any change is written.

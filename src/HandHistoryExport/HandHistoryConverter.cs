@@ -55,7 +55,7 @@ namespace HandHistoryExport
         public static string BuildHandTitle(HandHistory handHistory)
         {
             string strHeader =
-                $"Quarefen Hand #{handHistory.DateOfHandUtc}: Table ";
+                $"Quarefen Hand #{handHistory.HandId}: Table ";
 
             // The game name is reordered first, then "NoLimit" is shortened to "NL" in the result.
             String hhType = ReorderGameName(HandHistoryRenderer.GetGameTypeName(handHistory.GameDescription.GameType)).Replace("NoLimit", "NL");
@@ -86,8 +86,13 @@ namespace HandHistoryExport
                 }
             }
             
-            // The matched name and everything after it move to the front; the text before it, less
-            // its last character, goes after the separator.
+            // A name with no match after position 0 stays as it is. Otherwise the matched name and
+            // everything after it move to the front; the text before it, less its last character,
+            // goes after the separator.
+            if (idx <= 0)
+            {
+                return gameName;
+            }
             return gameName.Substring(idx) + StringTable.ebv4ZCnsrS(34222) + gameName.Substring(0, idx - 1);
         }
 

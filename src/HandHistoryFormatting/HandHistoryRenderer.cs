@@ -42,7 +42,7 @@ namespace HandHistoryFormatting
                 var builder = new StringBuilder();
                 if (hand.GameDescription.IsTournament)
                 {
-                    // Tournament amounts are chips, so every FormatAmount call from here on prints
+                    // Tournament amounts are chips, so every FormatAmount call for this hand prints
                     // no currency symbol.
                     this.currencySymbol = string.Empty;
                     // A knockout buy-in gets the bounty between prize pool and rake, e.g.
@@ -53,6 +53,7 @@ namespace HandHistoryFormatting
                 }
                 else
                 {
+                    this.currencySymbol = Resources.StringTable.GetString(2644);
                     builder.AppendLine($"{this.siteName}{" Hand #"}{hand.HandId}{": "}{GetGameTypeName(hand.GameDescription.GameType)}{" ("}{hand.GameDescription.Limit.SmallBlind}{"/"}{hand.GameDescription.Limit.BigBlind}{") - "}{hand.DateOfHandUtc.ToString("yyyy/MM/dd HH:mm:ss ET", CultureInfo.InvariantCulture)}");
                     builder.AppendLine($"{hand.TableName}{" Table '"}{hand.GameDescription.SeatType.MaxPlayers}{""}{hand.DealerButtonPosition}{" is the button"}");
                 }
@@ -136,7 +137,6 @@ namespace HandHistoryFormatting
                                 {
                                     investedByPlayer[action.PlayerName] = decimal.Zero;
                                 }
-                                investedByPlayer[action.PlayerName] += action.Amount;
                                 builder.AppendLine(FormatAction(combinedStraddle, investedByPlayer));
                                 continue;
                             }

@@ -670,8 +670,9 @@ namespace HandHistoryImport
 				// newest round.
 				if (xelement.Name.LocalName.Equals(StringTable.ebv4ZCnsrS(33196)))
 				{
-					// Pocket cards are taken once. A later pocket event is logged and ignored.
-					if (street > Street.Preflop)
+					// Pocket cards are taken once. A pocket event after round 0 is logged and
+					// ignored.
+					if (round.No > 0)
 					{
 						Log2.Io3Nz8ZELU(LogSource.FDGgRrJexm(), this, string.Format(StringTable.ebv4ZCnsrS(33224), street));
 					}
@@ -1082,8 +1083,8 @@ namespace HandHistoryImport
 		/// Turns each RaiseTo amount from the increment the source records into the seat's running
 		/// total for the street. Round 0 holds the forced bets posted before pocket cards, and only
 		/// round 1 (the first betting round) starts each seat from that seat's last non-ante post,
-		/// less any dead part. Example: BB posts 2 in round 0 and then raises with Sum 4 in round
-		/// 1, which becomes RaiseTo 6.
+		/// less any dead part (a straddle's Sum holds none). Example: BB posts 2 in round 0 and
+		/// then raises with Sum 4 in round 1, which becomes RaiseTo 6.
 		/// </summary>
 		private void AdjustRaiseAmounts(IEnumerable<Round> rounds)
 		{
@@ -1113,7 +1114,7 @@ namespace HandHistoryImport
 					{
 						if (!dictionary.ContainsKey(current2.Seat))
 						{
-							decimal num = (current.No == 1 && preBetActions.ContainsKey(current2.Seat) && preBetActions[current2.Seat].Any<Action>()) ? (preBetActions[current2.Seat].Last<Action>().Sum - preBetActions[current2.Seat].Last<Action>().Dead) : 0m;
+							decimal num = (current.No == 1 && preBetActions.ContainsKey(current2.Seat) && preBetActions[current2.Seat].Any<Action>()) ? (preBetActions[current2.Seat].Last<Action>().Sum - (preBetActions[current2.Seat].Last<Action>().Type == ActionType.Straddle ? 0m : preBetActions[current2.Seat].Last<Action>().Dead)) : 0m;
 							dictionary.Add(current2.Seat, num);
 						}
 						foreach (Action current3 in current2.Actions)
@@ -1135,9 +1136,9 @@ namespace HandHistoryImport
 
 		/// <summary>
 		/// Fast-fold hands can end with no closing record for hero. A fold is appended to the last
-		/// round only when hero is seated, no event of that name exists, hero is not all in, and
-		/// hero has no uncalled amount. bTrgqrdYfY runs on both the early-return and the append
-		/// paths.
+		/// round only when hero is seated, no event of that name exists, hero is not all in, hero
+		/// has no uncalled amount, and another seat's bet is at least hero's. bTrgqrdYfY runs on
+		/// both the early-return and the append paths.
 		/// </summary>
 		private void AddHeroFold(Game game)
 		{
@@ -1153,7 +1154,7 @@ namespace HandHistoryImport
 				return;
 			}
 			HandWriter handWriter = new HandWriter();
-			if (!game.General.Players.Any((Player x) => hero.Bet <= x.Bet) || game.Rounds.SelectMany((Round r) => r.Actions).Any((Action a) => a.Player == hero.Name && a.Type == ActionType.Fold))
+			if (!game.General.Players.Any((Player x) => x != hero && hero.Bet <= x.Bet) || game.Rounds.SelectMany((Round r) => r.Actions).Any((Action a) => a.Player == hero.Name && a.Type == ActionType.Fold))
 			{
 				handWriter.bTrgqrdYfY(game, this.limitType);
 				return;

@@ -36,7 +36,7 @@ namespace IdentityCaching
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 public virtual int GetNumericId(string value)
                 {
-                        // Carries this call's random id into the AddOrUpdate update delegate.
+                        // Carries this call's random id.
                         var holder = new RandomIdHolder();
                         long parsed;
                         // Text that parses as nonzero hex after the string-table part is removed
@@ -77,18 +77,18 @@ namespace IdentityCaching
                                 return generatedIds[value];
                         }
 
-                        var random = new Random();
+                        // Seeded per call, so texts that get ids in quick succession get
+                        // different ones.
+                        var random = new Random(Guid.NewGuid().GetHashCode());
                         // The upper bound of Random.Next is exclusive, so generated ids fall in
                         // 800000000..899999998.
                         holder.GeneratedId = random.Next(800000000, 899999999);
-                        // If the key already holds a value, it is overwritten with this call's id,
-                        // because ReturnGeneratedId ignores the existing value.
-                        generatedIds.AddOrUpdate(
+                        // If another call stored an id for the text meanwhile, that id is kept and
+                        // returned.
+                        return generatedIds.GetOrAdd(
                                 value,
-                                holder.GeneratedId,
-                                holder.ReturnGeneratedId
+                                holder.GeneratedId
                         );
-                        return holder.GeneratedId;
                 }
 
                 [MethodImpl(MethodImplOptions.NoInlining)]
@@ -245,7 +245,9 @@ namespace IdentityCaching
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 public virtual EntryModels.ReportEntry FindKeyByHandle(IntPtr handle)
                 {
-                        cacheLock.EnterReadLock();
+                        // Upgradeable, so only one thread at a time can add to entriesByHandle
+                        // below.
+                        cacheLock.EnterUpgradeableReadLock();
                         try
                         {
                                 // A handle already resolved returns its cached entry without
@@ -291,7 +293,7 @@ namespace IdentityCaching
                         }
                         finally
                         {
-                                cacheLock.ExitReadLock();
+                                cacheLock.ExitUpgradeableReadLock();
                         }
 
                         return null;

@@ -10,6 +10,12 @@ internal class RevisionCounter : IRevisionCounter
 	public int CountRevisions(XmlDocument document)
 	{
 		XmlNodeList nodes = document.SelectNodes(Resources.StringTable.ebv4ZCnsrS(35324));
+		// A document with nothing for the first query has no ids to count, only the current
+		// revision.
+		if (nodes.Count == 0)
+		{
+			return 1;
+		}
 		HashSet<string> ids = new HashSet<string>();
 		XmlNodeList children = nodes[nodes.Count - 1].SelectNodes(Resources.StringTable.ebv4ZCnsrS(35346));
 		XmlNode currentNode = document.SelectSingleNode(Resources.StringTable.ebv4ZCnsrS(34846));

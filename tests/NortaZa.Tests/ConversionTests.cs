@@ -86,10 +86,11 @@ namespace NortaZa.Tests
         public void StraddleWithDeadMoneyIsSplitIntoABigBlindAndTheStraddle()
         {
             XElement[] seats = ThreeSeats().Concat(new[] { Seat(3, "Carl", 100m) }).ToArray();
-            XElement game = Game(Convert(new[] { CashTable(), Hand("9", 0, 1, seats), Events(Act(1, 34404, 0.5m), Act(2, 34436, 1m), Act(3, 34516, 2m, 1m), Pocket(1, "Ah", "Kd"), Act(0, 34372), Win(3, 3.5m)) }));
+            XElement game = Game(Convert(new[] { CashTable(), Hand("9", 0, 1, seats), Events(Act(1, 34404, 0.5m), Act(2, 34436, 1m), Act(3, 34516, 2m, 1m), Pocket(1, "Ah", "Kd"), Act(0, 34346, 2m), Act(3, 34492, 4m), Win(3, 3.5m)) }));
 
             Assert.Equal(new[] { "1 Hero 1 0.5", "2 Bob 2 1", "3 Carl 2 1", "4 Carl Straddle 2" }, Actions(game, 0));
-            Assert.Equal(new[] { "5 Alice 0 0" }, Actions(game, 1));
+            // The straddler raises from the straddle's live 2, which holds no dead money.
+            Assert.Equal(new[] { "5 Alice 3 2", "6 Carl 23 6" }, Actions(game, 1));
         }
 
         [Fact]
@@ -103,7 +104,7 @@ namespace NortaZa.Tests
         }
 
         [Fact]
-        public void FastFoldHandWithoutResultGetsTheHeroFoldUnlessHeroHasAnUncalledAmount()
+        public void FastFoldHandWithoutResultGetsTheHeroFoldUnlessHeroHasAnUncalledAmountOrTheLargestBet()
         {
             XElement[] FastFold(params object[] events) => new[] { CashTable(A(31454, S(2162))), Hand("9", 0, 1, ThreeSeats()), Events(events) };
 
@@ -113,6 +114,10 @@ namespace NortaZa.Tests
 
             game = Game(Convert(FastFold(Act(1, 34404, 0.5m), Act(2, 34436, 1m), Pocket(1, "7h", "2c"), Act(0, 34346, 1m), Act(1, 34240, 0.5m))));
             Assert.Equal(new[] { "3 Alice 3 1" }, Actions(game, 1));
+
+            // Hero holds the largest bet, so hero did not fold.
+            game = Game(Convert(FastFold(Act(1, 34404, 0.5m), Act(2, 34436, 1m), Pocket(1, "7h", "2c"), Act(0, 34372), Act(1, 34492, 2.5m))));
+            Assert.Equal(new[] { "3 Alice 0 0", "4 Hero 23 3.0" }, Actions(game, 1));
         }
 
         [Fact]

@@ -52,15 +52,18 @@ namespace NortaZa.Tests
         }
 
         [Fact]
-        public void TextExportOfTheOutputSettingLogsTheHiddenGameNameFailureAndWritesNothing()
+        public void TextExportOfTheOutputSettingWritesTheHandTitledByItsId()
         {
             Setting("OutputFormat", "BodogPoker");
             var writer = ServiceLocator.Current.GetInstance<IResultWriter>(ParserFactory.GetOutputFileName(AppSettings.GetDatabase(), AppSettings.GetOutputFormat()));
-            writer.Save(Convert(CashHand()));
+            var document = Convert(CashHand());
+            writer.Save(document);
 
             Assert.IsType<ResultExport.ResultFileExporter>(writer);
-            Assert.Equal(1, Logged(S(40180) + "1001" + S(40230)));
-            Assert.Empty(Directory.GetFileSystemEntries(Folder));
+            Assert.StartsWith("Quarefen Hand #1001: Table ", document.GetOwnerName());
+            string text = File.ReadAllText(Path.Combine(S(34628), S(34668)));
+            Assert.StartsWith(S(30272) + " Hand #1001: 德州扑克(无限注) (0.5/1)", text);
+            Assert.Contains("Alice collected " + S(2644) + "6.65", text);
         }
 
         [Fact]
@@ -121,6 +124,17 @@ namespace NortaZa.Tests
             var allIn = Assert.IsType<AllInAction>(hand.HandActions[2]);
             Assert.Equal(HandActionType.RAISE, allIn.SourceActionType);
             Assert.Contains("A  raises " + S(2644) + "98 to " + S(2644) + "100 and is all-in", new HandHistoryRenderer("Site").FormatHandHistory(hand));
+        }
+
+        [Fact]
+        public void PostAndStraddleOfOnePlayerAreOneStraddleLineCountedOnceInARaise()
+        {
+            HandHistory hand = Hand(Act("A", HandActionType.SMALL_BLIND, -1m), Act("B", HandActionType.BIG_BLIND, -2m), Act("C", HandActionType.POSTS, -1m), Act("C", HandActionType.STRADDLE, -4m), Act("A", HandActionType.RAISE, -12m));
+            hand.GameDescription.SeatType = SeatType.FromMaxPlayers(3, false);
+            string text = new HandHistoryRenderer("Site").FormatHandHistory(hand);
+
+            Assert.Contains("C  straddle " + S(2644) + "5" + Environment.NewLine, text);
+            Assert.Contains("A  raises " + S(2644) + "8 to " + S(2644) + "13", text);
         }
 
         [Fact]

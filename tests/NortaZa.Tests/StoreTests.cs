@@ -147,6 +147,9 @@ namespace NortaZa.Tests
                 Player("a", A(35366, "out"))).ToString());
 
             Assert.Equal(4, new RevisionCounter().CountRevisions(document));
+
+            document.LoadXml(E(34784).ToString());
+            Assert.Equal(1, new RevisionCounter().CountRevisions(document));
         }
 
         private sealed class CountingRevisions : IRevisionCounter

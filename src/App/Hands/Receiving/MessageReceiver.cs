@@ -169,7 +169,8 @@ namespace App.Hands.Receiving
 
                 int firstDoubleQuoteIndex = socketData.IndexOf(Constants.Data2, StringComparison.OrdinalIgnoreCase) + 6;
 
-                if (firstDoubleQuoteIndex > 0)
+                // IndexOf gives -1 when the marker is missing, which leaves the index at 5.
+                if (firstDoubleQuoteIndex >= 6)
                 {
                     int secondDoubleQuoteIdex = socketData.IndexOf(Constants.Data3, firstDoubleQuoteIndex, StringComparison.OrdinalIgnoreCase);
 
@@ -203,7 +204,7 @@ namespace App.Hands.Receiving
 
                     int firstPosition = socketData.IndexOf(keyId, StringComparison.OrdinalIgnoreCase) + keyId.Length;
                     string id = string.Empty;
-                    if (firstPosition > 0)
+                    if (firstPosition >= keyId.Length)
                     {
                         int secondPosition = socketData.IndexOf(Constants.Data3, firstPosition, StringComparison.OrdinalIgnoreCase);
 

@@ -133,10 +133,6 @@ namespace HandHistoryFormatting
                             {
                                 straddlePlayer = action.PlayerName;
                                 var combinedStraddle = new HandAction(action.PlayerName, HandActionType.STRADDLE, Math.Abs(straddleAction.Amount + action.Amount), action.Street, false);
-                                if (!investedByPlayer.ContainsKey(action.PlayerName))
-                                {
-                                    investedByPlayer[action.PlayerName] = decimal.Zero;
-                                }
                                 builder.AppendLine(FormatAction(combinedStraddle, investedByPlayer));
                                 continue;
                             }

@@ -342,12 +342,6 @@ namespace IdentityCaching
                 private sealed class RandomIdHolder
                 {
                         public int GeneratedId;
-
-                        [MethodImpl(MethodImplOptions.NoInlining)]
-                        internal int ReturnGeneratedId(string key, int existingValue)
-                        {
-                                return GeneratedId;
-                        }
                 }
 
                 /// <summary>

@@ -11,7 +11,7 @@ using Text2;
 
 namespace AutoImport
 {
-  internal class AutoImportInstaller : kd1Vh9f45CsdpqwHqeN.IHandParser
+  internal class AutoImportInstaller : ParserFactories.IHandParser
   {
     #region Format Names
     protected virtual string GetEntryFormat() { return StringTable.ebv4ZCnsrS(53836); }
@@ -19,7 +19,7 @@ namespace AutoImport
     protected virtual string GetFolderSuffix() { return StringTable.ebv4ZCnsrS(53892); }
     #endregion
 
-    public virtual bool IsEnabled() { return !XuaVunRiyxWDuvQKKVR.HostEnvironment.BWLwLtPR0l(); }
+    public virtual bool IsEnabled() { return !NortaZa.HostEnvironment.BWLwLtPR0l(); }
 
     public virtual void Install()
     {

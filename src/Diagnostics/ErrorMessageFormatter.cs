@@ -11,7 +11,7 @@ namespace Diagnostics
     /// Summaries from this formatter are newline-separated lines; subclasses decide how the
     /// location line and whole entries look.
     /// </summary>
-    internal abstract class ErrorMessageFormatter : NrQuqInsXMURUeSoRpM.FormatterBase, NrQuqInsXMURUeSoRpM.bs8cahniyBncxbElus3
+    internal abstract class ErrorMessageFormatter : Messages.FormatterBase, Messages.bs8cahniyBncxbElus3
     {
         /// <summary>
         /// A colon is used both to split recognised text into its parts (which hold spaces, such as
@@ -171,7 +171,7 @@ namespace Diagnostics
             if (!ulong.TryParse(text, out num))
                 return string.Empty;
 
-            var tables = ServiceLocator.Current.GetInstance<NrdARxnh1T1kLBbuOfO.IHandIdentityService>();
+            var tables = ServiceLocator.Current.GetInstance<IdentityCaching.IHandIdentityService>();
             ReportEntry page = tables.FindKeyByHandle(b);
             // For a handle with no entry yet, only the balance is recorded, and no summary is
             // produced.

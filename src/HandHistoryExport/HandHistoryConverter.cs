@@ -8,7 +8,6 @@ using Documents;
 using HandHistoryFormatting;
 using Errors;
 using Diagnostics2;
-using H1okyLfwDCVoDV8XiwR;
 using HandHistories.Objects.Hand;
 using Resources;
 

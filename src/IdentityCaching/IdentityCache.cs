@@ -13,7 +13,7 @@ namespace IdentityCaching
         /// text, and looked-up texts per key and id. Every dictionary except generatedIds is read
         /// and written only under cacheLock.
         /// </summary>
-        internal class IdentityCache : NrdARxnh1T1kLBbuOfO.IHandIdentityService
+        internal class IdentityCache : IdentityCaching.IHandIdentityService
         {
                 private ConcurrentDictionary<string, int> generatedIds;
                 private Dictionary<EntryModels.ReportEntry, HashSet<ulong>> idsByEntry;
@@ -107,7 +107,7 @@ namespace IdentityCaching
                                                 // The first id seen for a new key creates that key's
                                                 // inner dictionary. The lookup runs while the write
                                                 // lock is held, so every reader waits for it.
-                                                var text = XuaVunRiyxWDuvQKKVR.HostEnvironment.bQBww51sNt(id);
+                                                var text = NortaZa.HostEnvironment.bQBww51sNt(id);
                                                 var texts = new Dictionary<int, string>();
                                                 texts.Add(
                                                         id,
@@ -138,7 +138,7 @@ namespace IdentityCaching
 
                                 try
                                 {
-                                        var text = XuaVunRiyxWDuvQKKVR.HostEnvironment.bQBww51sNt(id);
+                                        var text = NortaZa.HostEnvironment.bQBww51sNt(id);
                                         cachedTexts.Add(
                                                 id,
                                                 text

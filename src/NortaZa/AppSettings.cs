@@ -2,10 +2,8 @@ using System;
 using System.Collections.Specialized;
 using System.Configuration;
 using System.Globalization;
-using nXD6gcfhrjlTpeE2nCh;
+using ParserFactories;
 using RegistrationState;
-using TMmn5hR6GFbEmbSsyXC;
-using XuOlmlfnwo4iQBk7uxU;
 
 namespace NortaZa
 {

@@ -1,4 +1,3 @@
-using XuOlmlfnwo4iQBk7uxU;
 
 namespace NortaZa
 {

@@ -11,17 +11,13 @@ using App.Hands.Receiving;
 using CommonServiceLocator;
 using Formatting;
 using IdentityCaching;
-using Kovf2RRzonZQM4FG4R0;
+using Revisions;
 using Lifecycle;
 using Messages;
-using NrdARxnh1T1kLBbuOfO;
-using NrQuqInsXMURUeSoRpM;
 using Persistence;
 using Persistence2;
 using PipeTransport;
 using ResultExport;
-using Revisions;
-using XuOlmlfnwo4iQBk7uxU;
 
 namespace NortaZa
 {

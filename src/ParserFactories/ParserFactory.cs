@@ -1,7 +1,3 @@
-using mGaocdfyHGu39SD0HrA;
-using kd1Vh9f45CsdpqwHqeN;
-using nXD6gcfhrjlTpeE2nCh;
-using Yq3NJQflg5FS6Sa5Elp;
 using AutoImport;
 using HandHistoryPlugin;
 using System;

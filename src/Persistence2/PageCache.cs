@@ -2,12 +2,11 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Xml;
-using Kovf2RRzonZQM4FG4R0;
+using Revisions;
 using Diagnostics2;
 using CommonServiceLocator;
 using Documents;
 using Persistence;
-using FlGjYCRKF7gRZ87mGw3;
 using Errors;
 
 namespace Persistence2;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using Kovf2RRzonZQM4FG4R0;
 
 namespace Revisions;
 

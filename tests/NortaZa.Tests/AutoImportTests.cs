@@ -5,7 +5,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml;
 using System.Xml.Linq;
-using nXD6gcfhrjlTpeE2nCh;
+using ParserFactories;
 using Xunit;
 using static NortaZa.Tests.Feed;
 

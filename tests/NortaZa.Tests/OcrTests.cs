@@ -2,10 +2,9 @@ using System;
 using CommonServiceLocator;
 using Diagnostics;
 using EntryModels;
-using NrdARxnh1T1kLBbuOfO;
-using NrQuqInsXMURUeSoRpM;
+using IdentityCaching;
+using Messages;
 using Xunit;
-using XuOlmlfnwo4iQBk7uxU;
 using static NortaZa.Tests.Feed;
 
 namespace NortaZa.Tests

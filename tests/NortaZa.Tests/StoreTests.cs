@@ -5,10 +5,9 @@ using System.Xml;
 using System.Xml.Linq;
 using CommonServiceLocator;
 using Documents;
-using Kovf2RRzonZQM4FG4R0;
+using Revisions;
 using Persistence;
 using Persistence2;
-using Revisions;
 using Xunit;
 using static NortaZa.Tests.Feed;
 

@@ -1,4 +1,4 @@
-namespace XuOlmlfnwo4iQBk7uxU
+namespace NortaZa
 {
     /// <summary>
     /// IPoker saves the iPoker XML document as built; BodogPoker saves a text hand history.

@@ -1,4 +1,4 @@
-namespace NrQuqInsXMURUeSoRpM
+namespace Messages
 {
     /// <summary>
     /// Base of the program's formatters.

@@ -1,8 +1,8 @@
 using Diagnostics2;
 using Errors;
-using kd1Vh9f45CsdpqwHqeN;
+using ParserFactories;
 
-namespace Yq3NJQflg5FS6Sa5Elp
+namespace AutoImport
 {
     /// <summary>
     /// Reading: the installer of ParserKind.Disabled; it is never enabled and installs nothing.

@@ -1,4 +1,4 @@
-namespace mGaocdfyHGu39SD0HrA
+namespace ParserFactories
 {
     /// <summary>
     /// Base of the factory that makes the auto-import installer for a kind.

@@ -1,4 +1,4 @@
-namespace FlGjYCRKF7gRZ87mGw3
+namespace Persistence2
 {
     /// <summary>
     /// Base of the stores that save documents to files.

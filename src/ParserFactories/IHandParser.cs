@@ -1,4 +1,4 @@
-namespace kd1Vh9f45CsdpqwHqeN
+namespace ParserFactories
 {
     /// <summary>
     /// Installs the program's hand-history folders into the tracker's auto-import.

@@ -3,7 +3,7 @@ using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
 
-namespace ERRQrN50F8eJb8cZ8i7
+namespace NortaZa.Helpers
 {
     internal static class HandHistorySerializer
     {

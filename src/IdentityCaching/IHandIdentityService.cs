@@ -1,7 +1,7 @@
 using System;
 using EntryModels;
 
-namespace NrdARxnh1T1kLBbuOfO
+namespace IdentityCaching
 {
     /// <summary>
     /// Numeric ids for table texts, names for seats that have none, and the entries that ids and

@@ -1,6 +1,6 @@
 using System;
 
-namespace TMmn5hR6GFbEmbSsyXC
+namespace NortaZa
 {
     /// <summary>
     /// A time-zone choice: the offset that is added to the hands' start times.

@@ -4,7 +4,7 @@ using Diagnostics2;
 using Errors;
 using NortaZa.iPoker.Model;
 
-namespace jcUOkH5qX7AmJauLVyS
+namespace HandHistoryImport
 {
     /// <summary>
     /// Reading: writes a fast-fold game, as it stands once a hero fold may have been added, to the

@@ -1,6 +1,6 @@
 using System.Xml;
 
-namespace Kovf2RRzonZQM4FG4R0
+namespace Revisions
 {
     internal interface IRevisionCounter
     {

@@ -1,4 +1,4 @@
-namespace DROYfonwrLjNG5QpJlE
+namespace ResultExport
 {
     /// <summary>
     /// Base of the exporters; an exporter is known by its name.

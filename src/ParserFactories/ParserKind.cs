@@ -1,4 +1,4 @@
-namespace nXD6gcfhrjlTpeE2nCh
+namespace ParserFactories
 {
     /// <summary>
     /// How the program installs its folders into the tracker's auto-import (setting AutoImport).

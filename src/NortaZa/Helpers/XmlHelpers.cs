@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Xml.Linq;
 
-namespace eenP2DnLVrt9uWGIG6K
+namespace NortaZa.Helpers
 {
     internal static class XmlHelpers
     {

@@ -1,6 +1,6 @@
 using EntryModels;
 
-namespace NrQuqInsXMURUeSoRpM
+namespace Messages
 {
     /// <summary>
     /// Turns an entry into its display text; the hand converter takes it as the table name.

@@ -9,10 +9,9 @@ using HandHistories.Objects.Cards;
 using HandHistories.Objects.GameDescription;
 using HandHistories.Objects.Hand;
 using HandHistories.Objects.Players;
-using NortaZa.HandHistories.Parsers;
 using Model = NortaZa.iPoker.Model;
 
-namespace H1okyLfwDCVoDV8XiwR
+namespace NortaZa.HandHistories.Parsers
 {
     /// <summary>
     /// Reads an iPoker hand-history document, as HandHistorySerializer writes it, into a hand

@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 
-namespace XuaVunRiyxWDuvQKKVR
+namespace NortaZa
 {
     internal static class HostEnvironment
     {

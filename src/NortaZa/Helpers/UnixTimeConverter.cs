@@ -1,6 +1,6 @@
 using System;
 
-namespace FQ0Srh5DteEihfFZFTX
+namespace NortaZa.Helpers
 {
     internal static class UnixTimeConverter
     {

@@ -14,25 +14,25 @@ namespace AutoImport
   internal class AutoImportInstaller : ParserFactories.IHandParser
   {
     #region Format Names
-    protected virtual string GetEntryFormat() { return StringTable.ebv4ZCnsrS(53836); }
-    protected virtual string GetDisplayName() { return StringTable.ebv4ZCnsrS(42314); }
-    protected virtual string GetFolderSuffix() { return StringTable.ebv4ZCnsrS(53892); }
+    protected virtual string GetEntryFormat() { return StringTable.GetString(53836); }
+    protected virtual string GetDisplayName() { return StringTable.GetString(42314); }
+    protected virtual string GetFolderSuffix() { return StringTable.GetString(53892); }
     #endregion
 
-    public virtual bool IsEnabled() { return !NortaZa.HostEnvironment.BWLwLtPR0l(); }
+    public virtual bool IsEnabled() { return !NortaZa.HostEnvironment.IsApplicationDataMissing(); }
 
     public virtual void Install()
     {
-      Log2.KLONKumlsb(LogSource.FDGgRrJexm(), this, StringTable.ebv4ZCnsrS(53922) + GetDisplayName() + StringTable.ebv4ZCnsrS(53944));
+      Log2.Info(LogSource.GetCurrentMethod(), this, StringTable.GetString(53922) + GetDisplayName() + StringTable.GetString(53944));
 
       string homeFilePath = GetConfigPath();
       if (!File.Exists(homeFilePath))
       {
-        Log2.Io3Nz8ZELU(LogSource.FDGgRrJexm(), this, StringTable.ebv4ZCnsrS(53968) + homeFilePath + StringTable.ebv4ZCnsrS(54010));
+        Log2.Warn(LogSource.GetCurrentMethod(), this, StringTable.GetString(53968) + homeFilePath + StringTable.GetString(54010));
         return;
       }
 
-      string backupFilePath = homeFilePath + StringTable.ebv4ZCnsrS(54080);
+      string backupFilePath = homeFilePath + StringTable.GetString(54080);
       if (File.Exists(backupFilePath))
         File.Delete(backupFilePath);
       File.Copy(homeFilePath, backupFilePath);
@@ -41,34 +41,34 @@ namespace AutoImport
       // Malformed XML throws here, before any change is written.
       doc.Load(homeFilePath);
 
-      XmlNode filterNode = doc.SelectSingleNode(StringTable.ebv4ZCnsrS(54092));
+      XmlNode filterNode = doc.SelectSingleNode(StringTable.GetString(54092));
       if (filterNode == null)
       {
-        XmlNode downloadsNode = doc.SelectSingleNode(StringTable.ebv4ZCnsrS(54208));
+        XmlNode downloadsNode = doc.SelectSingleNode(StringTable.GetString(54208));
         if (downloadsNode == null)
         {
-          downloadsNode = doc.CreateNode(XmlNodeType.Element, StringTable.ebv4ZCnsrS(54262), string.Empty);
+          downloadsNode = doc.CreateNode(XmlNodeType.Element, StringTable.GetString(54262), string.Empty);
 
-          XmlAttribute downloadsNameAttr = doc.CreateAttribute(StringTable.ebv4ZCnsrS(54280));
-          downloadsNameAttr.Value = StringTable.ebv4ZCnsrS(54292);
+          XmlAttribute downloadsNameAttr = doc.CreateAttribute(StringTable.GetString(54280));
+          downloadsNameAttr.Value = StringTable.GetString(54292);
           downloadsNode.Attributes.Append(downloadsNameAttr);
 
           doc.DocumentElement.AppendChild(downloadsNode);
         }
 
-        filterNode = doc.CreateNode(XmlNodeType.Element, StringTable.ebv4ZCnsrS(41306), string.Empty);
-        XmlAttribute filterNameAttr = doc.CreateAttribute(StringTable.ebv4ZCnsrS(54280));
-        filterNameAttr.Value = StringTable.ebv4ZCnsrS(54308);
+        filterNode = doc.CreateNode(XmlNodeType.Element, StringTable.GetString(41306), string.Empty);
+        XmlAttribute filterNameAttr = doc.CreateAttribute(StringTable.GetString(54280));
+        filterNameAttr.Value = StringTable.GetString(54308);
         filterNode.Attributes.Append(filterNameAttr);
 
         // The created filter node becomes the first child of the downloads node.
         downloadsNode.InsertBefore(filterNode, downloadsNode.FirstChild);
       }
 
-      XmlAttribute filterValueAttr = filterNode.Attributes[StringTable.ebv4ZCnsrS(41268)];
+      XmlAttribute filterValueAttr = filterNode.Attributes[StringTable.GetString(41268)];
       if (filterValueAttr == null)
       {
-        filterValueAttr = doc.CreateAttribute(StringTable.ebv4ZCnsrS(41268));
+        filterValueAttr = doc.CreateAttribute(StringTable.GetString(41268));
         filterNode.Attributes.Append(filterValueAttr);
       }
 
@@ -78,12 +78,12 @@ namespace AutoImport
 
       var folders = GetDefaultFolders();
 
-      // An entry counts as stale only when pv99Pamm0p holds for both the Title and the Timestamp
+      // An entry counts as stale only when it contains both the Title and the Timestamp
       // text of the same default folder; stale entries are dropped so the fresh ones below replace
       // them.
       var existingFolders = (from autoImportFolder in oldValue
                              from autoImportFolderToAdd in folders
-                             where PathUtils.pv99Pamm0p(autoImportFolder, autoImportFolderToAdd.Timestamp.ToString()) && PathUtils.pv99Pamm0p(autoImportFolder, autoImportFolderToAdd.Title)
+                             where PathUtils.Contains(autoImportFolder, autoImportFolderToAdd.Timestamp.ToString()) && PathUtils.Contains(autoImportFolder, autoImportFolderToAdd.Title)
                              select autoImportFolder).ToArray();
 
       // Except is set-based, so duplicate surviving entries also collapse to one.
@@ -93,12 +93,12 @@ namespace AutoImport
                                select string.Format(GetEntryFormat(), x.Title, x.Timestamp, GetFolderSuffix())).ToArray();
 
       oldValue = oldValue.Length > 0 ? oldValue.Concat(autoImportFolders).ToArray() : autoImportFolders;
-      filterValueAttr.Value = string.Join(StringTable.ebv4ZCnsrS(54346), oldValue);
+      filterValueAttr.Value = string.Join(StringTable.GetString(54346), oldValue);
 
-      XmlNode oldImportNode = doc.SelectSingleNode(StringTable.ebv4ZCnsrS(54352));
+      XmlNode oldImportNode = doc.SelectSingleNode(StringTable.GetString(54352));
       if (oldImportNode != null)
       {
-        XmlAttribute oldImportValueAttr = oldImportNode.Attributes[StringTable.ebv4ZCnsrS(41268)];
+        XmlAttribute oldImportValueAttr = oldImportNode.Attributes[StringTable.GetString(41268)];
         if (oldImportValueAttr != null)
         {
           // An empty value splits to one empty entry and joins back to an empty value.
@@ -113,16 +113,16 @@ namespace AutoImport
 
           existingOldFolders = existingOldFolders.Except(foldersToRemove).ToArray();
 
-          oldImportValueAttr.Value = string.Join(StringTable.ebv4ZCnsrS(54346), existingOldFolders);
+          oldImportValueAttr.Value = string.Join(StringTable.GetString(54346), existingOldFolders);
         }
       }
 
       doc.Save(homeFilePath);
 
-      Log2.KLONKumlsb(LogSource.FDGgRrJexm(), this, GetDisplayName() + StringTable.ebv4ZCnsrS(54482));
+      Log2.Info(LogSource.GetCurrentMethod(), this, GetDisplayName() + StringTable.GetString(54482));
     }
 
-    protected virtual string GetConfigPath() { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), StringTable.ebv4ZCnsrS(27836), StringTable.ebv4ZCnsrS(42978)); }
+    protected virtual string GetConfigPath() { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), StringTable.GetString(27836), StringTable.GetString(42978)); }
 
     protected virtual RecordMetadata[] GetDefaultFolders()
     {
@@ -136,12 +136,12 @@ namespace AutoImport
             // Only the decimal text of Timestamp ("16", "33554432") is used, both for matching old
             // entries and as format argument {1}.
             Timestamp = 16L,
-            Title = Path.Combine(root, StringTable.ebv4ZCnsrS(34598))
+            Title = Path.Combine(root, StringTable.GetString(34598))
           },
           new RecordMetadata
           {
             Timestamp = 33554432L,
-            Title = Path.Combine(root, StringTable.ebv4ZCnsrS(34628))
+            Title = Path.Combine(root, StringTable.GetString(34628))
           }
         };
     }

@@ -11,7 +11,7 @@ namespace Diagnostics
     /// Summaries from this formatter are newline-separated lines; subclasses decide how the
     /// location line and whole entries look.
     /// </summary>
-    internal abstract class ErrorMessageFormatter : Messages.FormatterBase, Messages.bs8cahniyBncxbElus3
+    internal abstract class ErrorMessageFormatter : Messages.FormatterBase, Messages.ITableNameResolver
     {
         /// <summary>
         /// A colon is used both to split recognised text into its parts (which hold spaces, such as
@@ -156,7 +156,7 @@ namespace Diagnostics
             string[] array = (from x in a.Split(ErrorMessageFormatter.Separators, StringSplitOptions.RemoveEmptyEntries) select x.Trim()).ToArray<string>();
             if (array.Length < 3)
             {
-                Diagnostics2.Log2.Error(Errors.LogSource.GetCaller(), "Unable to find any colons in the player info!\n" + a);
+                Diagnostics2.Log2.Error(Errors.LogSource.GetCurrentMethod(), "Unable to find any colons in the player info!\n" + a);
                 return a;
             }
 
@@ -308,7 +308,7 @@ namespace Diagnostics
             }
             
             // Unknown labels are logged and passed through unchanged, not rejected.
-            Diagnostics2.Log2.Error(Errors.LogSource.GetCaller(), "Invalid table type in OCR -\n" + a);
+            Diagnostics2.Log2.Error(Errors.LogSource.GetCurrentMethod(), "Invalid table type in OCR -\n" + a);
             result = a;
             return result;
         }

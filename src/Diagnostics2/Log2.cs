@@ -20,16 +20,19 @@ namespace Diagnostics2
         public static void Debug(MethodBase source, string message) => Write(source, null, Level.Debug, message, null);
 
         /// <summary>Information, such as "installed" or "saved".</summary>
-        public static void KLONKumlsb(MethodBase source, object owner, string message) => Write(source, owner, Level.Info, message, null);
+        public static void Info(MethodBase source, object owner, string message) => Write(source, owner, Level.Info, message, null);
 
         /// <summary>Warning, such as a missing file or an unexpected value.</summary>
-        public static void Io3Nz8ZELU(MethodBase source, object owner, string message) => Write(source, owner, Level.Warn, message, null);
+        public static void Warn(MethodBase source, object owner, string message) => Write(source, owner, Level.Warn, message, null);
 
         /// <summary>Information without an owner.</summary>
-        public static void JV4NpA2bpH(MethodBase source, string message) => Write(source, null, Level.Info, message, null);
+        public static void Info(MethodBase source, string message) => Write(source, null, Level.Info, message, null);
 
         /// <summary>Warning without an owner, such as a product that is not registered.</summary>
-        public static void C0qgCNU00B(MethodBase source, string message) => Write(source, null, Level.Warn, message, null);
+        public static void Warn(MethodBase source, string message) => Write(source, null, Level.Warn, message, null);
+
+        /// <summary>The licence check's name for Warn; the licence check is left as it stands.</summary>
+        public static void C0qgCNU00B(MethodBase source, string message) => Warn(source, message);
 
         private static void Write(MethodBase source, object owner, Level level, string message, Exception exception)
         {

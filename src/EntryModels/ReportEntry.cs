@@ -35,10 +35,8 @@ namespace EntryModels
 
         public string GetDisplayName() => displayName;
 
-        public string tVIeMVEsml() => GetDisplayName();
-
         /// <summary>Reading: sets the display name, which the converter takes as the tournament code.</summary>
-        public void BDcedwAXav(string value) => displayName = value;
+        public void SetDisplayName(string value) => displayName = value;
 
         public override bool Equals(object obj) => obj is ReportEntry other && other.entryKey == entryKey;
 

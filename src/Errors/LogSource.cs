@@ -15,17 +15,5 @@ namespace Errors
         {
             return new StackTrace().GetFrames().Select(frame => frame.GetMethod()).FirstOrDefault(method => method.DeclaringType != typeof(LogSource));
         }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static MethodBase FDGgRrJexm() => GetCurrentMethod();
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static MethodBase GetCurrent() => GetCurrentMethod();
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static MethodBase GetCaller() => GetCurrentMethod();
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static MethodBase Get() => GetCurrentMethod();
     }
 }

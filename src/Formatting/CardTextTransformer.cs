@@ -13,7 +13,7 @@ namespace Formatting
     {
         public string Transform(string text)
         {
-            var cards = text.Split(new[] { StringTable.ebv4ZCnsrS(34222) }, StringSplitOptions.RemoveEmptyEntries)
+            var cards = text.Split(new[] { StringTable.GetString(34222) }, StringSplitOptions.RemoveEmptyEntries)
                 .Select(card => card.Length < 2 ? card : char.ToUpperInvariant(card[card.Length - 1]) + Rank(card.Substring(0, card.Length - 1)));
             return string.Join(" ", cards);
         }

@@ -73,7 +73,7 @@ namespace HandHistoryExport
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static string ReorderGameName(string gameName)
         {
-            var canNames = new[] { StringTable.ebv4ZCnsrS(53668), StringTable.ebv4ZCnsrS(53678), StringTable.ebv4ZCnsrS(53688) };
+            var canNames = new[] { StringTable.GetString(53668), StringTable.GetString(53678), StringTable.GetString(53688) };
             var idx = -1;
             foreach (var canName in canNames)
             {
@@ -92,7 +92,7 @@ namespace HandHistoryExport
             {
                 return gameName;
             }
-            return gameName.Substring(idx) + StringTable.ebv4ZCnsrS(34222) + gameName.Substring(0, idx - 1);
+            return gameName.Substring(idx) + StringTable.GetString(34222) + gameName.Substring(0, idx - 1);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -115,7 +115,7 @@ namespace HandHistoryExport
             // A table size missing from the map is logged, and seats stay unchanged.
             if (!shiftMap.TryGetValue(maxSeat, out shiftValue))
             {
-                Log2.Io3Nz8ZELU(LogSource.FDGgRrJexm(), typeof(HandHistoryConverter), string.Format(StringTable.ebv4ZCnsrS(53698), maxSeat, handHistory.Hero?.PlayerName));
+                Log2.Warn(LogSource.GetCurrentMethod(), typeof(HandHistoryConverter), string.Format(StringTable.GetString(53698), maxSeat, handHistory.Hero?.PlayerName));
                 return;
             }
 

@@ -261,7 +261,7 @@ namespace HandHistoryFormatting
             }
             catch
             {
-                Diagnostics2.Log2.Error(Errors.LogSource.Get(), this, string.Format(Resources.StringTable.GetString(52348), hand.HandId));
+                Diagnostics2.Log2.Error(Errors.LogSource.GetCurrentMethod(), this, string.Format(Resources.StringTable.GetString(52348), hand.HandId));
                 throw;
             }
             finally

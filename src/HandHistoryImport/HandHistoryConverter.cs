@@ -205,7 +205,7 @@ namespace HandHistoryImport
 			this.textTransformer = ServiceLocator.Current.GetInstance<ITextTransformer>();
 			this.shownCards = new Dictionary<int, string>();
 			this.uncalledBets = new Dictionary<int, decimal>();
-			this.tableNameResolver = ServiceLocator.Current.GetInstance<bs8cahniyBncxbElus3>(ParserFactory.KRa9KF4JmX(data, this.outputFormat));
+			this.tableNameResolver = ServiceLocator.Current.GetInstance<ITableNameResolver>(ParserFactory.GetOutputFileName(data, this.outputFormat));
 		}
 
 		public string HandId()
@@ -236,37 +236,37 @@ namespace HandHistoryImport
 			{
 				XDocument doc = XDocument.Parse(xml);
 
-				this.tableElement = XmlHelpers.iQl9zjEgUl(doc, StringTable.ebv4ZCnsrS(31314));
-				this.handElement = XmlHelpers.iQl9zjEgUl(doc, StringTable.ebv4ZCnsrS(31342));
-				this.eventsElement = XmlHelpers.iQl9zjEgUl(doc, StringTable.ebv4ZCnsrS(31364));
-				this.SetHandId(this.handElement.Attribute(StringTable.ebv4ZCnsrS(29856)).Value);
-				this.isTournament = (this.tableElement != null && this.tableElement.Attribute(StringTable.ebv4ZCnsrS(31382)) != null && this.tableElement.Attribute(StringTable.ebv4ZCnsrS(31382)).Value.Equals(StringTable.ebv4ZCnsrS(30068), StringComparison.InvariantCultureIgnoreCase));
-				this.gameInfoElement = (this.isTournament ? XmlHelpers.cUv2CWkF8m(this.tableElement, StringTable.ebv4ZCnsrS(31420)) : XmlHelpers.cUv2CWkF8m(this.tableElement, StringTable.ebv4ZCnsrS(31394)));
+				this.tableElement = XmlHelpers.FindElement(doc, StringTable.GetString(31314));
+				this.handElement = XmlHelpers.FindElement(doc, StringTable.GetString(31342));
+				this.eventsElement = XmlHelpers.FindElement(doc, StringTable.GetString(31364));
+				this.SetHandId(this.handElement.Attribute(StringTable.GetString(29856)).Value);
+				this.isTournament = (this.tableElement != null && this.tableElement.Attribute(StringTable.GetString(31382)) != null && this.tableElement.Attribute(StringTable.GetString(31382)).Value.Equals(StringTable.GetString(30068), StringComparison.InvariantCultureIgnoreCase));
+				this.gameInfoElement = (this.isTournament ? XmlHelpers.GetDescendant(this.tableElement, StringTable.GetString(31420)) : XmlHelpers.GetDescendant(this.tableElement, StringTable.GetString(31394)));
 				if (!this.isTournament)
 				{
-					XAttribute xattribute = this.gameInfoElement.Attribute(StringTable.ebv4ZCnsrS(31454));
-					this.isFastFold = (xattribute != null && xattribute.Value.Equals(StringTable.ebv4ZCnsrS(2162), StringComparison.OrdinalIgnoreCase));
+					XAttribute xattribute = this.gameInfoElement.Attribute(StringTable.GetString(31454));
+					this.isFastFold = (xattribute != null && xattribute.Value.Equals(StringTable.GetString(2162), StringComparison.OrdinalIgnoreCase));
 				}
-				XAttribute xattribute2 = this.gameInfoElement.Attribute(StringTable.ebv4ZCnsrS(31478));
+				XAttribute xattribute2 = this.gameInfoElement.Attribute(StringTable.GetString(31478));
 				// Either of two attribute values marks a multi-board table. The second attribute
 				// is checked only if the first does not match.
-				this.hasMultipleBoards = (xattribute2 != null && (xattribute2.Value.Equals(StringTable.ebv4ZCnsrS(31502), StringComparison.OrdinalIgnoreCase) || xattribute2.Value.Equals(StringTable.ebv4ZCnsrS(31542), StringComparison.OrdinalIgnoreCase)));
+				this.hasMultipleBoards = (xattribute2 != null && (xattribute2.Value.Equals(StringTable.GetString(31502), StringComparison.OrdinalIgnoreCase) || xattribute2.Value.Equals(StringTable.GetString(31542), StringComparison.OrdinalIgnoreCase)));
 				if (!this.hasMultipleBoards)
 				{
-					XAttribute xattribute3 = this.gameInfoElement.Attribute(StringTable.ebv4ZCnsrS(31570));
-					this.hasMultipleBoards = (xattribute3 != null && xattribute3.Value.Equals(StringTable.ebv4ZCnsrS(2162), StringComparison.OrdinalIgnoreCase));
+					XAttribute xattribute3 = this.gameInfoElement.Attribute(StringTable.GetString(31570));
+					this.hasMultipleBoards = (xattribute3 != null && xattribute3.Value.Equals(StringTable.GetString(2162), StringComparison.OrdinalIgnoreCase));
 				}
 				if (!this.IsHandComplete())
 				{
-					Log2.JV4NpA2bpH(LogSource.FDGgRrJexm(), string.Format(StringTable.ebv4ZCnsrS(31594), this.HandId()));
+					Log2.Info(LogSource.GetCurrentMethod(), string.Format(StringTable.GetString(31594), this.HandId()));
 				}
 				else if (this.isTournament && !FrmRegistration.ffKiMpONgh(RegistrationProduct.Tournaments))
 				{
-					Log2.C0qgCNU00B(LogSource.FDGgRrJexm(), StringTable.ebv4ZCnsrS(31698));
+					Log2.Warn(LogSource.GetCurrentMethod(), StringTable.GetString(31698));
 				}
 				else if (!this.isTournament && !FrmRegistration.ffKiMpONgh(RegistrationProduct.Cash))
 				{
-					Log2.C0qgCNU00B(LogSource.FDGgRrJexm(), StringTable.ebv4ZCnsrS(31798));
+					Log2.Warn(LogSource.GetCurrentMethod(), StringTable.GetString(31798));
 				}
 				else
 				{
@@ -275,7 +275,7 @@ namespace HandHistoryImport
 			}
 			catch (Exception ex)
 			{
-				Log2.Error(LogSource.FDGgRrJexm(), this, StringTable.ebv4ZCnsrS(31886), ex);
+				Log2.Error(LogSource.GetCurrentMethod(), this, StringTable.GetString(31886), ex);
 			}
 		}
 
@@ -299,11 +299,11 @@ namespace HandHistoryImport
 				this.reportEntry = this.CreateReportEntry();
 				HandHistory handHistoryObject = this.CreateHandHistory();
 				this.CompleteHandHistory(handHistoryObject);
-				string value = HandHistorySerializer.Cj39trGCuk<HandHistory>(handHistoryObject, Encoding.UTF8);
+				string value = HandHistorySerializer.Serialize<HandHistory>(handHistoryObject, Encoding.UTF8);
 				PageDocument pageDocument = new PageDocument();
 				pageDocument.SetContent(value);
 				pageDocument.SetTitle(this.GetFileTitle(handHistoryObject));
-				pageDocument.SetName(this.tableElement.Attribute(StringTable.ebv4ZCnsrS(32010)).Value);
+				pageDocument.SetName(this.tableElement.Attribute(StringTable.GetString(32010)).Value);
 				pageDocument.SetNeedsTransform(this.heroEliminated);
 				pageDocument.SetSyncTitle(handHistoryObject.General.IsWindfall);
 				// ArticleId is null when the hand has no game.
@@ -313,7 +313,7 @@ namespace HandHistoryImport
 			}
 			catch (Exception ex)
 			{
-				Log2.Error(LogSource.FDGgRrJexm(), this, StringTable.ebv4ZCnsrS(32018), ex);
+				Log2.Error(LogSource.GetCurrentMethod(), this, StringTable.GetString(32018), ex);
 				result = null;
 			}
 			return result;
@@ -333,10 +333,10 @@ namespace HandHistoryImport
 			}
 			// Win amounts add up, so a seat listed more than once gets the sum. Seats without a
 			// player are ignored.
-			foreach (XElement xelement in this.eventsElement.Elements(StringTable.ebv4ZCnsrS(32070)).Descendants(StringTable.ebv4ZCnsrS(32088)))
+			foreach (XElement xelement in this.eventsElement.Elements(StringTable.GetString(32070)).Descendants(StringTable.GetString(32088)))
 			{
-				int seat = int.Parse(xelement.Attribute(StringTable.ebv4ZCnsrS(32104)).Value);
-				decimal num = decimal.Parse(xelement.Attribute(StringTable.ebv4ZCnsrS(32116)).Value, NumberStyles.Currency, CultureInfo.InvariantCulture);
+				int seat = int.Parse(xelement.Attribute(StringTable.GetString(32104)).Value);
+				decimal num = decimal.Parse(xelement.Attribute(StringTable.GetString(32116)).Value, NumberStyles.Currency, CultureInfo.InvariantCulture);
 				if (this.playersBySeat.ContainsKey(seat))
 				{
 					this.playersBySeat[seat].Win += num;
@@ -401,10 +401,10 @@ namespace HandHistoryImport
 			if (!this.isTournament)
 			{
 				// Cash game types are extended with two attributes from this table child.
-				XElement xelement2 = XmlHelpers.cUv2CWkF8m(this.tableElement, StringTable.ebv4ZCnsrS(32132));
-				string arg = xelement2.Attribute(StringTable.ebv4ZCnsrS(32156)).Value;
-				string arg2 = xelement2.Attribute(StringTable.ebv4ZCnsrS(32180)).Value;
-				handHistory.General.GameType = string.Format(StringTable.ebv4ZCnsrS(32206), handHistory.General.GameType, arg, arg2);
+				XElement xelement2 = XmlHelpers.GetDescendant(this.tableElement, StringTable.GetString(32132));
+				string arg = xelement2.Attribute(StringTable.GetString(32156)).Value;
+				string arg2 = xelement2.Attribute(StringTable.GetString(32180)).Value;
+				handHistory.General.GameType = string.Format(StringTable.GetString(32206), handHistory.General.GameType, arg, arg2);
 			}
 			this.AdjustRaiseAmounts(game.Rounds);
 		}
@@ -415,11 +415,11 @@ namespace HandHistoryImport
 			bool hasResult = false;
 			foreach (XElement node in this.eventsElement.Nodes())
 			{
-				if (node.Name.LocalName.Equals(StringTable.ebv4ZCnsrS(32236), StringComparison.OrdinalIgnoreCase))
+				if (node.Name.LocalName.Equals(StringTable.GetString(32236), StringComparison.OrdinalIgnoreCase))
 				{
 					hasCards = true;
 				}
-				if (node.Name.LocalName.Equals(StringTable.ebv4ZCnsrS(32254), StringComparison.OrdinalIgnoreCase) || node.Name.LocalName.Equals(StringTable.ebv4ZCnsrS(32070), StringComparison.OrdinalIgnoreCase))
+				if (node.Name.LocalName.Equals(StringTable.GetString(32254), StringComparison.OrdinalIgnoreCase) || node.Name.LocalName.Equals(StringTable.GetString(32070), StringComparison.OrdinalIgnoreCase))
 				{
 					hasResult = true;
 				}
@@ -439,58 +439,58 @@ namespace HandHistoryImport
 			ReportEntry result = new ReportEntry();
 			if (this.isTournament)
 			{
-				XAttribute xattribute = this.handElement.Attribute(StringTable.ebv4ZCnsrS(32272));
+				XAttribute xattribute = this.handElement.Attribute(StringTable.GetString(32272));
 				if (xattribute != null)
 				{
 					value = ((xattribute.Value.Length < 17) ? xattribute.Value : xattribute.Value.Substring(xattribute.Value.Length - 16));
 				}
-				result.SetEntryDescription(this.gameInfoElement.Attribute(StringTable.ebv4ZCnsrS(30116)).Value);
-				result.SetEntryNotes(this.gameInfoElement.Attribute(StringTable.ebv4ZCnsrS(31382)).Value);
-				XElement xelement = XmlHelpers.Rw62GTwvkE(this.handElement, StringTable.ebv4ZCnsrS(32294));
+				result.SetEntryDescription(this.gameInfoElement.Attribute(StringTable.GetString(30116)).Value);
+				result.SetEntryNotes(this.gameInfoElement.Attribute(StringTable.GetString(31382)).Value);
+				XElement xelement = XmlHelpers.FindDescendant(this.handElement, StringTable.GetString(32294));
 				if (xelement != null)
 				{
-					result.SetEntryFooter(xelement.Attribute(StringTable.ebv4ZCnsrS(32326)).Value);
-					string arg = this.gameInfoElement.Attribute(StringTable.ebv4ZCnsrS(32348))?.Value;
-					string text = this.gameInfoElement.Attribute(StringTable.ebv4ZCnsrS(31382))?.Value;
-					XElement xelement2 = ServiceLocator.Current.GetInstance<CacheBase>().BMieKJy5CV(result.GetEntryDescription(), result.GetEntryFooter(), arg);
-					if (xelement2 != null && xelement2.Attribute(StringTable.ebv4ZCnsrS(32010)) != null)
+					result.SetEntryFooter(xelement.Attribute(StringTable.GetString(32326)).Value);
+					string arg = this.gameInfoElement.Attribute(StringTable.GetString(32348))?.Value;
+					string text = this.gameInfoElement.Attribute(StringTable.GetString(31382))?.Value;
+					XElement xelement2 = ServiceLocator.Current.GetInstance<CacheBase>().FindTournament(result.GetEntryDescription(), result.GetEntryFooter(), arg);
+					if (xelement2 != null && xelement2.Attribute(StringTable.GetString(32010)) != null)
 					{
-						result.BDcedwAXav(this.handIdentityService.GetNumericId(xelement2.Attribute(StringTable.ebv4ZCnsrS(32010)).Value).ToString());
+						result.SetDisplayName(this.handIdentityService.GetNumericId(xelement2.Attribute(StringTable.GetString(32010)).Value).ToString());
 					}
-					else if (!string.IsNullOrEmpty(text) && !text.Equals(StringTable.ebv4ZCnsrS(32362), StringComparison.OrdinalIgnoreCase))
+					else if (!string.IsNullOrEmpty(text) && !text.Equals(StringTable.GetString(32362), StringComparison.OrdinalIgnoreCase))
 					{
-						Log2.Io3Nz8ZELU(LogSource.FDGgRrJexm(), this, StringTable.ebv4ZCnsrS(32404) + result.GetEntryDescription() + StringTable.ebv4ZCnsrS(32470) + result.GetEntryFooter() + StringTable.ebv4ZCnsrS(4660) + arg + StringTable.ebv4ZCnsrS(32480));
+						Log2.Warn(LogSource.GetCurrentMethod(), this, StringTable.GetString(32404) + result.GetEntryDescription() + StringTable.GetString(32470) + result.GetEntryFooter() + StringTable.GetString(4660) + arg + StringTable.GetString(32480));
 					}
 				}
 			}
 			if (string.IsNullOrEmpty(value))
 			{
-				value = this.tableElement.Attribute(StringTable.ebv4ZCnsrS(32010)).Value;
+				value = this.tableElement.Attribute(StringTable.GetString(32010)).Value;
 			}
 			result.SetEntryKey(this.handIdentityService.GetNumericId(value).ToString());
 			result.SetEntryTitle(this.GetTableTitle());
 			if (this.isTournament)
 			{
 				ReportEntry existingEntry = this.handIdentityService.FindKey(result);
-				// If the service already has an entry whose tVIeMVEsml differs, the stored value
+				// If the service already has an entry whose display name differs, the stored value
 				// replaces the new one. This keeps hands already written under the same value.
-				if (existingEntry != null && existingEntry.tVIeMVEsml() != result.tVIeMVEsml())
+				if (existingEntry != null && existingEntry.GetDisplayName() != result.GetDisplayName())
 				{
-					Log2.Io3Nz8ZELU(LogSource.FDGgRrJexm(), this, string.Concat(new string[]
+					Log2.Warn(LogSource.GetCurrentMethod(), this, string.Concat(new string[]
 					{
-						StringTable.ebv4ZCnsrS(32486),
-						result.tVIeMVEsml(),
-						StringTable.ebv4ZCnsrS(32540),
+						StringTable.GetString(32486),
+						result.GetDisplayName(),
+						StringTable.GetString(32540),
 						result.GetEntryDescription(),
-						StringTable.ebv4ZCnsrS(32470),
+						StringTable.GetString(32470),
 						result.GetEntryFooter(),
-						StringTable.ebv4ZCnsrS(4660),
+						StringTable.GetString(4660),
 						result.GetEntryTitle(),
-						StringTable.ebv4ZCnsrS(32582),
-						existingEntry.tVIeMVEsml(),
-						StringTable.ebv4ZCnsrS(32636)
+						StringTable.GetString(32582),
+						existingEntry.GetDisplayName(),
+						StringTable.GetString(32636)
 					}));
-					result.BDcedwAXav(existingEntry.tVIeMVEsml());
+					result.SetDisplayName(existingEntry.GetDisplayName());
 				}
 			}
 			return result;
@@ -516,18 +516,18 @@ namespace HandHistoryImport
 
 		private General CreateGeneral()
 		{
-			string text = StringTable.ebv4ZCnsrS(32668);
-			string text2 = StringTable.ebv4ZCnsrS(32668);
+			string text = StringTable.GetString(32668);
+			string text2 = StringTable.GetString(32668);
 			string tournamentName = this.GetTournamentName();
 			string tableName = this.tableNameResolver.FormatEntry(this.reportEntry);
 			General general = new General
 			{
 				UncalledBetEnabled = true,
-				Mode = StringTable.ebv4ZCnsrS(32674),
+				Mode = StringTable.GetString(32674),
 				GameType = this.GetGameType(),
 				TableName = tableName,
 				StartDate = this.GetStartDate(),
-				Duration = StringTable.ebv4ZCnsrS(32686),
+				Duration = StringTable.GetString(32686),
 				Nickname = AppSettings.GetHeroName(),
 				BuyIn = text,
 				Currency = Currency.USD,
@@ -535,11 +535,11 @@ namespace HandHistoryImport
 			};
 			if (this.isTournament)
 			{
-				if (this.gameInfoElement.Attribute(StringTable.ebv4ZCnsrS(32348)) != null && this.gameInfoElement.Attribute(StringTable.ebv4ZCnsrS(32696)) != null)
+				if (this.gameInfoElement.Attribute(StringTable.GetString(32348)) != null && this.gameInfoElement.Attribute(StringTable.GetString(32696)) != null)
 				{
-					string value = this.gameInfoElement.Attribute(StringTable.ebv4ZCnsrS(32696)).Value;
+					string value = this.gameInfoElement.Attribute(StringTable.GetString(32696)).Value;
 					decimal num;
-					decimal.TryParse(this.gameInfoElement.Attribute(StringTable.ebv4ZCnsrS(32348)).Value, NumberStyles.Currency, CultureInfo.InvariantCulture, out num);
+					decimal.TryParse(this.gameInfoElement.Attribute(StringTable.GetString(32348)).Value, NumberStyles.Currency, CultureInfo.InvariantCulture, out num);
 					decimal value2;
 					decimal.TryParse(value, NumberStyles.Currency, CultureInfo.InvariantCulture, out value2);
 					// Buy-in equals the first amount minus the second. Example: 11 and 1 give 10.
@@ -547,10 +547,10 @@ namespace HandHistoryImport
 					// amounts count as 0 without an error.
 					decimal num2 = num - value2;
 					decimal num3;
-					if (this.gameInfoElement.Attribute(StringTable.ebv4ZCnsrS(32706)) != null && decimal.TryParse(this.gameInfoElement.Attribute(StringTable.ebv4ZCnsrS(32706)).Value, NumberStyles.Number, CultureInfo.InvariantCulture, out num3) && num3 != 0m)
+					if (this.gameInfoElement.Attribute(StringTable.GetString(32706)) != null && decimal.TryParse(this.gameInfoElement.Attribute(StringTable.GetString(32706)).Value, NumberStyles.Number, CultureInfo.InvariantCulture, out num3) && num3 != 0m)
 					{
 						num2 -= num3;
-						text = string.Format(CultureInfo.InvariantCulture, StringTable.ebv4ZCnsrS(32732), new object[]
+						text = string.Format(CultureInfo.InvariantCulture, StringTable.GetString(32732), new object[]
 						{
 							num2,
 							num3,
@@ -559,51 +559,51 @@ namespace HandHistoryImport
 					}
 					else
 					{
-						text = string.Format(CultureInfo.InvariantCulture, StringTable.ebv4ZCnsrS(32764), num2, value2);
+						text = string.Format(CultureInfo.InvariantCulture, StringTable.GetString(32764), num2, value2);
 					}
-					text2 = string.Format(CultureInfo.InvariantCulture, StringTable.ebv4ZCnsrS(32786), num);
+					text2 = string.Format(CultureInfo.InvariantCulture, StringTable.GetString(32786), num);
 				}
 				else if (!string.IsNullOrEmpty(tournamentName))
 				{
-					XElement xelement = ServiceLocator.Current.GetInstance<CacheBase>().BMieKJy5CV(tournamentName, null, null);
+					XElement xelement = ServiceLocator.Current.GetInstance<CacheBase>().FindTournament(tournamentName, null, null);
 					if (xelement != null)
 					{
-						Log2.Io3Nz8ZELU(LogSource.FDGgRrJexm(), this, string.Concat(new string[]
+						Log2.Warn(LogSource.GetCurrentMethod(), this, string.Concat(new string[]
 						{
-							StringTable.ebv4ZCnsrS(32798),
+							StringTable.GetString(32798),
 							this.reportEntry.GetEntryDescription(),
-							StringTable.ebv4ZCnsrS(32854),
+							StringTable.GetString(32854),
 							this.reportEntry.GetEntryTitle(),
-							StringTable.ebv4ZCnsrS(32854),
-							this.reportEntry.tVIeMVEsml(),
-							StringTable.ebv4ZCnsrS(32866)
+							StringTable.GetString(32854),
+							this.reportEntry.GetDisplayName(),
+							StringTable.GetString(32866)
 						}));
-						string text3 = (xelement.Attribute(StringTable.ebv4ZCnsrS(32944)) != null) ? xelement.Attribute(StringTable.ebv4ZCnsrS(32944)).Value : StringTable.ebv4ZCnsrS(32668);
-						string text4 = (xelement.Attribute(StringTable.ebv4ZCnsrS(32696)) != null) ? xelement.Attribute(StringTable.ebv4ZCnsrS(32696)).Value : StringTable.ebv4ZCnsrS(32668);
-						string text5 = (xelement.Attribute(StringTable.ebv4ZCnsrS(32348)) != null) ? xelement.Attribute(StringTable.ebv4ZCnsrS(32348)).Value : StringTable.ebv4ZCnsrS(32668);
+						string text3 = (xelement.Attribute(StringTable.GetString(32944)) != null) ? xelement.Attribute(StringTable.GetString(32944)).Value : StringTable.GetString(32668);
+						string text4 = (xelement.Attribute(StringTable.GetString(32696)) != null) ? xelement.Attribute(StringTable.GetString(32696)).Value : StringTable.GetString(32668);
+						string text5 = (xelement.Attribute(StringTable.GetString(32348)) != null) ? xelement.Attribute(StringTable.GetString(32348)).Value : StringTable.GetString(32668);
 						decimal num4;
 						// An unparsable total is replaced with the default text rather than
 						// written as it was read.
 						if (!decimal.TryParse(text5, NumberStyles.Currency, CultureInfo.InvariantCulture, out num4))
 						{
-							text5 = StringTable.ebv4ZCnsrS(32668);
+							text5 = StringTable.GetString(32668);
 						}
-						text = string.Format(StringTable.ebv4ZCnsrS(32764), text3, text4);
-						text2 = string.Format(StringTable.ebv4ZCnsrS(32786), text5);
+						text = string.Format(StringTable.GetString(32764), text3, text4);
+						text2 = string.Format(StringTable.GetString(32786), text5);
 					}
 				}
 				general.TournamentName = tournamentName;
-				// Falls back to the entry key when no tVIeMVEsml value was set.
-				general.TournamentCode = (this.reportEntry.tVIeMVEsml() ?? this.reportEntry.GetEntryKey());
+				// Falls back to the entry key when no display name was set.
+				general.TournamentCode = (this.reportEntry.GetDisplayName() ?? this.reportEntry.GetEntryKey());
 				general.BuyIn = text;
 				general.TotalBuyIn = text2;
 				// tournamentName comes straight from the attribute, so tournaments must carry it
 				// or this throws.
-				general.IsWindfall = (tournamentName.IndexOf(StringTable.ebv4ZCnsrS(32964), StringComparison.OrdinalIgnoreCase) >= 0);
-				XElement xelement2 = XmlHelpers.Rw62GTwvkE(this.handElement, StringTable.ebv4ZCnsrS(32984));
-				if (xelement2 != null && xelement2.Attribute(StringTable.ebv4ZCnsrS(33006)) != null)
+				general.IsWindfall = (tournamentName.IndexOf(StringTable.GetString(32964), StringComparison.OrdinalIgnoreCase) >= 0);
+				XElement xelement2 = XmlHelpers.FindDescendant(this.handElement, StringTable.GetString(32984));
+				if (xelement2 != null && xelement2.Attribute(StringTable.GetString(33006)) != null)
 				{
-					general.TotalPrizePool = string.Format(CultureInfo.InvariantCulture, StringTable.ebv4ZCnsrS(32786), xelement2.Attribute(StringTable.ebv4ZCnsrS(33006)).Value);
+					general.TotalPrizePool = string.Format(CultureInfo.InvariantCulture, StringTable.GetString(32786), xelement2.Attribute(StringTable.GetString(33006)).Value);
 				}
 			}
 			return general;
@@ -614,9 +614,9 @@ namespace HandHistoryImport
 			ulong number;
 			// A hand id that is not an unsigned integer throws. BuildDocument catches the
 			// exception and returns null for this hand.
-			if (!ulong.TryParse(this.handElement.Attribute(StringTable.ebv4ZCnsrS(29856)).Value, out number))
+			if (!ulong.TryParse(this.handElement.Attribute(StringTable.GetString(29856)).Value, out number))
 			{
-				throw new InvalidOperationException(string.Format(StringTable.ebv4ZCnsrS(33028), this.handElement.Attribute(StringTable.ebv4ZCnsrS(29856)).Value));
+				throw new InvalidOperationException(string.Format(StringTable.GetString(33028), this.handElement.Attribute(StringTable.GetString(29856)).Value));
 			}
 			this.handIdentityService.AddId(this.reportEntry, number);
 			// The object initializer runs in order. CreateGameGeneral fills playersBySeat through
@@ -632,13 +632,13 @@ namespace HandHistoryImport
 
 		private GameGeneral CreateGameGeneral()
 		{
-			string text = this.handElement.Attribute(StringTable.ebv4ZCnsrS(33102)).Value;
+			string text = this.handElement.Attribute(StringTable.GetString(33102)).Value;
 			long arg;
 			if (!long.TryParse(text, out arg))
 			{
-				throw new InvalidOperationException(string.Format(StringTable.ebv4ZCnsrS(33126), text));
+				throw new InvalidOperationException(string.Format(StringTable.GetString(33126), text));
 			}
-			DateTime d = UnixTimeConverter.bLq9CdbS8h(arg);
+			DateTime d = UnixTimeConverter.ToDateTime(arg);
 			List<Player> list = this.CreatePlayers();
 			return new GameGeneral
 			{
@@ -663,23 +663,23 @@ namespace HandHistoryImport
 				// Round 0 collects actions before the pocket cards. Each first street event opens
 				// the next round (1 pocket, 2 flop, 3 turn, 4 river), and every action goes to the
 				// newest round.
-				if (xelement.Name.LocalName.Equals(StringTable.ebv4ZCnsrS(33196)))
+				if (xelement.Name.LocalName.Equals(StringTable.GetString(33196)))
 				{
 					// Pocket cards are taken once. A pocket event after round 0 is logged and
 					// ignored.
 					if (round.No > 0)
 					{
-						Log2.Io3Nz8ZELU(LogSource.FDGgRrJexm(), this, string.Format(StringTable.ebv4ZCnsrS(33224), street));
+						Log2.Warn(LogSource.GetCurrentMethod(), this, string.Format(StringTable.GetString(33224), street));
 					}
 					else
 					{
-						List<Cards> cards = (from seatElement in xelement.Descendants(StringTable.ebv4ZCnsrS(33322))
+						List<Cards> cards = (from seatElement in xelement.Descendants(StringTable.GetString(33322))
 						select new
 						{
 							seatElement = seatElement,
-							seat = int.Parse(seatElement.Attribute(StringTable.ebv4ZCnsrS(32010)).Value)
+							seat = int.Parse(seatElement.Attribute(StringTable.GetString(32010)).Value)
 						} into a
-						let cardsText = string.Join(StringTable.ebv4ZCnsrS(34222), from x in a.seatElement.Descendants(StringTable.ebv4ZCnsrS(34228))
+						let cardsText = string.Join(StringTable.GetString(34222), from x in a.seatElement.Descendants(StringTable.GetString(34228))
 						select x.Value)
 						orderby a.seat
 						select new Cards
@@ -687,7 +687,7 @@ namespace HandHistoryImport
 							Player = this.playersBySeat[a.seat].Name,
 							Seat = a.seat,
 							Type = CardsType.Pocket,
-							Value = this.textTransformer.Transform(cardsText).Replace(StringTable.ebv4ZCnsrS(34584), StringTable.ebv4ZCnsrS(34592))
+							Value = this.textTransformer.Transform(cardsText).Replace(StringTable.GetString(34584), StringTable.GetString(34592))
 						}).ToList<Cards>();
 						round = new Round
 						{
@@ -698,7 +698,7 @@ namespace HandHistoryImport
 						list.Add(round);
 					}
 				}
-				else if (xelement.Name.LocalName.Equals(StringTable.ebv4ZCnsrS(33334)))
+				else if (xelement.Name.LocalName.Equals(StringTable.GetString(33334)))
 				{
 					if (street >= Street.Flop)
 					{
@@ -715,7 +715,7 @@ namespace HandHistoryImport
 						}
 						else
 						{
-							Log2.Io3Nz8ZELU(LogSource.FDGgRrJexm(), this, string.Format(StringTable.ebv4ZCnsrS(33360), street));
+							Log2.Warn(LogSource.GetCurrentMethod(), this, string.Format(StringTable.GetString(33360), street));
 						}
 					}
 					else
@@ -733,7 +733,7 @@ namespace HandHistoryImport
 						list.Add(round);
 					}
 				}
-				else if (xelement.Name.LocalName.Equals(StringTable.ebv4ZCnsrS(33456)))
+				else if (xelement.Name.LocalName.Equals(StringTable.GetString(33456)))
 				{
 					if (street >= Street.Turn)
 					{
@@ -748,7 +748,7 @@ namespace HandHistoryImport
 						}
 						else
 						{
-							Log2.Io3Nz8ZELU(LogSource.FDGgRrJexm(), this, string.Format(StringTable.ebv4ZCnsrS(33482), street));
+							Log2.Warn(LogSource.GetCurrentMethod(), this, string.Format(StringTable.GetString(33482), street));
 						}
 					}
 					else
@@ -766,7 +766,7 @@ namespace HandHistoryImport
 						list.Add(round);
 					}
 				}
-				else if (xelement.Name.LocalName.Equals(StringTable.ebv4ZCnsrS(33578)))
+				else if (xelement.Name.LocalName.Equals(StringTable.GetString(33578)))
 				{
 					if (street >= Street.River)
 					{
@@ -781,7 +781,7 @@ namespace HandHistoryImport
 						}
 						else
 						{
-							Log2.Io3Nz8ZELU(LogSource.FDGgRrJexm(), this, string.Format(StringTable.ebv4ZCnsrS(33606), street));
+							Log2.Warn(LogSource.GetCurrentMethod(), this, string.Format(StringTable.GetString(33606), street));
 						}
 					}
 					else
@@ -829,23 +829,23 @@ namespace HandHistoryImport
 
 		private List<Player> CreatePlayers()
 		{
-			XElement xelement = XmlHelpers.cUv2CWkF8m(this.handElement, StringTable.ebv4ZCnsrS(33704));
-			this.maxSeats = int.Parse(xelement.Attribute(StringTable.ebv4ZCnsrS(33718)).Value);
-			int dealerSeat = int.Parse(xelement.Attribute(StringTable.ebv4ZCnsrS(33734)).Value);
+			XElement xelement = XmlHelpers.GetDescendant(this.handElement, StringTable.GetString(33704));
+			this.maxSeats = int.Parse(xelement.Attribute(StringTable.GetString(33718)).Value);
+			int dealerSeat = int.Parse(xelement.Attribute(StringTable.GetString(33734)).Value);
 			// Without the hero attribute the value is -1, which matches no seat, so no player is
 			// hero.
-			int heroSeat = (xelement.Attribute(StringTable.ebv4ZCnsrS(33750)) != null) ? int.Parse(xelement.Attribute(StringTable.ebv4ZCnsrS(33750)).Value) : -1;
-			List<Player> list = (from seatNode in xelement.Descendants(StringTable.ebv4ZCnsrS(33322))
-			join activeSeat in XmlHelpers.cUv2CWkF8m(this.eventsElement, StringTable.ebv4ZCnsrS(33758)).Descendants(StringTable.ebv4ZCnsrS(33322)) on seatNode.Attribute(StringTable.ebv4ZCnsrS(32010)).Value equals activeSeat.Attribute(StringTable.ebv4ZCnsrS(32010)).Value into gj
-			let seat = int.Parse(seatNode.Attribute(StringTable.ebv4ZCnsrS(32010)).Value)
+			int heroSeat = (xelement.Attribute(StringTable.GetString(33750)) != null) ? int.Parse(xelement.Attribute(StringTable.GetString(33750)).Value) : -1;
+			List<Player> list = (from seatNode in xelement.Descendants(StringTable.GetString(33322))
+			join activeSeat in XmlHelpers.GetDescendant(this.eventsElement, StringTable.GetString(33758)).Descendants(StringTable.GetString(33322)) on seatNode.Attribute(StringTable.GetString(32010)).Value equals activeSeat.Attribute(StringTable.GetString(32010)).Value into gj
+			let seat = int.Parse(seatNode.Attribute(StringTable.GetString(32010)).Value)
 			where seatNode.HasElements
 			select new Player
 			{
 				// Seats without a name get a name from the table attribute and the one-based seat,
 				// since source seats count from zero.
 				Seat = seat,
-				Name = (XmlHelpers.cUv2CWkF8m(seatNode, StringTable.ebv4ZCnsrS(55408)).Attribute(StringTable.ebv4ZCnsrS(55432)) == null) ? this.handIdentityService.GetText(this.tableElement.Attribute(StringTable.ebv4ZCnsrS(32010)).Value, seat + 1) : HandHistoryConverter.CleanName(XmlHelpers.cUv2CWkF8m(seatNode, StringTable.ebv4ZCnsrS(55408)).Attribute(StringTable.ebv4ZCnsrS(55432)).Value),
-				Chips = decimal.Parse(XmlHelpers.cUv2CWkF8m(seatNode, StringTable.ebv4ZCnsrS(55452)).Attribute(StringTable.ebv4ZCnsrS(55466)).Value, NumberStyles.Currency, CultureInfo.InvariantCulture),
+				Name = (XmlHelpers.GetDescendant(seatNode, StringTable.GetString(55408)).Attribute(StringTable.GetString(55432)) == null) ? this.handIdentityService.GetText(this.tableElement.Attribute(StringTable.GetString(32010)).Value, seat + 1) : HandHistoryConverter.CleanName(XmlHelpers.GetDescendant(seatNode, StringTable.GetString(55408)).Attribute(StringTable.GetString(55432)).Value),
+				Chips = decimal.Parse(XmlHelpers.GetDescendant(seatNode, StringTable.GetString(55452)).Attribute(StringTable.GetString(55466)).Value, NumberStyles.Currency, CultureInfo.InvariantCulture),
 				Dealer = (seat == dealerSeat),
 				IsHero = (heroSeat == seat)
 			}).ToList<Player>();
@@ -857,7 +857,7 @@ namespace HandHistoryImport
 
 		private string GetTableTitle()
 		{
-			return this.tableElement.Attribute(StringTable.ebv4ZCnsrS(30104)).Value;
+			return this.tableElement.Attribute(StringTable.GetString(30104)).Value;
 		}
 
 		private string GetTournamentName()
@@ -866,53 +866,53 @@ namespace HandHistoryImport
 			{
 				return null;
 			}
-			return this.gameInfoElement.Attribute(StringTable.ebv4ZCnsrS(30116)).Value;
+			return this.gameInfoElement.Attribute(StringTable.GetString(30116)).Value;
 		}
 
 		private string GetGameType()
 		{
-			this.limitType = HandHistoryConverter.ParseLimit(this.gameInfoElement.Attribute(StringTable.ebv4ZCnsrS(33784)).Value);
-			string arg = HandHistoryConverter.ParseGame(this.gameInfoElement.Attribute(StringTable.ebv4ZCnsrS(33796)).Value);
-			return string.Format(StringTable.ebv4ZCnsrS(33810), this.limitType, arg);
+			this.limitType = HandHistoryConverter.ParseLimit(this.gameInfoElement.Attribute(StringTable.GetString(33784)).Value);
+			string arg = HandHistoryConverter.ParseGame(this.gameInfoElement.Attribute(StringTable.GetString(33796)).Value);
+			return string.Format(StringTable.GetString(33810), this.limitType, arg);
 		}
 
 		private static string ParseLimit(string limit)
 		{
-			if (limit == StringTable.ebv4ZCnsrS(33828) || limit == StringTable.ebv4ZCnsrS(33854))
+			if (limit == StringTable.GetString(33828) || limit == StringTable.GetString(33854))
 			{
-				return StringTable.ebv4ZCnsrS(11598);
+				return StringTable.GetString(11598);
 			}
-			if (limit == StringTable.ebv4ZCnsrS(33882) || limit == StringTable.ebv4ZCnsrS(33906) || limit == StringTable.ebv4ZCnsrS(33930))
+			if (limit == StringTable.GetString(33882) || limit == StringTable.GetString(33906) || limit == StringTable.GetString(33930))
 			{
-				return StringTable.ebv4ZCnsrS(11558);
+				return StringTable.GetString(11558);
 			}
-			if (limit == StringTable.ebv4ZCnsrS(33944))
+			if (limit == StringTable.GetString(33944))
 			{
-				return StringTable.ebv4ZCnsrS(11572);
+				return StringTable.GetString(11572);
 			}
 			// Unknown limits are logged and fall back to the first limit result.
-			Log2.C0qgCNU00B(LogSource.FDGgRrJexm(), StringTable.ebv4ZCnsrS(33976) + limit);
-			return StringTable.ebv4ZCnsrS(11598);
+			Log2.Warn(LogSource.GetCurrentMethod(), StringTable.GetString(33976) + limit);
+			return StringTable.GetString(11598);
 		}
 
 		private static string ParseGame(string game)
 		{
-			if (game == StringTable.ebv4ZCnsrS(34036))
+			if (game == StringTable.GetString(34036))
 			{
-				return StringTable.ebv4ZCnsrS(34078);
+				return StringTable.GetString(34078);
 			}
-			if (game == StringTable.ebv4ZCnsrS(34056))
+			if (game == StringTable.GetString(34056))
 			{
-				return StringTable.ebv4ZCnsrS(34086);
+				return StringTable.GetString(34086);
 			}
 			// Unknown games are logged and fall back to a default name.
-			Log2.C0qgCNU00B(LogSource.FDGgRrJexm(), StringTable.ebv4ZCnsrS(34094) + game);
-			return StringTable.ebv4ZCnsrS(34156);
+			Log2.Warn(LogSource.GetCurrentMethod(), StringTable.GetString(34094) + game);
+			return StringTable.GetString(34156);
 		}
 
 		private DateTime GetStartDate()
 		{
-			DateTime arg = UnixTimeConverter.bLq9CdbS8h(long.Parse(this.handElement.Attribute(StringTable.ebv4ZCnsrS(33102)).Value));
+			DateTime arg = UnixTimeConverter.ToDateTime(long.Parse(this.handElement.Attribute(StringTable.GetString(33102)).Value));
 			return this.ApplyTimeZone(arg);
 		}
 
@@ -930,7 +930,7 @@ namespace HandHistoryImport
 
 		private Action ParseAction(XElement actionElement)
 		{
-			if (!actionElement.Name.LocalName.Equals(StringTable.ebv4ZCnsrS(34170)))
+			if (!actionElement.Name.LocalName.Equals(StringTable.GetString(34170)))
 			{
 				return null;
 			}
@@ -941,13 +941,13 @@ namespace HandHistoryImport
 			{
 				return null;
 			}
-			int num = int.Parse(actionElement.Attribute(StringTable.ebv4ZCnsrS(32104)).Value);
+			int num = int.Parse(actionElement.Attribute(StringTable.GetString(32104)).Value);
 			string name = xelement.Name.LocalName;
 			// The first shown-cards event per seat wins, and later ones are ignored.
 			// CompleteHandHistory copies these values into the pocket cards of round 1.
-			if (name.Equals(StringTable.ebv4ZCnsrS(34198)) || (name.Equals(StringTable.ebv4ZCnsrS(34210)) && xelement.HasElements))
+			if (name.Equals(StringTable.GetString(34198)) || (name.Equals(StringTable.GetString(34210)) && xelement.HasElements))
 			{
-				string text = string.Join(StringTable.ebv4ZCnsrS(34222), actionElement.Descendants(StringTable.ebv4ZCnsrS(34228)).Select((XElement x) => x.Value).ToArray<string>());
+				string text = string.Join(StringTable.GetString(34222), actionElement.Descendants(StringTable.GetString(34228)).Select((XElement x) => x.Value).ToArray<string>());
 				if (!string.IsNullOrEmpty(text))
 				{
 					string value = this.textTransformer.Transform(text);
@@ -959,9 +959,9 @@ namespace HandHistoryImport
 			}
 			// Uncalled amounts are added up per seat before the type check. They are therefore
 			// kept even when the element maps to no action. AddHeroFold reads them.
-			if (name.Equals(StringTable.ebv4ZCnsrS(34240)))
+			if (name.Equals(StringTable.GetString(34240)))
 			{
-				decimal valueToAdd = decimal.Parse(xelement.Attribute(StringTable.ebv4ZCnsrS(32116)).Value, NumberStyles.Currency, CultureInfo.InvariantCulture);
+				decimal valueToAdd = decimal.Parse(xelement.Attribute(StringTable.GetString(32116)).Value, NumberStyles.Currency, CultureInfo.InvariantCulture);
 				if (!this.uncalledBets.ContainsKey(num))
 				{
 					this.uncalledBets.Add(num, valueToAdd);
@@ -978,17 +978,17 @@ namespace HandHistoryImport
 			}
 			if (!this.playersBySeat.ContainsKey(num))
 			{
-				Log2.Error(LogSource.FDGgRrJexm(), string.Format(StringTable.ebv4ZCnsrS(34266), num));
+				Log2.Error(LogSource.GetCurrentMethod(), string.Format(StringTable.GetString(34266), num));
 			}
 			decimal num2 = 0m;
-			if (xelement.Attribute(StringTable.ebv4ZCnsrS(32116)) != null)
+			if (xelement.Attribute(StringTable.GetString(32116)) != null)
 			{
-				num2 = decimal.Parse(xelement.Attribute(StringTable.ebv4ZCnsrS(32116)).Value, NumberStyles.Currency, CultureInfo.InvariantCulture);
+				num2 = decimal.Parse(xelement.Attribute(StringTable.GetString(32116)).Value, NumberStyles.Currency, CultureInfo.InvariantCulture);
 			}
 			decimal num3 = 0m;
-			if (xelement.Attribute(StringTable.ebv4ZCnsrS(34334)) != null)
+			if (xelement.Attribute(StringTable.GetString(34334)) != null)
 			{
-				num3 = decimal.Parse(xelement.Attribute(StringTable.ebv4ZCnsrS(34334)).Value, NumberStyles.Currency, CultureInfo.InvariantCulture);
+				num3 = decimal.Parse(xelement.Attribute(StringTable.GetString(34334)).Value, NumberStyles.Currency, CultureInfo.InvariantCulture);
 			}
 			// A big-blind entry with neither an amount nor dead money is dropped rather than
 			// written as a zero post.
@@ -1015,43 +1015,43 @@ namespace HandHistoryImport
 
 		private ActionType GetActionType(string name)
 		{
-			if (name == StringTable.ebv4ZCnsrS(34346))
+			if (name == StringTable.GetString(34346))
 			{
 				return ActionType.Call;
 			}
-			if (name == StringTable.ebv4ZCnsrS(34358))
+			if (name == StringTable.GetString(34358))
 			{
 				return ActionType.Check;
 			}
-			if (name == StringTable.ebv4ZCnsrS(34372))
+			if (name == StringTable.GetString(34372))
 			{
 				return ActionType.Fold;
 			}
-			if (name == StringTable.ebv4ZCnsrS(34384))
+			if (name == StringTable.GetString(34384))
 			{
 				return ActionType.Ante;
 			}
-			if (name == StringTable.ebv4ZCnsrS(34404))
+			if (name == StringTable.GetString(34404))
 			{
 				return ActionType.SB;
 			}
-			if (name == StringTable.ebv4ZCnsrS(34436))
+			if (name == StringTable.GetString(34436))
 			{
 				return ActionType.BB;
 			}
-			if (name == StringTable.ebv4ZCnsrS(34464))
+			if (name == StringTable.GetString(34464))
 			{
 				return ActionType.BB;
 			}
-			if (name == StringTable.ebv4ZCnsrS(34492))
+			if (name == StringTable.GetString(34492))
 			{
 				return ActionType.RaiseTo;
 			}
-			if (name == StringTable.ebv4ZCnsrS(34506))
+			if (name == StringTable.GetString(34506))
 			{
 				return ActionType.Bet;
 			}
-			if (name == StringTable.ebv4ZCnsrS(34516))
+			if (name == StringTable.GetString(34516))
 			{
 				if (this.outputFormat == OutputFormat.BodogPoker)
 				{
@@ -1064,7 +1064,7 @@ namespace HandHistoryImport
 
 		private Cards CreateBoardCards(XElement boardElement, CardsType cardsType)
 		{
-			string arg = string.Join(StringTable.ebv4ZCnsrS(34222), from x in boardElement.Descendants(StringTable.ebv4ZCnsrS(34228))
+			string arg = string.Join(StringTable.GetString(34222), from x in boardElement.Descendants(StringTable.GetString(34228))
 			select x.Value);
 			return new Cards
 			{
@@ -1132,13 +1132,13 @@ namespace HandHistoryImport
 		/// <summary>
 		/// Fast-fold hands can end with no closing record for hero. A fold is appended to the last
 		/// round only when hero is seated, no event of that name exists, hero is not all in, hero
-		/// has no uncalled amount, and another seat's bet is at least hero's. bTrgqrdYfY runs on
+		/// has no uncalled amount, and another seat's bet is at least hero's. HandWriter.Write runs on
 		/// both the early-return and the append paths.
 		/// </summary>
 		private void AddHeroFold(Game game)
 		{
 			Player hero = game.General.Players.FirstOrDefault((Player x) => x.IsHero);
-			if (hero == null || XmlHelpers.TWk2R4YpWs(this.eventsElement, StringTable.ebv4ZCnsrS(32070)) || hero.Bet == hero.Chips)
+			if (hero == null || XmlHelpers.HasDescendant(this.eventsElement, StringTable.GetString(32070)) || hero.Bet == hero.Chips)
 			{
 				return;
 			}
@@ -1151,7 +1151,7 @@ namespace HandHistoryImport
 			HandWriter handWriter = new HandWriter();
 			if (!game.General.Players.Any((Player x) => x != hero && hero.Bet <= x.Bet) || game.Rounds.SelectMany((Round r) => r.Actions).Any((Action a) => a.Player == hero.Name && a.Type == ActionType.Fold))
 			{
-				handWriter.bTrgqrdYfY(game, this.limitType);
+				handWriter.Write(game, this.limitType);
 				return;
 			}
 			Round round = game.Rounds.Last<Round>();
@@ -1162,7 +1162,7 @@ namespace HandHistoryImport
 				No = this.actionNumber++
 			};
 			round.Actions.Add(item);
-			handWriter.bTrgqrdYfY(game, this.limitType);
+			handWriter.Write(game, this.limitType);
 		}
 
 		/// <summary>
@@ -1175,13 +1175,13 @@ namespace HandHistoryImport
 			{
 				return;
 			}
-			int value = int.Parse(XmlHelpers.cUv2CWkF8m(this.handElement, StringTable.ebv4ZCnsrS(33704)).Attribute(StringTable.ebv4ZCnsrS(33750)).Value);
+			int value = int.Parse(XmlHelpers.GetDescendant(this.handElement, StringTable.GetString(33704)).Attribute(StringTable.GetString(33750)).Value);
 			// Offset that moves hero's seat to the seat given by the button element. C# % can be
 			// negative, so the per-player line adds maxSeats before taking the modulo. Example:
 			// maxSeats 6, hero 4, target 1 gives num -3, so seat 4 becomes 1 and seat 1 becomes 4.
 			// This reads hero's seat attribute unconditionally, so it must be present whenever a
 			// button element is set.
-			int num = (int.Parse(this.buttonElement.Attribute(StringTable.ebv4ZCnsrS(34544)).Value) - value) % this.maxSeats;
+			int num = (int.Parse(this.buttonElement.Attribute(StringTable.GetString(34544)).Value) - value) % this.maxSeats;
 			foreach (Player current in players)
 			{
 				current.Seat = (current.Seat + num + this.maxSeats) % this.maxSeats;
@@ -1199,9 +1199,9 @@ namespace HandHistoryImport
 			{
 				tournamentName = this.GetTournamentName();
 			}
-			string path = string.Format(StringTable.ebv4ZCnsrS(34558), tournamentName, this.reportEntry.GetEntryKey());
+			string path = string.Format(StringTable.GetString(34558), tournamentName, this.reportEntry.GetEntryKey());
 			// The '/' is replaced with '-' so the title has no path separator.
-			return path.Replace('/', '-').Replace(StringTable.ebv4ZCnsrS(34578), string.Empty);
+			return path.Replace('/', '-').Replace(StringTable.GetString(34578), string.Empty);
 		}
 
 		private static string CleanName(string name)
@@ -1211,7 +1211,7 @@ namespace HandHistoryImport
 			{
 				return null;
 			}
-			return name.Replace(StringTable.ebv4ZCnsrS(34578), StringTable.ebv4ZCnsrS(2790));
+			return name.Replace(StringTable.GetString(34578), StringTable.GetString(2790));
 		}
 
 		private XElement tableElement;
@@ -1229,7 +1229,7 @@ namespace HandHistoryImport
 		private string limitType;
 		private readonly ITextTransformer textTransformer;
 		private readonly IHandIdentityService handIdentityService;
-		private readonly bs8cahniyBncxbElus3 tableNameResolver;
+		private readonly ITableNameResolver tableNameResolver;
 		private int maxSeats;
 		private ReportEntry reportEntry;
 		private OutputFormat outputFormat;

@@ -12,7 +12,7 @@ namespace HandHistoryImport
     /// </summary>
     internal class HandWriter
     {
-        public void bTrgqrdYfY(Game game, string limitType)
+        public void Write(Game game, string limitType)
         {
             var actions = game.Rounds.SelectMany(round => round.Actions.Select(action => string.Format(CultureInfo.InvariantCulture, "{0}.{1} {2} {3} {4}", round.No, action.No, action.Player, action.Type, action.Sum)));
             Log2.Debug(LogSource.GetCurrentMethod(), "Fast-fold game " + game.GameCode + " (" + limitType + "): " + string.Join("; ", actions));

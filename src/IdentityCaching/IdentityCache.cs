@@ -46,7 +46,7 @@ namespace IdentityCaching
                         if (
                                 long.TryParse(
                                         value.Replace(
-                                                Resources.StringTable.ebv4ZCnsrS(
+                                                Resources.StringTable.GetString(
                                                         2790),
                                                 string.Empty
                                         ),
@@ -107,7 +107,7 @@ namespace IdentityCaching
                                                 // The first id seen for a new key creates that key's
                                                 // inner dictionary. The lookup runs while the write
                                                 // lock is held, so every reader waits for it.
-                                                var text = NortaZa.HostEnvironment.bQBww51sNt(id);
+                                                var text = NortaZa.HostEnvironment.GetDefaultPlayerName(id);
                                                 var texts = new Dictionary<int, string>();
                                                 texts.Add(
                                                         id,
@@ -138,7 +138,7 @@ namespace IdentityCaching
 
                                 try
                                 {
-                                        var text = NortaZa.HostEnvironment.bQBww51sNt(id);
+                                        var text = NortaZa.HostEnvironment.GetDefaultPlayerName(id);
                                         cachedTexts.Add(
                                                 id,
                                                 text

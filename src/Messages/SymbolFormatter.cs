@@ -135,7 +135,7 @@ namespace Messages
             }
             // Unknown levels are logged as errors but never rejected. The caller gets the input
             // back unchanged.
-            Diagnostics2.Log2.Error(Errors.LogSource.GetCurrent(), string.Format(Resources.StringTable.GetString(29566), level));
+            Diagnostics2.Log2.Error(Errors.LogSource.GetCurrentMethod(), string.Format(Resources.StringTable.GetString(29566), level));
             return level;
         }
 

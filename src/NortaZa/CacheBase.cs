@@ -12,6 +12,6 @@ namespace NortaZa
         /// <summary>
         /// The tournament element that matches every non-null argument, or null.
         /// </summary>
-        public abstract XElement BMieKJy5CV(string name, string id, string buyIn);
+        public abstract XElement FindTournament(string name, string id, string buyIn);
     }
 }

@@ -31,11 +31,11 @@ namespace NortaZa
         public const string Data2 = "type=\"";
         public const string Data3 = "\"";
 
-        public static readonly string KeyTournamentInfoStartForTotals = "<" + StringTable.ebv4ZCnsrS(31314);
-        public static readonly string KeyTournamentInfoEnd = "<" + StringTable.ebv4ZCnsrS(31364);
-        public static readonly string KeyTournamentId = "<" + StringTable.ebv4ZCnsrS(31420);
-        public static readonly string KeyTournamentIdAttribute = StringTable.ebv4ZCnsrS(30116) + "=\"";
-        public static readonly string KeyTableId = StringTable.ebv4ZCnsrS(32010) + "=\"";
+        public static readonly string KeyTournamentInfoStartForTotals = "<" + StringTable.GetString(31314);
+        public static readonly string KeyTournamentInfoEnd = "<" + StringTable.GetString(31364);
+        public static readonly string KeyTournamentId = "<" + StringTable.GetString(31420);
+        public static readonly string KeyTournamentIdAttribute = StringTable.GetString(30116) + "=\"";
+        public static readonly string KeyTableId = StringTable.GetString(32010) + "=\"";
 
         public const string HandClosingTag = "<Hand>";
         public const string HandEndTag = "</Hand>";

@@ -9,7 +9,7 @@ namespace NortaZa
         /// Reading: whether the host has no application-data folder, so there are no tracker
         /// settings to install into.
         /// </summary>
-        public static bool BWLwLtPR0l()
+        public static bool IsApplicationDataMissing()
         {
             return string.IsNullOrEmpty(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData));
         }
@@ -17,7 +17,7 @@ namespace NortaZa
         /// <summary>
         /// Reading: the name shown for a seat whose player has none, by its seat number.
         /// </summary>
-        public static string bQBww51sNt(int id)
+        public static string GetDefaultPlayerName(int id)
         {
             return "Player" + id.ToString(CultureInfo.InvariantCulture);
         }

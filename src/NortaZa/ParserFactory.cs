@@ -14,7 +14,5 @@ namespace NortaZa
         {
             return database + "." + outputFormat;
         }
-
-        public static string KRa9KF4JmX(DataBase database, OutputFormat outputFormat) => GetOutputFileName(database, outputFormat);
     }
 }

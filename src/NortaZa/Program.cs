@@ -79,8 +79,8 @@ namespace NortaZa
             registry.Add<ITournamentFeedService>(() => tournamentFeed);
             foreach (DataBase database in Enum.GetValues(typeof(DataBase)))
             {
-                registry.Add<bs8cahniyBncxbElus3>(() => new SymbolFormatter(), ParserFactory.KRa9KF4JmX(database, OutputFormat.IPoker));
-                registry.Add<bs8cahniyBncxbElus3>(() => new SymbolFormatter(), ParserFactory.KRa9KF4JmX(database, OutputFormat.BodogPoker));
+                registry.Add<ITableNameResolver>(() => new SymbolFormatter(), ParserFactory.GetOutputFileName(database, OutputFormat.IPoker));
+                registry.Add<ITableNameResolver>(() => new SymbolFormatter(), ParserFactory.GetOutputFileName(database, OutputFormat.BodogPoker));
                 registry.Add<IResultWriter>(() => new PageCache(), ParserFactory.GetOutputFileName(database, OutputFormat.IPoker));
                 registry.Add<IResultWriter>(() => new ResultFileExporter(), ParserFactory.GetOutputFileName(database, OutputFormat.BodogPoker));
             }

@@ -31,7 +31,7 @@ namespace NortaZa
             }
         }
 
-        public override XElement BMieKJy5CV(string name, string id, string buyIn)
+        public override XElement FindTournament(string name, string id, string buyIn)
         {
             lock (tournaments)
             {
@@ -46,7 +46,7 @@ namespace NortaZa
 
         private static string Attribute(XElement tournament, int attributeId)
         {
-            return (string)tournament.Attribute(StringTable.ebv4ZCnsrS(attributeId));
+            return (string)tournament.Attribute(StringTable.GetString(attributeId));
         }
     }
 }

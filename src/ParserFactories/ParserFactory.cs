@@ -13,18 +13,18 @@ namespace ParserFactories
         /// throws ArgumentException instead of falling back to a default.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public IHandParser CreateParser(ParserKind enumTrackingDecompilerType)
+        public IHandParser CreateParser(ParserKind kind)
         {
-            switch (enumTrackingDecompilerType)
+            switch (kind)
             {
                 case ParserKind.Disabled:
-                    return new vac8mFfuap3CkkColJM();
+                    return new DisabledInstaller();
                 case ParserKind.Enabled:
                     return new AutoImportInstaller();
                 case ParserKind.SilentMode:
                     return new HandHistoryInstaller();
                 default:
-                    throw new ArgumentException(StringTable.ebv4ZCnsrS(53788));
+                    throw new ArgumentException(StringTable.GetString(53788));
             }
         }
     }

@@ -23,13 +23,13 @@ internal class PageCache : FileStoreBase, IResultWriter
 	/// </summary>
 	protected virtual string GetDirectory()
 	{
-		return Resources.StringTable.ebv4ZCnsrS(34598);
+		return Resources.StringTable.GetString(34598);
 	}
 
 	public static void EnsureDirectories()
 	{
-		EnsureDirectory(Resources.StringTable.ebv4ZCnsrS(34598));
-		EnsureDirectory(Resources.StringTable.ebv4ZCnsrS(34628));
+		EnsureDirectory(Resources.StringTable.GetString(34598));
+		EnsureDirectory(Resources.StringTable.GetString(34628));
 	}
 
 	public void Save(PageDocument convertedResult)
@@ -39,7 +39,7 @@ internal class PageCache : FileStoreBase, IResultWriter
 		{
 			return;
 		}
-		string text = Path.Combine(GetDirectory(), string.Format(Resources.StringTable.ebv4ZCnsrS(34668), convertedResult.GetTitle(), Resources.StringTable.ebv4ZCnsrS(34686)));
+		string text = Path.Combine(GetDirectory(), string.Format(Resources.StringTable.GetString(34668), convertedResult.GetTitle(), Resources.StringTable.GetString(34686)));
 		try
 		{
 			SaveContext context = new SaveContext();
@@ -60,7 +60,7 @@ internal class PageCache : FileStoreBase, IResultWriter
 					convertedResult.SetContent(ApplyRevision(convertedResult.GetContent()));
 				}
 				File.WriteAllText(text, convertedResult.GetContent());
-				Log2.JV4NpA2bpH(LogSource.FDGgRrJexm(), Resources.StringTable.ebv4ZCnsrS(34696) + text + Resources.StringTable.ebv4ZCnsrS(34728));
+				Log2.Info(LogSource.GetCurrentMethod(), Resources.StringTable.GetString(34696) + text + Resources.StringTable.GetString(34728));
 				return;
 			}
 			XmlDocument xmlDocument = new XmlDocument
@@ -68,13 +68,13 @@ internal class PageCache : FileStoreBase, IResultWriter
 				PreserveWhitespace = true
 			};
 			xmlDocument.LoadXml(convertedResult.GetContent());
-			XmlNode xmlNode = xmlDocument.SelectSingleNode(Resources.StringTable.ebv4ZCnsrS(34784));
+			XmlNode xmlNode = xmlDocument.SelectSingleNode(Resources.StringTable.GetString(34784));
 			// Each header value is copied only when both documents have the node and the texts
 			// differ.
-			CopyNodeText(xmlDocument, context.document, Resources.StringTable.ebv4ZCnsrS(34800));
-			CopyNodeText(xmlDocument, context.document, Resources.StringTable.ebv4ZCnsrS(34818));
-			CopyNodeText(xmlDocument, context.document, Resources.StringTable.ebv4ZCnsrS(34846));
-			CopyNodeText(xmlDocument, context.document, Resources.StringTable.ebv4ZCnsrS(34870));
+			CopyNodeText(xmlDocument, context.document, Resources.StringTable.GetString(34800));
+			CopyNodeText(xmlDocument, context.document, Resources.StringTable.GetString(34818));
+			CopyNodeText(xmlDocument, context.document, Resources.StringTable.GetString(34846));
+			CopyNodeText(xmlDocument, context.document, Resources.StringTable.GetString(34870));
 			// Appends an article once per id, so saving the same article again adds nothing.
 			if (!ContainsArticle(context.document, convertedResult.GetArticleId()))
 			{
@@ -95,11 +95,11 @@ internal class PageCache : FileStoreBase, IResultWriter
 			// The cache holds the merged document even if the write below fails.
 			documents.AddOrUpdate(text, context.document, context.KeepDocument);
 			File.WriteAllText(text, context.document.InnerXml);
-			Log2.KLONKumlsb(LogSource.FDGgRrJexm(), this, Resources.StringTable.ebv4ZCnsrS(34884) + convertedResult.GetArticleId() + Resources.StringTable.ebv4ZCnsrS(34900) + text + Resources.StringTable.ebv4ZCnsrS(34932));
+			Log2.Info(LogSource.GetCurrentMethod(), this, Resources.StringTable.GetString(34884) + convertedResult.GetArticleId() + Resources.StringTable.GetString(34900) + text + Resources.StringTable.GetString(34932));
 		}
 		catch (Exception ex)
 		{
-			Log2.Error(LogSource.FDGgRrJexm(), this, string.Format(Resources.StringTable.ebv4ZCnsrS(34940), convertedResult.GetTitle()), ex);
+			Log2.Error(LogSource.GetCurrentMethod(), this, string.Format(Resources.StringTable.GetString(34940), convertedResult.GetTitle()), ex);
 		}
 	}
 
@@ -112,11 +112,11 @@ internal class PageCache : FileStoreBase, IResultWriter
 		try
 		{
 			Directory.CreateDirectory(path);
-			Log2.KLONKumlsb(LogSource.FDGgRrJexm(), typeof(PageCache), Resources.StringTable.ebv4ZCnsrS(35020) + path);
+			Log2.Info(LogSource.GetCurrentMethod(), typeof(PageCache), Resources.StringTable.GetString(35020) + path);
 		}
 		catch (Exception ex)
 		{
-			Log2.Error(LogSource.FDGgRrJexm(), typeof(PageCache), Resources.StringTable.ebv4ZCnsrS(35040) + path + Resources.StringTable.ebv4ZCnsrS(32480), ex);
+			Log2.Error(LogSource.GetCurrentMethod(), typeof(PageCache), Resources.StringTable.GetString(35040) + path + Resources.StringTable.GetString(32480), ex);
 		}
 	}
 
@@ -152,7 +152,7 @@ internal class PageCache : FileStoreBase, IResultWriter
 		}
 		catch (Exception ex)
 		{
-			Log2.Error(LogSource.FDGgRrJexm(), this, Resources.StringTable.ebv4ZCnsrS(35126), ex);
+			Log2.Error(LogSource.GetCurrentMethod(), this, Resources.StringTable.GetString(35126), ex);
 		}
 		// Returns the input unchanged when parsing or counting fails.
 		return xml;
@@ -165,7 +165,7 @@ internal class PageCache : FileStoreBase, IResultWriter
 
 	private void SetRevision(XmlDocument document, int revision)
 	{
-		XmlNode xmlNode = document.SelectSingleNode(Resources.StringTable.ebv4ZCnsrS(35212));
+		XmlNode xmlNode = document.SelectSingleNode(Resources.StringTable.GetString(35212));
 		// A document without the revision node keeps its text unchanged.
 		if (xmlNode != null)
 		{
@@ -175,8 +175,8 @@ internal class PageCache : FileStoreBase, IResultWriter
 
 	private void SyncTitle(XmlDocument document)
 	{
-		XmlNode xmlNode = document.SelectSingleNode(Resources.StringTable.ebv4ZCnsrS(34870));
-		XmlNode xmlNode2 = document.SelectSingleNode(Resources.StringTable.ebv4ZCnsrS(35230));
+		XmlNode xmlNode = document.SelectSingleNode(Resources.StringTable.GetString(34870));
+		XmlNode xmlNode2 = document.SelectSingleNode(Resources.StringTable.GetString(35230));
 		if (xmlNode2 != null && xmlNode != null)
 		{
 			xmlNode.InnerText = xmlNode2.InnerText;
@@ -196,7 +196,7 @@ internal class PageCache : FileStoreBase, IResultWriter
 
 	private static bool ContainsArticle(XmlDocument document, string articleId)
 	{
-		string xpath = string.Format(Resources.StringTable.ebv4ZCnsrS(35258), articleId);
+		string xpath = string.Format(Resources.StringTable.GetString(35258), articleId);
 		return document.SelectSingleNode(xpath) != null;
 	}
 

@@ -92,7 +92,7 @@ namespace PipeServer
             }
             thread.Join(RetryDelay);
             pipe?.Dispose();
-            Log2.JV4NpA2bpH(LogSource.GetCurrentMethod(), "Stopped serving pipe " + PipeName);
+            Log2.Info(LogSource.GetCurrentMethod(), "Stopped serving pipe " + PipeName);
             stateChanged?.Invoke(this, EventArgs.Empty);
         }
 
@@ -105,7 +105,7 @@ namespace PipeServer
                 try
                 {
                     pipe = pipe ?? NewPipe();
-                    Log2.JV4NpA2bpH(LogSource.GetCurrentMethod(), "Listening on pipe " + PipeName);
+                    Log2.Info(LogSource.GetCurrentMethod(), "Listening on pipe " + PipeName);
                     pipe.WaitForConnection();
                     using (connection = pipe)
                     {

@@ -13,6 +13,7 @@ namespace Resources
             return "s" + id.ToString(CultureInfo.InvariantCulture);
         }
 
+        /// <summary>The licence client's name for GetString; the licence client is left as it stands.</summary>
         public static string ebv4ZCnsrS(int id)
         {
             return GetString(id);

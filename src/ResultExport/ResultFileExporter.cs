@@ -31,20 +31,20 @@ namespace ResultExport
                         // The owner name goes into the file name unchanged, so every record for
                         // one owner accumulates in the same file.
                         var path = Path.Combine(
-                                Resources.StringTable.ebv4ZCnsrS(
+                                Resources.StringTable.GetString(
                                         34628),
                                 string.Format(
-                                        Resources.StringTable.ebv4ZCnsrS(
+                                        Resources.StringTable.GetString(
                                                 34668),
                                         convertedResult.GetOwnerName(),
-                                        Resources.StringTable.ebv4ZCnsrS(
+                                        Resources.StringTable.GetString(
                                                 40092)
                                 )
                         );
                         try
                         {
                                 var directory = new DirectoryInfo(
-                                        Resources.StringTable.ebv4ZCnsrS(
+                                        Resources.StringTable.GetString(
                                                 34628));
                                 // The folder is created on first save, before the file is opened.
                                 if (!directory.Exists)
@@ -80,15 +80,15 @@ namespace ResultExport
                                 }
 
 
-                                Diagnostics2.Log2.KLONKumlsb(
-                                        Errors.LogSource.FDGgRrJexm(),
+                                Diagnostics2.Log2.Info(
+                                        Errors.LogSource.GetCurrentMethod(),
                                         this,
-                                        Resources.StringTable.ebv4ZCnsrS(
+                                        Resources.StringTable.GetString(
                                                 34884) +
                                         convertedResult.GetArticleId() +
-                                        Resources.StringTable.ebv4ZCnsrS(
+                                        Resources.StringTable.GetString(
                                                 34900) + path +
-                                        Resources.StringTable.ebv4ZCnsrS(
+                                        Resources.StringTable.GetString(
                                                 34932)
                                 );
                         }
@@ -97,10 +97,10 @@ namespace ResultExport
                                 // Failures while creating the folder, opening the file or writing
                                 // are logged with the path and not rethrown.
                                 Diagnostics2.Log2.Error(
-                                        Errors.LogSource.FDGgRrJexm(),
+                                        Errors.LogSource.GetCurrentMethod(),
                                         this,
-                                        Resources.StringTable.ebv4ZCnsrS(
-                                                40102) + path + Resources.StringTable.ebv4ZCnsrS(
+                                        Resources.StringTable.GetString(
+                                                40102) + path + Resources.StringTable.GetString(
                                                 40134),
                                         exception
                                 );
@@ -116,7 +116,7 @@ namespace ResultExport
                         [MethodImpl(MethodImplOptions.NoInlining)]
                         get
                         {
-                                return Resources.StringTable.ebv4ZCnsrS(30272);
+                                return Resources.StringTable.GetString(30272);
                         }
                 }
 
@@ -132,10 +132,10 @@ namespace ResultExport
                         catch (Exception exception)
                         {
                                 Diagnostics2.Log2.Error(
-                                        Errors.LogSource.FDGgRrJexm(),
+                                        Errors.LogSource.GetCurrentMethod(),
                                         this,
-                                        Resources.StringTable.ebv4ZCnsrS(
-                                                40180) + document.GetArticleId() + Resources.StringTable.ebv4ZCnsrS(
+                                        Resources.StringTable.GetString(
+                                                40180) + document.GetArticleId() + Resources.StringTable.GetString(
                                                 40230),
                                         exception
                                 );

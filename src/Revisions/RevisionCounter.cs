@@ -8,7 +8,7 @@ internal class RevisionCounter : IRevisionCounter
 {
 	public int CountRevisions(XmlDocument document)
 	{
-		XmlNodeList nodes = document.SelectNodes(Resources.StringTable.ebv4ZCnsrS(35324));
+		XmlNodeList nodes = document.SelectNodes(Resources.StringTable.GetString(35324));
 		// A document with nothing for the first query has no ids to count, only the current
 		// revision.
 		if (nodes.Count == 0)
@@ -16,18 +16,18 @@ internal class RevisionCounter : IRevisionCounter
 			return 1;
 		}
 		HashSet<string> ids = new HashSet<string>();
-		XmlNodeList children = nodes[nodes.Count - 1].SelectNodes(Resources.StringTable.ebv4ZCnsrS(35346));
-		XmlNode currentNode = document.SelectSingleNode(Resources.StringTable.ebv4ZCnsrS(34846));
+		XmlNodeList children = nodes[nodes.Count - 1].SelectNodes(Resources.StringTable.GetString(35346));
+		XmlNode currentNode = document.SelectSingleNode(Resources.StringTable.GetString(34846));
 		string current = ((currentNode == null) ? string.Empty : currentNode.InnerText);
 		foreach (XmlNode item in children)
 		{
-			string status = ((item.Attributes[Resources.StringTable.ebv4ZCnsrS(35366)] == null) ? Resources.StringTable.ebv4ZCnsrS(32668) : item.Attributes[Resources.StringTable.ebv4ZCnsrS(35366)].Value);
-			string before = ((item.Attributes[Resources.StringTable.ebv4ZCnsrS(35376)] == null) ? Resources.StringTable.ebv4ZCnsrS(32668) : item.Attributes[Resources.StringTable.ebv4ZCnsrS(35376)].Value);
-			string after = ((item.Attributes[Resources.StringTable.ebv4ZCnsrS(35386)] == null) ? Resources.StringTable.ebv4ZCnsrS(32668) : item.Attributes[Resources.StringTable.ebv4ZCnsrS(35386)].Value);
-			string id = ((item.Attributes[Resources.StringTable.ebv4ZCnsrS(30104)] == null) ? string.Empty : item.Attributes[Resources.StringTable.ebv4ZCnsrS(30104)].Value);
+			string status = ((item.Attributes[Resources.StringTable.GetString(35366)] == null) ? Resources.StringTable.GetString(32668) : item.Attributes[Resources.StringTable.GetString(35366)].Value);
+			string before = ((item.Attributes[Resources.StringTable.GetString(35376)] == null) ? Resources.StringTable.GetString(32668) : item.Attributes[Resources.StringTable.GetString(35376)].Value);
+			string after = ((item.Attributes[Resources.StringTable.GetString(35386)] == null) ? Resources.StringTable.GetString(32668) : item.Attributes[Resources.StringTable.GetString(35386)].Value);
+			string id = ((item.Attributes[Resources.StringTable.GetString(30104)] == null) ? string.Empty : item.Attributes[Resources.StringTable.GetString(30104)].Value);
 			// An id is counted once when it is non-empty and its status is not the default, its
 			// after value is the default, or its before and after differ.
-			if (!string.IsNullOrEmpty(id) && (!status.Equals(Resources.StringTable.ebv4ZCnsrS(32668)) || after.Equals(Resources.StringTable.ebv4ZCnsrS(32668)) || !before.Equals(after)) && !ids.Contains(id))
+			if (!string.IsNullOrEmpty(id) && (!status.Equals(Resources.StringTable.GetString(32668)) || after.Equals(Resources.StringTable.GetString(32668)) || !before.Equals(after)) && !ids.Contains(id))
 			{
 				ids.Add(id);
 			}

@@ -7,7 +7,7 @@ namespace Text2
         /// <summary>
         /// Whether the entry holds the part, ignoring case as paths do.
         /// </summary>
-        public static bool pv99Pamm0p(string entry, string part)
+        public static bool Contains(string entry, string part)
         {
             return entry.IndexOf(part, StringComparison.OrdinalIgnoreCase) >= 0;
         }

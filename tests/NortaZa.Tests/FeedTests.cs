@@ -58,11 +58,11 @@ namespace NortaZa.Tests
             feed.Start();
             Send(Constants.KeyMMDatabaseTournamentPath, new XElement("ScreenNames", new XElement("ScreenName", A(30116, "Sunday Special"), A(32326, "77"), A(32348, "11"))));
             var cache = ServiceLocator.Current.GetInstance<CacheBase>();
-            WaitFor(() => cache.BMieKJy5CV("Sunday Special", "77", "11") != null);
+            WaitFor(() => cache.FindTournament("Sunday Special", "77", "11") != null);
             feed.Stop();
 
-            Assert.NotNull(cache.BMieKJy5CV("Sunday Special", "77", "11"));
-            Assert.Null(cache.BMieKJy5CV("Sunday Special", "78", null));
+            Assert.NotNull(cache.FindTournament("Sunday Special", "77", "11"));
+            Assert.Null(cache.FindTournament("Sunday Special", "78", null));
         }
 
         private MessageReceiver Receiver()

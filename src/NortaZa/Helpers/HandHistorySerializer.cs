@@ -11,7 +11,7 @@ namespace NortaZa.Helpers
         /// The object's XmlSerializer text, declared and encoded in the given encoding, without a
         /// byte-order mark and without namespace declarations.
         /// </summary>
-        public static string Cj39trGCuk<T>(T value, Encoding encoding)
+        public static string Serialize<T>(T value, Encoding encoding)
         {
             using (MemoryStream stream = new MemoryStream())
             {

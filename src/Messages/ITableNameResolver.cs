@@ -5,7 +5,7 @@ namespace Messages
     /// <summary>
     /// Turns an entry into its display text; the hand converter takes it as the table name.
     /// </summary>
-    internal interface bs8cahniyBncxbElus3
+    internal interface ITableNameResolver
     {
         string FormatEntry(ReportEntry entry);
     }

@@ -7,7 +7,7 @@ namespace AutoImport
     /// <summary>
     /// Reading: the installer of ParserKind.Disabled; it is never enabled and installs nothing.
     /// </summary>
-    internal class vac8mFfuap3CkkColJM : IHandParser
+    internal class DisabledInstaller : IHandParser
     {
         public bool IsEnabled()
         {
@@ -16,7 +16,7 @@ namespace AutoImport
 
         public void Install()
         {
-            Log2.JV4NpA2bpH(LogSource.GetCurrentMethod(), "Auto-import is disabled; nothing is installed.");
+            Log2.Info(LogSource.GetCurrentMethod(), "Auto-import is disabled; nothing is installed.");
         }
     }
 }

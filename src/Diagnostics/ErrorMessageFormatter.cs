@@ -153,7 +153,7 @@ namespace Diagnostics
         {
             // Tokens are colon-separated, and empty tokens from repeated colons are dropped. With
             // fewer than three tokens, the input is logged and returned unchanged.
-            string[] array = (from x in a.Split(ErrorMessageFormatter.Separators, StringSplitOptions.RemoveEmptyEntries) select x.Trim()).ToArray<string>();
+            string[] array = (from x in a.Split(ErrorMessageFormatter.Separators, StringSplitOptions.RemoveEmptyEntries) select x.Trim()).ToArray();
             if (array.Length < 3)
             {
                 Diagnostics2.Log2.Error(Errors.LogSource.GetCurrentMethod(), "Unable to find any colons in the player info!\n" + a);
@@ -239,7 +239,7 @@ namespace Diagnostics
             int num = a[0].IndexOf(' ');
             // With more than three tokens, the last three are left out of the name.
             parsedMessage.SetDescription((a.Length > 3)
-                ? string.Join(Separators[0], a.Take(a.Length - 3).ToArray<string>()).Substring(num).Trim()
+                ? string.Join(Separators[0], a.Take(a.Length - 3).ToArray()).Substring(num).Trim()
                 : a[0].Substring(num).Trim());
             // Level, code and an empty ante are the same for every player summary, so the fifth
             // line is always blank.

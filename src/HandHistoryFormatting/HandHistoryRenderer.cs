@@ -47,22 +47,22 @@ namespace HandHistoryFormatting
                     this.currencySymbol = string.Empty;
                     // A knockout buy-in gets the bounty between prize pool and rake, e.g.
                     // "10+5+1"; otherwise it reads "10+1".
-                    string buyIn = hand.GameDescription.Tournament.BuyIn.IsKnockout ? $"{this.currencySymbol}{hand.GameDescription.Tournament.BuyIn.PrizePoolValue}{"+"}{this.currencySymbol}{hand.GameDescription.Tournament.BuyIn.KnockoutValue}{"+"}{this.currencySymbol}{hand.GameDescription.Tournament.BuyIn.Rake}" : $"{this.currencySymbol}{hand.GameDescription.Tournament.BuyIn.PrizePoolValue}{"+"}{this.currencySymbol}{hand.GameDescription.Tournament.BuyIn.Rake}";
-                    builder.AppendLine($"{this.siteName}{" Hand #"}{hand.HandId}{" - Tournament #"}{hand.GameDescription.Tournament.TournamentId}{" - "}{buyIn}{" - "}{GetGameTypeName(hand.GameDescription.GameType)}{" ("}{hand.GameDescription.Limit.SmallBlind}{"/"}{hand.GameDescription.Limit.BigBlind}{") - "}{hand.DateOfHandUtc.ToString("yyyy/MM/dd HH:mm:ss ET", CultureInfo.InvariantCulture)}");
-                    builder.AppendLine($"{"Tournament #"}{hand.GameDescription.Tournament.TournamentId}{" , BetOnline Table "}{hand.TableName}{""}{hand.GameDescription.SeatType.MaxPlayers}{" Max, Seat #"}{hand.DealerButtonPosition}{" is the button"}");
+                    string buyIn = hand.GameDescription.Tournament.BuyIn.IsKnockout ? $"{this.currencySymbol}{hand.GameDescription.Tournament.BuyIn.PrizePoolValue}+{this.currencySymbol}{hand.GameDescription.Tournament.BuyIn.KnockoutValue}+{this.currencySymbol}{hand.GameDescription.Tournament.BuyIn.Rake}" : $"{this.currencySymbol}{hand.GameDescription.Tournament.BuyIn.PrizePoolValue}+{this.currencySymbol}{hand.GameDescription.Tournament.BuyIn.Rake}";
+                    builder.AppendLine($"{this.siteName} Hand #{hand.HandId} - Tournament #{hand.GameDescription.Tournament.TournamentId} - {buyIn} - {GetGameTypeName(hand.GameDescription.GameType)} ({hand.GameDescription.Limit.SmallBlind}/{hand.GameDescription.Limit.BigBlind}) - {hand.DateOfHandUtc.ToString("yyyy/MM/dd HH:mm:ss ET", CultureInfo.InvariantCulture)}");
+                    builder.AppendLine($"Tournament #{hand.GameDescription.Tournament.TournamentId} , BetOnline Table {hand.TableName}{hand.GameDescription.SeatType.MaxPlayers} Max, Seat #{hand.DealerButtonPosition} is the button");
                 }
                 else
                 {
                     this.currencySymbol = Resources.StringTable.GetString(2644);
-                    builder.AppendLine($"{this.siteName}{" Hand #"}{hand.HandId}{": "}{GetGameTypeName(hand.GameDescription.GameType)}{" ("}{hand.GameDescription.Limit.SmallBlind}{"/"}{hand.GameDescription.Limit.BigBlind}{") - "}{hand.DateOfHandUtc.ToString("yyyy/MM/dd HH:mm:ss ET", CultureInfo.InvariantCulture)}");
-                    builder.AppendLine($"{hand.TableName}{" Table '"}{hand.GameDescription.SeatType.MaxPlayers}{""}{hand.DealerButtonPosition}{" is the button"}");
+                    builder.AppendLine($"{this.siteName} Hand #{hand.HandId}: {GetGameTypeName(hand.GameDescription.GameType)} ({hand.GameDescription.Limit.SmallBlind}/{hand.GameDescription.Limit.BigBlind}) - {hand.DateOfHandUtc.ToString("yyyy/MM/dd HH:mm:ss ET", CultureInfo.InvariantCulture)}");
+                    builder.AppendLine($"{hand.TableName} Table '{hand.GameDescription.SeatType.MaxPlayers}{hand.DealerButtonPosition} is the button");
                 }
                 var orderedPlayers = from x in hand.Players
                                      orderby x.SeatNumber
                                      select x;
                 foreach (Player player in orderedPlayers)
                 {
-                    builder.AppendLine($"{"Seat "}{player.SeatNumber}{""}{GetPlayerName(player)}{" ("}{FormatAmount(player.StartingStack)}{") "}{""}");
+                    builder.AppendLine($"Seat {player.SeatNumber}{GetPlayerName(player)} ({FormatAmount(player.StartingStack)}) ");
                 }
                 var beforeHoleCards = true;
                 var currentStreet = Street.Preflop;
@@ -102,7 +102,7 @@ namespace HandHistoryFormatting
                                 {
                                     // If the hero has no hole cards, the brackets are printed
                                     // empty.
-                                    builder.AppendLine($"Dealt to {GetPlayerName(hero)}{" ["}{hero.HoleCards?.ToString(" ", 4)}{"]"}");
+                                    builder.AppendLine($"Dealt to {GetPlayerName(hero)} [{hero.HoleCards?.ToString(" ", 4)}]");
                                 }
                             }
                             beforeHoleCards = false;
@@ -128,7 +128,7 @@ namespace HandHistoryFormatting
                             // A post by a player who also straddles preflop is printed as one
                             // straddle line with both amounts added. That player is remembered so
                             // the separate STRADDLE action is not printed a second time.
-                            var straddleAction = hand.PreFlop.FirstOrDefault<HandAction>(x => (x.PlayerName == action.PlayerName) && (x.HandActionType == HandActionType.STRADDLE));
+                            var straddleAction = hand.PreFlop.FirstOrDefault(x => (x.PlayerName == action.PlayerName) && (x.HandActionType == HandActionType.STRADDLE));
                             if (straddleAction != null)
                             {
                                 straddlePlayer = action.PlayerName;
@@ -163,10 +163,10 @@ namespace HandHistoryFormatting
                         {
                             // Runs that split at the flop use their own first three cards. Runs
                             // that split later share the main board's flop.
-                            string flopText = string.Join(" ", (firstRunStreet == Street.Flop) ? runCards.Take<Card>(3).Select<Card, string>(x => x.ToString()) : hand.CommunityCards.Take<Card>(3).Select<Card, string>(x => x.ToString()));
+                            string flopText = string.Join(" ", (firstRunStreet == Street.Flop) ? runCards.Take(3).Select(x => x.ToString()) : hand.CommunityCards.Take(3).Select(x => x.ToString()));
                             if (runStreet == Street.Flop)
                             {
-                                builder.AppendLine($"{"*** "}{runName}{" RUN CARDS - "}{flopText}{"]"}");
+                                builder.AppendLine($"*** {runName} RUN CARDS - {flopText}]");
                             }
                             int turnIndex = (firstRunStreet == Street.Flop) ? 3 : 0;
                             // A run that splits at the river shares the main board's turn.
@@ -175,14 +175,14 @@ namespace HandHistoryFormatting
                             Card turnCard = (firstRunStreet > Street.Turn) ? hand.CommunityCards[3] : runCards[turnIndex];
                             if (runStreet == Street.Turn)
                             {
-                                builder.AppendLine($"{"*** "}{runName}{" RUN CARDS - "}{flopText}{" ["}{turnCard}{"] ***"}");
+                                builder.AppendLine($"*** {runName} RUN CARDS - {flopText} [{turnCard}] ***");
                             }
                             if (runStreet == Street.River)
                             {
                                 // The river is index 4 of a flop run, index 1 of a turn run, or
                                 // index 0 of a river run.
                                 int riverIndex = (firstRunStreet == Street.Turn) ? 1 : ((firstRunStreet == Street.Flop) ? 4 : 0);
-                                builder.AppendLine($"{"*** "}{runName}{" RUN CARDS - "}{flopText}{" ["}{turnCard}{"]["}{runCards[riverIndex]}{"] ***"}");
+                                builder.AppendLine($"*** {runName} RUN CARDS - {flopText} [{turnCard}][{runCards[riverIndex]}] ***");
                             }
                         }
                     }
@@ -190,22 +190,22 @@ namespace HandHistoryFormatting
                 builder.AppendLine("*** SUMMARY ***");
                 // ToDictionary throws on a repeated key, so each player may have at most one fold
                 // action.
-                streetByPlayer = hand.HandActions.Where<HandAction>(x => x.IsFold).Select<HandAction, PokerStreets.PlayerStreet<string, Street>>(x => new PokerStreets.PlayerStreet<string, Street>(x.PlayerName, x.Street)).ToDictionary<PokerStreets.PlayerStreet<string, Street>, string, Street>(x => x.PlayerName, x => x.Street);
+                streetByPlayer = hand.HandActions.Where(x => x.IsFold).Select(x => new PokerStreets.PlayerStreet<string, Street>(x.PlayerName, x.Street)).ToDictionary(x => x.PlayerName, x => x.Street);
                 Player[] remainingPlayers = orderedPlayers.Where(x => !streetByPlayer.ContainsKey(x.PlayerName)).ToArray();
                 foreach (Player player in remainingPlayers)
                 {
                     // With two or more players left, each one showed or did not show. A lone
                     // remaining player gets "Mucked hand".
-                    var pocketstr = remainingPlayers.Length > 1 ? (player.hasHoleCards ? $"{"showed ["}{player.HoleCards.ToString(" ", 4)}{"]"}" : "did not show hand") : "Mucked hand";
-                    builder.AppendLine($"{GetPlayerName(player)}{" "}{pocketstr}");
+                    var pocketstr = remainingPlayers.Length > 1 ? (player.hasHoleCards ? $"showed [{player.HoleCards.ToString(" ", 4)}]" : "did not show hand") : "Mucked hand";
+                    builder.AppendLine($"{GetPlayerName(player)} {pocketstr}");
                 }
                 foreach (var winningAction in hand.WinningActions)
                 {
-                    builder.AppendLine($"{ResolvePlayerName(winningAction.PlayerName)}{" collected "}{FormatAmount(winningAction.Amount)}{""}");
+                    builder.AppendLine($"{ResolvePlayerName(winningAction.PlayerName)} collected {FormatAmount(winningAction.Amount)}");
                 }
                 builder.AppendLine("");
                 // A missing pot or rake prints as zero.
-                builder.AppendLine($"{"Total pot "}{FormatAmount(hand.TotalPot ?? decimal.Zero)}{" | Rake "}{FormatAmount(hand.Rake ?? decimal.Zero)}{""}");
+                builder.AppendLine($"Total pot {FormatAmount(hand.TotalPot ?? decimal.Zero)} | Rake {FormatAmount(hand.Rake ?? decimal.Zero)}");
                 if (hand.CommunityCards.Count > 0)
                 {
                     string boardText = hand.CommunityCards.ToString(" ");
@@ -213,9 +213,9 @@ namespace HandHistoryFormatting
                     if (hand.IsRunItMultiple)
                     {
                         string boardsLabel = hand.CommunityCardsMultipleRun.Length < 2 ? "BOARD" : "BOARDS";
-                        builder.AppendLine($"{"*** "}{boardsLabel}");
+                        builder.AppendLine($"*** {boardsLabel}");
                     }
-                    builder.AppendLine($"{boardPrefix}{"Board ["}{boardText}{"]"}");
+                    builder.AppendLine($"{boardPrefix}Board [{boardText}]");
                     if (hand.IsRunItMultiple)
                     {
                         for (int runIndex = 0; runIndex < Math.Min(hand.CommunityCardsMultipleRun.Length, runNames.Length); runIndex++)
@@ -227,7 +227,7 @@ namespace HandHistoryFormatting
                             // gives "Ah Kd 7c 3c 4d". The run text must not be longer than the
                             // board text, or Substring throws.
                             runBoardText = boardText.Substring(0, boardText.Length - runBoardText.Length) + runBoardText;
-                            builder.AppendLine($"{runName}{" Board ["}{runBoardText}{"]"}");
+                            builder.AppendLine($"{runName} Board [{runBoardText}]");
                         }
                     }
                 }
@@ -245,15 +245,15 @@ namespace HandHistoryFormatting
                     {
                         // With one player left, every non-folded seat is reported as collecting
                         // its Win amount.
-                        result = $"{"collected ("}{FormatAmount(player.Win)}{")"}";
+                        result = $"collected ({FormatAmount(player.Win)})";
                     }
                     else if (player.Win == decimal.Zero)
                     {
-                        result = player.hasHoleCards ? $"{"mucked ["}{player.HoleCards.ToString(" ", 4)}{"]"}" : "didn't show hand";
+                        result = player.hasHoleCards ? $"mucked [{player.HoleCards.ToString(" ", 4)}]" : "didn't show hand";
                     }
                     else
                     {
-                        result = player.hasHoleCards ? $"{"mucked ["}{player.HoleCards.ToString(" ", 4)}{"], won ("}{FormatAmount(player.Win)}{")"}" : $"{"collected ("}{FormatAmount(player.Win)}{")"}";
+                        result = player.hasHoleCards ? $"mucked [{player.HoleCards.ToString(" ", 4)}], won ({FormatAmount(player.Win)})" : $"collected ({FormatAmount(player.Win)})";
                     }
                     builder.AppendLine(string.Format("Seat {0}: {1}{2}{3}", player.SeatNumber, GetPlayerName(player), position, result));
                 }
@@ -275,8 +275,8 @@ namespace HandHistoryFormatting
             // Antes and zero-amount actions do not count as money put in.
             bool hasInvested = currentHand.HandActions.Any(x => x.PlayerName == player.PlayerName && x.HandActionType != HandActionType.ANTE && x.Amount != decimal.Zero);
             // Preflop folds carry no street text.
-            string streetText = (street != Street.Preflop) ? $"{" separately "}{street}" : "";
-            return $"{"showed "}{streetText}{(hasInvested ? string.Empty : " and lost with ")}";
+            string streetText = (street != Street.Preflop) ? $" separately {street}" : "";
+            return $"showed {streetText}{(hasInvested ? string.Empty : " and lost with ")}";
         }
 
         private string FormatAction(HandAction action, Dictionary<string, decimal> investedByPlayer)
@@ -300,19 +300,19 @@ namespace HandHistoryFormatting
             switch (handActionType)
             {
                 case HandActionType.ANTE:
-                    text = $"{" ante "}{FormatAmount(action.Amount)}";
+                    text = $" ante {FormatAmount(action.Amount)}";
                     break;
 
                 case HandActionType.SMALL_BLIND:
-                    text = $"{" small blind "}{FormatAmount(action.Amount)}";
+                    text = $" small blind {FormatAmount(action.Amount)}";
                     break;
 
                 case HandActionType.BIG_BLIND:
-                    text = $"{" big blind "}{FormatAmount(action.Amount)}";
+                    text = $" big blind {FormatAmount(action.Amount)}";
                     break;
 
                 case HandActionType.STRADDLE:
-                    text = $"{" straddle "}{FormatAmount(action.Amount)}";
+                    text = $" straddle {FormatAmount(action.Amount)}";
                     break;
 
                 case HandActionType.POSTS:
@@ -320,7 +320,7 @@ namespace HandHistoryFormatting
                     decimal postedAmount = Math.Abs(action.Amount);
                     // Posts are named by size against the limits. With blinds 1/2, a post of 1
                     // reads small blind, 2 reads big blind and 3 reads posts.
-                    text = (postedAmount <= currentHand.GameDescription.Limit.BigBlind) ? ((postedAmount <= currentHand.GameDescription.Limit.SmallBlind) ? $"{" small blind "}{FormatAmount(action.Amount)}" : $"{" big blind "}{FormatAmount(action.Amount)}") : $"{" posts "}{FormatAmount(action.Amount)}";
+                    text = (postedAmount <= currentHand.GameDescription.Limit.BigBlind) ? ((postedAmount <= currentHand.GameDescription.Limit.SmallBlind) ? $" small blind {FormatAmount(action.Amount)}" : $" big blind {FormatAmount(action.Amount)}") : $" posts {FormatAmount(action.Amount)}";
                     break;
                 }
                 case HandActionType.FOLD:
@@ -332,11 +332,11 @@ namespace HandHistoryFormatting
                     break;
 
                 case HandActionType.CALL:
-                    text = $"{" calls "}{FormatAmount(action.Amount)}";
+                    text = $" calls {FormatAmount(action.Amount)}";
                     break;
 
                 case HandActionType.BET:
-                    text = $"{" bets "}{FormatAmount(action.Amount)}";
+                    text = $" bets {FormatAmount(action.Amount)}";
                     break;
 
                 case HandActionType.RAISE:
@@ -346,15 +346,15 @@ namespace HandHistoryFormatting
                     decimal highestOther = investedByPlayer.Where<KeyValuePair<string, decimal>>(x => x.Key != action.PlayerName).Select(x => x.Value).MaxOrDefault<decimal>();
                     decimal raisedTo = investedByPlayer[action.PlayerName];
                     decimal raisedBy = raisedTo - highestOther;
-                    text = $"{" raises "}{FormatAmount(raisedBy)}{" to "}{FormatAmount(raisedTo)}";
+                    text = $" raises {FormatAmount(raisedBy)} to {FormatAmount(raisedTo)}";
                     break;
                 }
                 case HandActionType.UNCALLED_BET:
                     // Uncalled bets use their own sentence, with no name prefix and no all-in
                     // suffix.
-                    return $"{"Uncalled bet ("}{FormatAmount(action.Amount)}{") returned to "}{ResolvePlayerName(action.PlayerName)}{""}";
+                    return $"Uncalled bet ({FormatAmount(action.Amount)}) returned to {ResolvePlayerName(action.PlayerName)}";
             }
-            text = $"{ResolvePlayerName(action.PlayerName)}{" "}{text}";
+            text = $"{ResolvePlayerName(action.PlayerName)} {text}";
             if (!isAllIn)
             {
                 return text;
@@ -366,10 +366,10 @@ namespace HandHistoryFormatting
         {
             string flopText;
             // Fewer than three board cards still give a flop header, holding whatever cards exist.
-            flopText = string.Join(" ", hand.CommunityCards.Take<Card>(3).Select<Card, string>(x => x.ToString()));
+            flopText = string.Join(" ", hand.CommunityCards.Take(3).Select(x => x.ToString()));
             if (street == Street.Flop)
             {
-                return $"{"*** "}{prefix}{"FLOP"}{" ***[" }{flopText}{"]"}";
+                return $"*** {prefix}FLOP ***[{flopText}]";
             }
             if (street == Street.Turn)
             {
@@ -378,7 +378,7 @@ namespace HandHistoryFormatting
                 {
                     throw new ArgumentOutOfRangeException("street");
                 }
-                return $"{"*** "}{prefix}{"TURN"}{" ***[ "}{flopText}{""}{hand.CommunityCards[3]}{"]"}";
+                return $"*** {prefix}TURN ***[ {flopText}{hand.CommunityCards[3]}]";
             }
             if (street == Street.River)
             {
@@ -386,10 +386,10 @@ namespace HandHistoryFormatting
                 {
                     throw new ArgumentOutOfRangeException("street");
                 }
-                return $"{"*** "}{prefix}{"RIVER"}{" ***[" }{flopText}{""}{hand.CommunityCards[3]}{""}{hand.CommunityCards[4]}{"]"}";
+                return $"*** {prefix}RIVER ***[{flopText}{hand.CommunityCards[3]}{hand.CommunityCards[4]}]";
             }
             // Preflop, showdown and summary have no header, so reaching here is an error.
-            throw new ArgumentException($"{"Streets "}{street}{" is invalid at this point"}");
+            throw new ArgumentException($"Streets {street} is invalid at this point");
         }
 
         public static string GetGameTypeName(GameType gameType)
@@ -397,7 +397,7 @@ namespace HandHistoryFormatting
             // Any game type missing from the table throws, which stops the whole hand.
             if (!gameTypeNames.TryGetValue(gameType, out string name))
             {
-                throw new ArgumentException($"{"Invalid game type: "}{gameType}");
+                throw new ArgumentException($"Invalid game type: {gameType}");
             }
             return name;
         }
@@ -409,12 +409,12 @@ namespace HandHistoryFormatting
 
         private string ResolvePlayerName(string playerName)
         {
-            Player player = currentHand.Players.FirstOrDefault<Player>(x => x.PlayerName == playerName);
+            Player player = currentHand.Players.FirstOrDefault(x => x.PlayerName == playerName);
             if (player == null)
             {
                 // Every name in an action or winning line must belong to a seated player, or the
                 // hand fails.
-                throw new ArgumentException($"{"Player with name "}{playerName}{" could not be found on this hand"}");
+                throw new ArgumentException($"Player with name {playerName} could not be found on this hand");
             }
 
             return GetPlayerName(player);

@@ -244,17 +244,17 @@ namespace HandHistoryImport
 				this.gameInfoElement = (this.isTournament ? XmlHelpers.GetDescendant(this.tableElement, StringTable.GetString(31420)) : XmlHelpers.GetDescendant(this.tableElement, StringTable.GetString(31394)));
 				if (!this.isTournament)
 				{
-					XAttribute xattribute = this.gameInfoElement.Attribute(StringTable.GetString(31454));
-					this.isFastFold = (xattribute != null && xattribute.Value.Equals(StringTable.GetString(2162), StringComparison.OrdinalIgnoreCase));
+					XAttribute fastFoldAttribute = this.gameInfoElement.Attribute(StringTable.GetString(31454));
+					this.isFastFold = (fastFoldAttribute != null && fastFoldAttribute.Value.Equals(StringTable.GetString(2162), StringComparison.OrdinalIgnoreCase));
 				}
-				XAttribute xattribute2 = this.gameInfoElement.Attribute(StringTable.GetString(31478));
+				XAttribute boardsAttribute = this.gameInfoElement.Attribute(StringTable.GetString(31478));
 				// Either of two attribute values marks a multi-board table. The second attribute
 				// is checked only if the first does not match.
-				this.hasMultipleBoards = (xattribute2 != null && (xattribute2.Value.Equals(StringTable.GetString(31502), StringComparison.OrdinalIgnoreCase) || xattribute2.Value.Equals(StringTable.GetString(31542), StringComparison.OrdinalIgnoreCase)));
+				this.hasMultipleBoards = (boardsAttribute != null && (boardsAttribute.Value.Equals(StringTable.GetString(31502), StringComparison.OrdinalIgnoreCase) || boardsAttribute.Value.Equals(StringTable.GetString(31542), StringComparison.OrdinalIgnoreCase)));
 				if (!this.hasMultipleBoards)
 				{
-					XAttribute xattribute3 = this.gameInfoElement.Attribute(StringTable.GetString(31570));
-					this.hasMultipleBoards = (xattribute3 != null && xattribute3.Value.Equals(StringTable.GetString(2162), StringComparison.OrdinalIgnoreCase));
+					XAttribute secondBoardsAttribute = this.gameInfoElement.Attribute(StringTable.GetString(31570));
+					this.hasMultipleBoards = (secondBoardsAttribute != null && secondBoardsAttribute.Value.Equals(StringTable.GetString(2162), StringComparison.OrdinalIgnoreCase));
 				}
 				if (!this.IsHandComplete())
 				{
@@ -299,15 +299,15 @@ namespace HandHistoryImport
 				this.reportEntry = this.CreateReportEntry();
 				HandHistory handHistoryObject = this.CreateHandHistory();
 				this.CompleteHandHistory(handHistoryObject);
-				string value = HandHistorySerializer.Serialize<HandHistory>(handHistoryObject, Encoding.UTF8);
+				string content = HandHistorySerializer.Serialize(handHistoryObject, Encoding.UTF8);
 				PageDocument pageDocument = new PageDocument();
-				pageDocument.SetContent(value);
+				pageDocument.SetContent(content);
 				pageDocument.SetTitle(this.GetFileTitle(handHistoryObject));
 				pageDocument.SetName(this.tableElement.Attribute(StringTable.GetString(32010)).Value);
 				pageDocument.SetNeedsTransform(this.heroEliminated);
 				pageDocument.SetSyncTitle(handHistoryObject.General.IsWindfall);
 				// ArticleId is null when the hand has no game.
-				pageDocument.SetArticleId((handHistoryObject.Games.FirstOrDefault<Game>() == null) ? null : handHistoryObject.Games.FirstOrDefault<Game>().GameCode.ToString());
+				pageDocument.SetArticleId((handHistoryObject.Games.FirstOrDefault() == null) ? null : handHistoryObject.Games.FirstOrDefault().GameCode.ToString());
 				pageDocument.SetRevision(this.maxSeats);
 				result = pageDocument;
 			}
@@ -321,40 +321,40 @@ namespace HandHistoryImport
 
 		private void CompleteHandHistory(HandHistory handHistory)
 		{
-			Game game = handHistory.Games.FirstOrDefault<Game>();
+			Game game = handHistory.Games.FirstOrDefault();
 			// This requires round 1 (the pocket-cards round) to exist. Otherwise the lookup
 			// returns null, the loop throws, and BuildDocument returns null.
-			foreach (Cards item in game.Rounds.FirstOrDefault((Round r) => r.No == 1).Cards)
+			foreach (Cards pocketCards in game.Rounds.FirstOrDefault(r => r.No == 1).Cards)
 			{
-				if (this.shownCards.ContainsKey(item.Seat))
+				if (this.shownCards.ContainsKey(pocketCards.Seat))
 				{
-					item.Value = this.shownCards[item.Seat];
+					pocketCards.Value = this.shownCards[pocketCards.Seat];
 				}
 			}
 			// Win amounts add up, so a seat listed more than once gets the sum. Seats without a
 			// player are ignored.
-			foreach (XElement xelement in this.eventsElement.Elements(StringTable.GetString(32070)).Descendants(StringTable.GetString(32088)))
+			foreach (XElement winElement in this.eventsElement.Elements(StringTable.GetString(32070)).Descendants(StringTable.GetString(32088)))
 			{
-				int seat = int.Parse(xelement.Attribute(StringTable.GetString(32104)).Value);
-				decimal num = decimal.Parse(xelement.Attribute(StringTable.GetString(32116)).Value, NumberStyles.Currency, CultureInfo.InvariantCulture);
+				int seat = int.Parse(winElement.Attribute(StringTable.GetString(32104)).Value);
+				decimal win = decimal.Parse(winElement.Attribute(StringTable.GetString(32116)).Value, NumberStyles.Currency, CultureInfo.InvariantCulture);
 				if (this.playersBySeat.ContainsKey(seat))
 				{
-					this.playersBySeat[seat].Win += num;
+					this.playersBySeat[seat].Win += win;
 				}
 			}
-			var source = (from a in game.Rounds.SelectMany((Round r) => r.Actions)
+			var actionsBySeat = (from a in game.Rounds.SelectMany(r => r.Actions)
 			group a by a.SeatNumber into g
 			select new
 			{
 				Seat = g.Key,
-				Actions = g.ToArray<Action>()
+				Actions = g.ToArray()
 			}).ToArray();
-			List<Player> list = new List<Player>();
-			foreach (var seatActions in source)
+			List<Player> bustedPlayers = new List<Player>();
+			foreach (var seatActions in actionsBySeat)
 			{
 				// Bet must be computed before AddHeroFold, which compares hero.Bet with Chips and
 				// with other players' bets.
-				decimal bet = seatActions.Actions.Sum((Action a) => a.Sum);
+				decimal bet = seatActions.Actions.Sum(a => a.Sum);
 				this.playersBySeat[seatActions.Seat].Bet = bet;
 				// A player who put all their chips in and won nothing busted in this hand. For
 				// hero this sets heroEliminated. Other players go into the list used for the check
@@ -367,7 +367,7 @@ namespace HandHistoryImport
 					}
 					else
 					{
-						list.Add(this.playersBySeat[seatActions.Seat]);
+						bustedPlayers.Add(this.playersBySeat[seatActions.Seat]);
 					}
 				}
 			}
@@ -377,7 +377,7 @@ namespace HandHistoryImport
 			}
 			// The flag is also set when only one seat is left that did not bust here. Hero never
 			// enters the list, so that seat is normally hero's.
-			if (this.isTournament && !this.heroEliminated && this.playersBySeat.Count - list.Count == 1)
+			if (this.isTournament && !this.heroEliminated && this.playersBySeat.Count - bustedPlayers.Count == 1)
 			{
 				this.heroEliminated = true;
 			}
@@ -401,10 +401,10 @@ namespace HandHistoryImport
 			if (!this.isTournament)
 			{
 				// Cash game types are extended with two attributes from this table child.
-				XElement xelement2 = XmlHelpers.GetDescendant(this.tableElement, StringTable.GetString(32132));
-				string arg = xelement2.Attribute(StringTable.GetString(32156)).Value;
-				string arg2 = xelement2.Attribute(StringTable.GetString(32180)).Value;
-				handHistory.General.GameType = string.Format(StringTable.GetString(32206), handHistory.General.GameType, arg, arg2);
+				XElement gameTypeElement = XmlHelpers.GetDescendant(this.tableElement, StringTable.GetString(32132));
+				string firstExtension = gameTypeElement.Attribute(StringTable.GetString(32156)).Value;
+				string secondExtension = gameTypeElement.Attribute(StringTable.GetString(32180)).Value;
+				handHistory.General.GameType = string.Format(StringTable.GetString(32206), handHistory.General.GameType, firstExtension, secondExtension);
 			}
 			this.AdjustRaiseAmounts(game.Rounds);
 		}
@@ -435,39 +435,39 @@ namespace HandHistoryImport
 
 		private ReportEntry CreateReportEntry()
 		{
-			string value = string.Empty;
+			string keyText = string.Empty;
 			ReportEntry result = new ReportEntry();
 			if (this.isTournament)
 			{
-				XAttribute xattribute = this.handElement.Attribute(StringTable.GetString(32272));
-				if (xattribute != null)
+				XAttribute keyAttribute = this.handElement.Attribute(StringTable.GetString(32272));
+				if (keyAttribute != null)
 				{
-					value = ((xattribute.Value.Length < 17) ? xattribute.Value : xattribute.Value.Substring(xattribute.Value.Length - 16));
+					keyText = ((keyAttribute.Value.Length < 17) ? keyAttribute.Value : keyAttribute.Value.Substring(keyAttribute.Value.Length - 16));
 				}
 				result.SetEntryDescription(this.gameInfoElement.Attribute(StringTable.GetString(30116)).Value);
 				result.SetEntryNotes(this.gameInfoElement.Attribute(StringTable.GetString(31382)).Value);
-				XElement xelement = XmlHelpers.FindDescendant(this.handElement, StringTable.GetString(32294));
-				if (xelement != null)
+				XElement tournamentIdElement = XmlHelpers.FindDescendant(this.handElement, StringTable.GetString(32294));
+				if (tournamentIdElement != null)
 				{
-					result.SetEntryFooter(xelement.Attribute(StringTable.GetString(32326)).Value);
-					string arg = this.gameInfoElement.Attribute(StringTable.GetString(32348))?.Value;
-					string text = this.gameInfoElement.Attribute(StringTable.GetString(31382))?.Value;
-					XElement xelement2 = ServiceLocator.Current.GetInstance<CacheBase>().FindTournament(result.GetEntryDescription(), result.GetEntryFooter(), arg);
-					if (xelement2 != null && xelement2.Attribute(StringTable.GetString(32010)) != null)
+					result.SetEntryFooter(tournamentIdElement.Attribute(StringTable.GetString(32326)).Value);
+					string totalBuyIn = this.gameInfoElement.Attribute(StringTable.GetString(32348))?.Value;
+					string tableKind = this.gameInfoElement.Attribute(StringTable.GetString(31382))?.Value;
+					XElement cachedTournament = ServiceLocator.Current.GetInstance<CacheBase>().FindTournament(result.GetEntryDescription(), result.GetEntryFooter(), totalBuyIn);
+					if (cachedTournament != null && cachedTournament.Attribute(StringTable.GetString(32010)) != null)
 					{
-						result.SetDisplayName(this.handIdentityService.GetNumericId(xelement2.Attribute(StringTable.GetString(32010)).Value).ToString());
+						result.SetDisplayName(this.handIdentityService.GetNumericId(cachedTournament.Attribute(StringTable.GetString(32010)).Value).ToString());
 					}
-					else if (!string.IsNullOrEmpty(text) && !text.Equals(StringTable.GetString(32362), StringComparison.OrdinalIgnoreCase))
+					else if (!string.IsNullOrEmpty(tableKind) && !tableKind.Equals(StringTable.GetString(32362), StringComparison.OrdinalIgnoreCase))
 					{
-						Log2.Warn(LogSource.GetCurrentMethod(), this, StringTable.GetString(32404) + result.GetEntryDescription() + StringTable.GetString(32470) + result.GetEntryFooter() + StringTable.GetString(4660) + arg + StringTable.GetString(32480));
+						Log2.Warn(LogSource.GetCurrentMethod(), this, StringTable.GetString(32404) + result.GetEntryDescription() + StringTable.GetString(32470) + result.GetEntryFooter() + StringTable.GetString(4660) + totalBuyIn + StringTable.GetString(32480));
 					}
 				}
 			}
-			if (string.IsNullOrEmpty(value))
+			if (string.IsNullOrEmpty(keyText))
 			{
-				value = this.tableElement.Attribute(StringTable.GetString(32010)).Value;
+				keyText = this.tableElement.Attribute(StringTable.GetString(32010)).Value;
 			}
-			result.SetEntryKey(this.handIdentityService.GetNumericId(value).ToString());
+			result.SetEntryKey(this.handIdentityService.GetNumericId(keyText).ToString());
 			result.SetEntryTitle(this.GetTableTitle());
 			if (this.isTournament)
 			{
@@ -516,8 +516,8 @@ namespace HandHistoryImport
 
 		private General CreateGeneral()
 		{
-			string text = StringTable.GetString(32668);
-			string text2 = StringTable.GetString(32668);
+			string buyIn = StringTable.GetString(32668);
+			string totalBuyIn = StringTable.GetString(32668);
 			string tournamentName = this.GetTournamentName();
 			string tableName = this.tableNameResolver.FormatEntry(this.reportEntry);
 			General general = new General
@@ -529,44 +529,44 @@ namespace HandHistoryImport
 				StartDate = this.GetStartDate(),
 				Duration = StringTable.GetString(32686),
 				Nickname = AppSettings.GetHeroName(),
-				BuyIn = text,
+				BuyIn = buyIn,
 				Currency = Currency.USD,
-				TotalBuyIn = text2
+				TotalBuyIn = totalBuyIn
 			};
 			if (this.isTournament)
 			{
 				if (this.gameInfoElement.Attribute(StringTable.GetString(32348)) != null && this.gameInfoElement.Attribute(StringTable.GetString(32696)) != null)
 				{
-					string value = this.gameInfoElement.Attribute(StringTable.GetString(32696)).Value;
-					decimal num;
-					decimal.TryParse(this.gameInfoElement.Attribute(StringTable.GetString(32348)).Value, NumberStyles.Currency, CultureInfo.InvariantCulture, out num);
-					decimal value2;
-					decimal.TryParse(value, NumberStyles.Currency, CultureInfo.InvariantCulture, out value2);
+					string feeText = this.gameInfoElement.Attribute(StringTable.GetString(32696)).Value;
+					decimal totalAmount;
+					decimal.TryParse(this.gameInfoElement.Attribute(StringTable.GetString(32348)).Value, NumberStyles.Currency, CultureInfo.InvariantCulture, out totalAmount);
+					decimal fee;
+					decimal.TryParse(feeText, NumberStyles.Currency, CultureInfo.InvariantCulture, out fee);
 					// Buy-in equals the first amount minus the second. Example: 11 and 1 give 10.
 					// A nonzero third amount is subtracted as well, so 5 would leave 5. Unparsable
 					// amounts count as 0 without an error.
-					decimal num2 = num - value2;
-					decimal num3;
-					if (this.gameInfoElement.Attribute(StringTable.GetString(32706)) != null && decimal.TryParse(this.gameInfoElement.Attribute(StringTable.GetString(32706)).Value, NumberStyles.Number, CultureInfo.InvariantCulture, out num3) && num3 != 0m)
+					decimal buyInAmount = totalAmount - fee;
+					decimal thirdAmount;
+					if (this.gameInfoElement.Attribute(StringTable.GetString(32706)) != null && decimal.TryParse(this.gameInfoElement.Attribute(StringTable.GetString(32706)).Value, NumberStyles.Number, CultureInfo.InvariantCulture, out thirdAmount) && thirdAmount != 0m)
 					{
-						num2 -= num3;
-						text = string.Format(CultureInfo.InvariantCulture, StringTable.GetString(32732), new object[]
+						buyInAmount -= thirdAmount;
+						buyIn = string.Format(CultureInfo.InvariantCulture, StringTable.GetString(32732), new object[]
 						{
-							num2,
-							num3,
-							value2
+							buyInAmount,
+							thirdAmount,
+							fee
 						});
 					}
 					else
 					{
-						text = string.Format(CultureInfo.InvariantCulture, StringTable.GetString(32764), num2, value2);
+						buyIn = string.Format(CultureInfo.InvariantCulture, StringTable.GetString(32764), buyInAmount, fee);
 					}
-					text2 = string.Format(CultureInfo.InvariantCulture, StringTable.GetString(32786), num);
+					totalBuyIn = string.Format(CultureInfo.InvariantCulture, StringTable.GetString(32786), totalAmount);
 				}
 				else if (!string.IsNullOrEmpty(tournamentName))
 				{
-					XElement xelement = ServiceLocator.Current.GetInstance<CacheBase>().FindTournament(tournamentName, null, null);
-					if (xelement != null)
+					XElement cachedTournament = ServiceLocator.Current.GetInstance<CacheBase>().FindTournament(tournamentName, null, null);
+					if (cachedTournament != null)
 					{
 						Log2.Warn(LogSource.GetCurrentMethod(), this, string.Concat(new string[]
 						{
@@ -578,32 +578,32 @@ namespace HandHistoryImport
 							this.reportEntry.GetDisplayName(),
 							StringTable.GetString(32866)
 						}));
-						string text3 = (xelement.Attribute(StringTable.GetString(32944)) != null) ? xelement.Attribute(StringTable.GetString(32944)).Value : StringTable.GetString(32668);
-						string text4 = (xelement.Attribute(StringTable.GetString(32696)) != null) ? xelement.Attribute(StringTable.GetString(32696)).Value : StringTable.GetString(32668);
-						string text5 = (xelement.Attribute(StringTable.GetString(32348)) != null) ? xelement.Attribute(StringTable.GetString(32348)).Value : StringTable.GetString(32668);
-						decimal num4;
+						string cachedBuyIn = (cachedTournament.Attribute(StringTable.GetString(32944)) != null) ? cachedTournament.Attribute(StringTable.GetString(32944)).Value : StringTable.GetString(32668);
+						string cachedFee = (cachedTournament.Attribute(StringTable.GetString(32696)) != null) ? cachedTournament.Attribute(StringTable.GetString(32696)).Value : StringTable.GetString(32668);
+						string cachedTotal = (cachedTournament.Attribute(StringTable.GetString(32348)) != null) ? cachedTournament.Attribute(StringTable.GetString(32348)).Value : StringTable.GetString(32668);
+						decimal parsedTotal;
 						// An unparsable total is replaced with the default text rather than
 						// written as it was read.
-						if (!decimal.TryParse(text5, NumberStyles.Currency, CultureInfo.InvariantCulture, out num4))
+						if (!decimal.TryParse(cachedTotal, NumberStyles.Currency, CultureInfo.InvariantCulture, out parsedTotal))
 						{
-							text5 = StringTable.GetString(32668);
+							cachedTotal = StringTable.GetString(32668);
 						}
-						text = string.Format(StringTable.GetString(32764), text3, text4);
-						text2 = string.Format(StringTable.GetString(32786), text5);
+						buyIn = string.Format(StringTable.GetString(32764), cachedBuyIn, cachedFee);
+						totalBuyIn = string.Format(StringTable.GetString(32786), cachedTotal);
 					}
 				}
 				general.TournamentName = tournamentName;
 				// Falls back to the entry key when no display name was set.
 				general.TournamentCode = (this.reportEntry.GetDisplayName() ?? this.reportEntry.GetEntryKey());
-				general.BuyIn = text;
-				general.TotalBuyIn = text2;
+				general.BuyIn = buyIn;
+				general.TotalBuyIn = totalBuyIn;
 				// tournamentName comes straight from the attribute, so tournaments must carry it
 				// or this throws.
 				general.IsWindfall = (tournamentName.IndexOf(StringTable.GetString(32964), StringComparison.OrdinalIgnoreCase) >= 0);
-				XElement xelement2 = XmlHelpers.FindDescendant(this.handElement, StringTable.GetString(32984));
-				if (xelement2 != null && xelement2.Attribute(StringTable.GetString(33006)) != null)
+				XElement prizePoolElement = XmlHelpers.FindDescendant(this.handElement, StringTable.GetString(32984));
+				if (prizePoolElement != null && prizePoolElement.Attribute(StringTable.GetString(33006)) != null)
 				{
-					general.TotalPrizePool = string.Format(CultureInfo.InvariantCulture, StringTable.GetString(32786), xelement2.Attribute(StringTable.GetString(33006)).Value);
+					general.TotalPrizePool = string.Format(CultureInfo.InvariantCulture, StringTable.GetString(32786), prizePoolElement.Attribute(StringTable.GetString(33006)).Value);
 				}
 			}
 			return general;
@@ -632,38 +632,38 @@ namespace HandHistoryImport
 
 		private GameGeneral CreateGameGeneral()
 		{
-			string text = this.handElement.Attribute(StringTable.GetString(33102)).Value;
-			long arg;
-			if (!long.TryParse(text, out arg))
+			string startText = this.handElement.Attribute(StringTable.GetString(33102)).Value;
+			long startSeconds;
+			if (!long.TryParse(startText, out startSeconds))
 			{
-				throw new InvalidOperationException(string.Format(StringTable.GetString(33126), text));
+				throw new InvalidOperationException(string.Format(StringTable.GetString(33126), startText));
 			}
-			DateTime d = UnixTimeConverter.ToDateTime(arg);
-			List<Player> list = this.CreatePlayers();
+			DateTime startDate = UnixTimeConverter.ToDateTime(startSeconds);
+			List<Player> players = this.CreatePlayers();
 			return new GameGeneral
 			{
-				StartDate = this.ApplyTimeZone(d),
-				Players = list
+				StartDate = this.ApplyTimeZone(startDate),
+				Players = players
 			};
 		}
 
 		private List<Round> CreateRounds()
 		{
-			List<Round> list = new List<Round>();
-			int num = 0;
+			List<Round> rounds = new List<Round>();
+			int roundNumber = 0;
 			Round round = new Round
 			{
-				No = num++,
+				No = roundNumber++,
 				Actions = new List<Action>()
 			};
-			list.Add(round);
+			rounds.Add(round);
 			Street street = Street.Preflop;
-			foreach (XElement xelement in this.eventsElement.Nodes())
+			foreach (XElement eventElement in this.eventsElement.Nodes())
 			{
 				// Round 0 collects actions before the pocket cards. Each first street event opens
 				// the next round (1 pocket, 2 flop, 3 turn, 4 river), and every action goes to the
 				// newest round.
-				if (xelement.Name.LocalName.Equals(StringTable.GetString(33196)))
+				if (eventElement.Name.LocalName.Equals(StringTable.GetString(33196)))
 				{
 					// Pocket cards are taken once. A pocket event after round 0 is logged and
 					// ignored.
@@ -673,7 +673,7 @@ namespace HandHistoryImport
 					}
 					else
 					{
-						List<Cards> cards = (from seatElement in xelement.Descendants(StringTable.GetString(33322))
+						List<Cards> cards = (from seatElement in eventElement.Descendants(StringTable.GetString(33322))
 						select new
 						{
 							seatElement = seatElement,
@@ -688,17 +688,17 @@ namespace HandHistoryImport
 							Seat = a.seat,
 							Type = CardsType.Pocket,
 							Value = this.textTransformer.Transform(cardsText).Replace(StringTable.GetString(34584), StringTable.GetString(34592))
-						}).ToList<Cards>();
+						}).ToList();
 						round = new Round
 						{
-							No = num++,
+							No = roundNumber++,
 							Cards = cards,
 							Actions = new List<Action>()
 						};
-						list.Add(round);
+						rounds.Add(round);
 					}
 				}
-				else if (xelement.Name.LocalName.Equals(StringTable.GetString(33334)))
+				else if (eventElement.Name.LocalName.Equals(StringTable.GetString(33334)))
 				{
 					if (street >= Street.Flop)
 					{
@@ -706,11 +706,11 @@ namespace HandHistoryImport
 						// 2. On other tables the repeat is only logged and dropped.
 						if (this.hasMultipleBoards)
 						{
-							Round round2 = list.FirstOrDefault((Round r) => r.No == 2);
-							if (round2 != null)
+							Round existingRound = rounds.FirstOrDefault(r => r.No == 2);
+							if (existingRound != null)
 							{
-								Cards value = this.CreateBoardCards(xelement, CardsType.Flop);
-								round2.Cards.Add(value);
+								Cards boardCards = this.CreateBoardCards(eventElement, CardsType.Flop);
+								existingRound.Cards.Add(boardCards);
 							}
 						}
 						else
@@ -723,27 +723,27 @@ namespace HandHistoryImport
 						street = Street.Flop;
 						round = new Round
 						{
-							No = num++,
+							No = roundNumber++,
 							Cards = new List<Cards>
 							{
-								this.CreateBoardCards(xelement, CardsType.Flop)
+								this.CreateBoardCards(eventElement, CardsType.Flop)
 							},
 							Actions = new List<Action>()
 						};
-						list.Add(round);
+						rounds.Add(round);
 					}
 				}
-				else if (xelement.Name.LocalName.Equals(StringTable.GetString(33456)))
+				else if (eventElement.Name.LocalName.Equals(StringTable.GetString(33456)))
 				{
 					if (street >= Street.Turn)
 					{
 						if (this.hasMultipleBoards)
 						{
-							Round round2 = list.FirstOrDefault((Round r) => r.No == 3);
-							if (round2 != null)
+							Round existingRound = rounds.FirstOrDefault(r => r.No == 3);
+							if (existingRound != null)
 							{
-								Cards value2 = this.CreateBoardCards(xelement, CardsType.Turn);
-								round2.Cards.Add(value2);
+								Cards boardCards = this.CreateBoardCards(eventElement, CardsType.Turn);
+								existingRound.Cards.Add(boardCards);
 							}
 						}
 						else
@@ -756,27 +756,27 @@ namespace HandHistoryImport
 						street = Street.Turn;
 						round = new Round
 						{
-							No = num++,
+							No = roundNumber++,
 							Cards = new List<Cards>
 							{
-								this.CreateBoardCards(xelement, CardsType.Turn)
+								this.CreateBoardCards(eventElement, CardsType.Turn)
 							},
 							Actions = new List<Action>()
 						};
-						list.Add(round);
+						rounds.Add(round);
 					}
 				}
-				else if (xelement.Name.LocalName.Equals(StringTable.GetString(33578)))
+				else if (eventElement.Name.LocalName.Equals(StringTable.GetString(33578)))
 				{
 					if (street >= Street.River)
 					{
 						if (this.hasMultipleBoards)
 						{
-							Round round2 = list.FirstOrDefault((Round r) => r.No == 4);
-							if (round2 != null)
+							Round existingRound = rounds.FirstOrDefault(r => r.No == 4);
+							if (existingRound != null)
 							{
-								Cards value3 = this.CreateBoardCards(xelement, CardsType.River);
-								round2.Cards.Add(value3);
+								Cards boardCards = this.CreateBoardCards(eventElement, CardsType.River);
+								existingRound.Cards.Add(boardCards);
 							}
 						}
 						else
@@ -789,19 +789,19 @@ namespace HandHistoryImport
 						street = Street.River;
 						round = new Round
 						{
-							No = num++,
+							No = roundNumber++,
 							Cards = new List<Cards>
 							{
-								this.CreateBoardCards(xelement, CardsType.River)
+								this.CreateBoardCards(eventElement, CardsType.River)
 							},
 							Actions = new List<Action>()
 						};
-						list.Add(round);
+						rounds.Add(round);
 					}
 				}
 				else
 				{
-					Action action = this.ParseAction(xelement);
+					Action action = this.ParseAction(eventElement);
 					if (action != null)
 					{
 						// A straddle carrying dead money is split in two. A BB action for the dead
@@ -824,18 +824,18 @@ namespace HandHistoryImport
 					}
 				}
 			}
-			return list;
+			return rounds;
 		}
 
 		private List<Player> CreatePlayers()
 		{
-			XElement xelement = XmlHelpers.GetDescendant(this.handElement, StringTable.GetString(33704));
-			this.maxSeats = int.Parse(xelement.Attribute(StringTable.GetString(33718)).Value);
-			int dealerSeat = int.Parse(xelement.Attribute(StringTable.GetString(33734)).Value);
+			XElement seatsElement = XmlHelpers.GetDescendant(this.handElement, StringTable.GetString(33704));
+			this.maxSeats = int.Parse(seatsElement.Attribute(StringTable.GetString(33718)).Value);
+			int dealerSeat = int.Parse(seatsElement.Attribute(StringTable.GetString(33734)).Value);
 			// Without the hero attribute the value is -1, which matches no seat, so no player is
 			// hero.
-			int heroSeat = (xelement.Attribute(StringTable.GetString(33750)) != null) ? int.Parse(xelement.Attribute(StringTable.GetString(33750)).Value) : -1;
-			List<Player> list = (from seatNode in xelement.Descendants(StringTable.GetString(33322))
+			int heroSeat = (seatsElement.Attribute(StringTable.GetString(33750)) != null) ? int.Parse(seatsElement.Attribute(StringTable.GetString(33750)).Value) : -1;
+			List<Player> players = (from seatNode in seatsElement.Descendants(StringTable.GetString(33322))
 			join activeSeat in XmlHelpers.GetDescendant(this.eventsElement, StringTable.GetString(33758)).Descendants(StringTable.GetString(33322)) on seatNode.Attribute(StringTable.GetString(32010)).Value equals activeSeat.Attribute(StringTable.GetString(32010)).Value into gj
 			let seat = int.Parse(seatNode.Attribute(StringTable.GetString(32010)).Value)
 			where seatNode.HasElements
@@ -848,11 +848,11 @@ namespace HandHistoryImport
 				Chips = decimal.Parse(XmlHelpers.GetDescendant(seatNode, StringTable.GetString(55452)).Attribute(StringTable.GetString(55466)).Value, NumberStyles.Currency, CultureInfo.InvariantCulture),
 				Dealer = (seat == dealerSeat),
 				IsHero = (heroSeat == seat)
-			}).ToList<Player>();
+			}).ToList();
 			// ToDictionary throws on a duplicate seat. Players are looked up by source seat
 			// throughout the conversion.
-			this.playersBySeat = list.ToDictionary((Player x) => x.Seat);
-			return list;
+			this.playersBySeat = players.ToDictionary(x => x.Seat);
+			return players;
 		}
 
 		private string GetTableTitle()
@@ -872,8 +872,8 @@ namespace HandHistoryImport
 		private string GetGameType()
 		{
 			this.limitType = HandHistoryConverter.ParseLimit(this.gameInfoElement.Attribute(StringTable.GetString(33784)).Value);
-			string arg = HandHistoryConverter.ParseGame(this.gameInfoElement.Attribute(StringTable.GetString(33796)).Value);
-			return string.Format(StringTable.GetString(33810), this.limitType, arg);
+			string game = HandHistoryConverter.ParseGame(this.gameInfoElement.Attribute(StringTable.GetString(33796)).Value);
+			return string.Format(StringTable.GetString(33810), this.limitType, game);
 		}
 
 		private static string ParseLimit(string limit)
@@ -912,8 +912,8 @@ namespace HandHistoryImport
 
 		private DateTime GetStartDate()
 		{
-			DateTime arg = UnixTimeConverter.ToDateTime(long.Parse(this.handElement.Attribute(StringTable.GetString(33102)).Value));
-			return this.ApplyTimeZone(arg);
+			DateTime startDate = UnixTimeConverter.ToDateTime(long.Parse(this.handElement.Attribute(StringTable.GetString(33102)).Value));
+			return this.ApplyTimeZone(startDate);
 		}
 
 		private DateTime ApplyTimeZone(DateTime date)
@@ -936,24 +936,24 @@ namespace HandHistoryImport
 			}
 			// Only the first child node decides the action. If it is not an element (text or
 			// comment), the event is skipped.
-			XElement xelement = actionElement.FirstNode as XElement;
-			if (xelement == null)
+			XElement actionChild = actionElement.FirstNode as XElement;
+			if (actionChild == null)
 			{
 				return null;
 			}
-			int num = int.Parse(actionElement.Attribute(StringTable.GetString(32104)).Value);
-			string name = xelement.Name.LocalName;
+			int seat = int.Parse(actionElement.Attribute(StringTable.GetString(32104)).Value);
+			string name = actionChild.Name.LocalName;
 			// The first shown-cards event per seat wins, and later ones are ignored.
 			// CompleteHandHistory copies these values into the pocket cards of round 1.
-			if (name.Equals(StringTable.GetString(34198)) || (name.Equals(StringTable.GetString(34210)) && xelement.HasElements))
+			if (name.Equals(StringTable.GetString(34198)) || (name.Equals(StringTable.GetString(34210)) && actionChild.HasElements))
 			{
-				string text = string.Join(StringTable.GetString(34222), actionElement.Descendants(StringTable.GetString(34228)).Select((XElement x) => x.Value).ToArray<string>());
-				if (!string.IsNullOrEmpty(text))
+				string cardsText = string.Join(StringTable.GetString(34222), actionElement.Descendants(StringTable.GetString(34228)).Select(x => x.Value).ToArray());
+				if (!string.IsNullOrEmpty(cardsText))
 				{
-					string value = this.textTransformer.Transform(text);
-					if (!this.shownCards.ContainsKey(num))
+					string cards = this.textTransformer.Transform(cardsText);
+					if (!this.shownCards.ContainsKey(seat))
 					{
-						this.shownCards.Add(num, value);
+						this.shownCards.Add(seat, cards);
 					}
 				}
 			}
@@ -961,14 +961,14 @@ namespace HandHistoryImport
 			// kept even when the element maps to no action. AddHeroFold reads them.
 			if (name.Equals(StringTable.GetString(34240)))
 			{
-				decimal valueToAdd = decimal.Parse(xelement.Attribute(StringTable.GetString(32116)).Value, NumberStyles.Currency, CultureInfo.InvariantCulture);
-				if (!this.uncalledBets.ContainsKey(num))
+				decimal valueToAdd = decimal.Parse(actionChild.Attribute(StringTable.GetString(32116)).Value, NumberStyles.Currency, CultureInfo.InvariantCulture);
+				if (!this.uncalledBets.ContainsKey(seat))
 				{
-					this.uncalledBets.Add(num, valueToAdd);
+					this.uncalledBets.Add(seat, valueToAdd);
 				}
 				else
 				{
-					this.uncalledBets[num] += valueToAdd;
+					this.uncalledBets[seat] += valueToAdd;
 				}
 			}
 			ActionType actionType = this.GetActionType(name);
@@ -976,40 +976,40 @@ namespace HandHistoryImport
 			{
 				return null;
 			}
-			if (!this.playersBySeat.ContainsKey(num))
+			if (!this.playersBySeat.ContainsKey(seat))
 			{
-				Log2.Error(LogSource.GetCurrentMethod(), string.Format(StringTable.GetString(34266), num));
+				Log2.Error(LogSource.GetCurrentMethod(), string.Format(StringTable.GetString(34266), seat));
 			}
-			decimal num2 = 0m;
-			if (xelement.Attribute(StringTable.GetString(32116)) != null)
+			decimal amount = 0m;
+			if (actionChild.Attribute(StringTable.GetString(32116)) != null)
 			{
-				num2 = decimal.Parse(xelement.Attribute(StringTable.GetString(32116)).Value, NumberStyles.Currency, CultureInfo.InvariantCulture);
+				amount = decimal.Parse(actionChild.Attribute(StringTable.GetString(32116)).Value, NumberStyles.Currency, CultureInfo.InvariantCulture);
 			}
-			decimal num3 = 0m;
-			if (xelement.Attribute(StringTable.GetString(34334)) != null)
+			decimal dead = 0m;
+			if (actionChild.Attribute(StringTable.GetString(34334)) != null)
 			{
-				num3 = decimal.Parse(xelement.Attribute(StringTable.GetString(34334)).Value, NumberStyles.Currency, CultureInfo.InvariantCulture);
+				dead = decimal.Parse(actionChild.Attribute(StringTable.GetString(34334)).Value, NumberStyles.Currency, CultureInfo.InvariantCulture);
 			}
 			// A big-blind entry with neither an amount nor dead money is dropped rather than
 			// written as a zero post.
-			if (actionType == ActionType.BB && num2 == 0m && num3 == 0m)
+			if (actionType == ActionType.BB && amount == 0m && dead == 0m)
 			{
 				return null;
 			}
 			// Dead money is added to the amount for every type except straddle. A straddle keeps
 			// live and dead apart so that CreateRounds can split them.
-			if (actionType != ActionType.Straddle && num3 > 0m)
+			if (actionType != ActionType.Straddle && dead > 0m)
 			{
-				num2 += num3;
+				amount += dead;
 			}
 			return new Action
 			{
 				No = this.actionNumber++,
 				Type = actionType,
-				SeatNumber = num,
-				Player = this.playersBySeat[num].Name,
-				Dead = num3,
-				Sum = num2
+				SeatNumber = seat,
+				Player = this.playersBySeat[seat].Name,
+				Dead = dead,
+				Sum = amount
 			};
 		}
 
@@ -1064,13 +1064,13 @@ namespace HandHistoryImport
 
 		private Cards CreateBoardCards(XElement boardElement, CardsType cardsType)
 		{
-			string arg = string.Join(StringTable.GetString(34222), from x in boardElement.Descendants(StringTable.GetString(34228))
+			string cardsText = string.Join(StringTable.GetString(34222), from x in boardElement.Descendants(StringTable.GetString(34228))
 			select x.Value);
 			return new Cards
 			{
 				Type = cardsType,
 				Player = string.Empty,
-				Value = this.textTransformer.Transform(arg)
+				Value = this.textTransformer.Transform(cardsText)
 			};
 		}
 
@@ -1083,45 +1083,45 @@ namespace HandHistoryImport
 		/// </summary>
 		private void AdjustRaiseAmounts(IEnumerable<Round> rounds)
 		{
-			Round round = rounds.FirstOrDefault((Round r) => r.No == 0);
-			if (round == null)
+			Round preBetRound = rounds.FirstOrDefault(r => r.No == 0);
+			if (preBetRound == null)
 			{
 				return;
 			}
 			// Antes are left out because they do not count toward the amount a seat must match.
 			// Only the last remaining post per seat is used as the starting total.
-			Dictionary<int, Action[]> preBetActions = (from a in round.Actions
+			Dictionary<int, Action[]> preBetActions = (from a in preBetRound.Actions
 			where a.Type != ActionType.Ante
-			group a by a.SeatNumber).ToDictionary((IGrouping<int, Action> a) => a.Key, (IGrouping<int, Action> a) => a.ToArray<Action>());
-			foreach (Round current in rounds)
+			group a by a.SeatNumber).ToDictionary(a => a.Key, a => a.ToArray());
+			foreach (Round round in rounds)
 			{
-				if (current.No != 0)
+				if (round.No != 0)
 				{
-					var seatActions = from a in current.Actions
+					var actionsBySeat = from a in round.Actions
 					group a by a.SeatNumber into g
 					select new
 					{
 						Seat = g.Key,
-						Actions = g.ToArray<Action>()
+						Actions = g.ToArray()
 					};
-					Dictionary<int, decimal> dictionary = new Dictionary<int, decimal>();
-					foreach (var current2 in seatActions)
+					Dictionary<int, decimal> totals = new Dictionary<int, decimal>();
+					foreach (var seatGroup in actionsBySeat)
 					{
-						if (!dictionary.ContainsKey(current2.Seat))
+						if (!totals.ContainsKey(seatGroup.Seat))
 						{
-							decimal num = (current.No == 1 && preBetActions.ContainsKey(current2.Seat) && preBetActions[current2.Seat].Any<Action>()) ? (preBetActions[current2.Seat].Last<Action>().Sum - (preBetActions[current2.Seat].Last<Action>().Type == ActionType.Straddle ? 0m : preBetActions[current2.Seat].Last<Action>().Dead)) : 0m;
-							dictionary.Add(current2.Seat, num);
+							decimal startTotal = (round.No == 1 && preBetActions.ContainsKey(seatGroup.Seat) && preBetActions[seatGroup.Seat].Any()) ? (preBetActions[seatGroup.Seat].Last().Sum - (preBetActions[seatGroup.Seat].Last().Type == ActionType.Straddle ? 0m : preBetActions[seatGroup.Seat].Last().Dead)) : 0m;
+							totals.Add(seatGroup.Seat, startTotal);
 						}
-						foreach (Action current3 in current2.Actions)
+						foreach (Action action in seatGroup.Actions)
 						{
 							// This is the seat's total before the current action. A call of 2
 							// followed by a raise with Sum 6 gives RaiseTo 8. Every action still
 							// adds its original Sum to the total.
-							decimal num2 = dictionary[current2.Seat];
-							dictionary[current2.Seat] += current3.Sum;
-							if (current3.Type == ActionType.RaiseTo)
+							decimal totalBefore = totals[seatGroup.Seat];
+							totals[seatGroup.Seat] += action.Sum;
+							if (action.Type == ActionType.RaiseTo)
 							{
-								current3.Sum += num2;
+								action.Sum += totalBefore;
 							}
 						}
 					}
@@ -1137,31 +1137,31 @@ namespace HandHistoryImport
 		/// </summary>
 		private void AddHeroFold(Game game)
 		{
-			Player hero = game.General.Players.FirstOrDefault((Player x) => x.IsHero);
+			Player hero = game.General.Players.FirstOrDefault(x => x.IsHero);
 			if (hero == null || XmlHelpers.HasDescendant(this.eventsElement, StringTable.GetString(32070)) || hero.Bet == hero.Chips)
 			{
 				return;
 			}
-			decimal num;
-			this.uncalledBets.TryGetValue(hero.Seat, out num);
-			if (num != 0m)
+			decimal uncalled;
+			this.uncalledBets.TryGetValue(hero.Seat, out uncalled);
+			if (uncalled != 0m)
 			{
 				return;
 			}
 			HandWriter handWriter = new HandWriter();
-			if (!game.General.Players.Any((Player x) => x != hero && hero.Bet <= x.Bet) || game.Rounds.SelectMany((Round r) => r.Actions).Any((Action a) => a.Player == hero.Name && a.Type == ActionType.Fold))
+			if (!game.General.Players.Any(x => x != hero && hero.Bet <= x.Bet) || game.Rounds.SelectMany(r => r.Actions).Any(a => a.Player == hero.Name && a.Type == ActionType.Fold))
 			{
 				handWriter.Write(game, this.limitType);
 				return;
 			}
-			Round round = game.Rounds.Last<Round>();
-			Action item = new Action
+			Round lastRound = game.Rounds.Last();
+			Action fold = new Action
 			{
 				Player = hero.Name,
 				Type = ActionType.Fold,
 				No = this.actionNumber++
 			};
-			round.Actions.Add(item);
+			lastRound.Actions.Add(fold);
 			handWriter.Write(game, this.limitType);
 		}
 
@@ -1175,16 +1175,16 @@ namespace HandHistoryImport
 			{
 				return;
 			}
-			int value = int.Parse(XmlHelpers.GetDescendant(this.handElement, StringTable.GetString(33704)).Attribute(StringTable.GetString(33750)).Value);
+			int heroSeat = int.Parse(XmlHelpers.GetDescendant(this.handElement, StringTable.GetString(33704)).Attribute(StringTable.GetString(33750)).Value);
 			// Offset that moves hero's seat to the seat given by the button element. C# % can be
 			// negative, so the per-player line adds maxSeats before taking the modulo. Example:
-			// maxSeats 6, hero 4, target 1 gives num -3, so seat 4 becomes 1 and seat 1 becomes 4.
+			// maxSeats 6, hero 4, target 1 gives offset -3, so seat 4 becomes 1 and seat 1 becomes 4.
 			// This reads hero's seat attribute unconditionally, so it must be present whenever a
 			// button element is set.
-			int num = (int.Parse(this.buttonElement.Attribute(StringTable.GetString(34544)).Value) - value) % this.maxSeats;
-			foreach (Player current in players)
+			int offset = (int.Parse(this.buttonElement.Attribute(StringTable.GetString(34544)).Value) - heroSeat) % this.maxSeats;
+			foreach (Player player in players)
 			{
-				current.Seat = (current.Seat + num + this.maxSeats) % this.maxSeats;
+				player.Seat = (player.Seat + offset + this.maxSeats) % this.maxSeats;
 			}
 		}
 

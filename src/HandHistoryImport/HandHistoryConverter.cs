@@ -291,7 +291,6 @@ namespace HandHistoryImport
 			{
 				return null;
 			}
-			PageDocument result;
 			try
 			{
 				// Must be set before CreateHandHistory, which reads it for the session code, table
@@ -307,16 +306,15 @@ namespace HandHistoryImport
 				pageDocument.SetNeedsTransform(this.heroEliminated);
 				pageDocument.SetSyncTitle(handHistoryObject.General.IsWindfall);
 				// ArticleId is null when the hand has no game.
-				pageDocument.SetArticleId((handHistoryObject.Games.FirstOrDefault() == null) ? null : handHistoryObject.Games.FirstOrDefault().GameCode.ToString());
+				pageDocument.SetArticleId(handHistoryObject.Games.FirstOrDefault()?.GameCode.ToString());
 				pageDocument.SetRevision(this.maxSeats);
-				result = pageDocument;
+				return pageDocument;
 			}
 			catch (Exception ex)
 			{
 				Log2.Error(LogSource.GetCurrentMethod(), this, StringTable.GetString(32018), ex);
-				result = null;
+				return null;
 			}
-			return result;
 		}
 
 		private void CompleteHandHistory(HandHistory handHistory)
@@ -578,9 +576,9 @@ namespace HandHistoryImport
 							this.reportEntry.GetDisplayName(),
 							StringTable.GetString(32866)
 						}));
-						string cachedBuyIn = (cachedTournament.Attribute(StringTable.GetString(32944)) != null) ? cachedTournament.Attribute(StringTable.GetString(32944)).Value : StringTable.GetString(32668);
-						string cachedFee = (cachedTournament.Attribute(StringTable.GetString(32696)) != null) ? cachedTournament.Attribute(StringTable.GetString(32696)).Value : StringTable.GetString(32668);
-						string cachedTotal = (cachedTournament.Attribute(StringTable.GetString(32348)) != null) ? cachedTournament.Attribute(StringTable.GetString(32348)).Value : StringTable.GetString(32668);
+						string cachedBuyIn = cachedTournament.Attribute(StringTable.GetString(32944))?.Value ?? StringTable.GetString(32668);
+						string cachedFee = cachedTournament.Attribute(StringTable.GetString(32696))?.Value ?? StringTable.GetString(32668);
+						string cachedTotal = cachedTournament.Attribute(StringTable.GetString(32348))?.Value ?? StringTable.GetString(32668);
 						decimal parsedTotal;
 						// An unparsable total is replaced with the default text rather than
 						// written as it was read.
@@ -638,12 +636,10 @@ namespace HandHistoryImport
 			{
 				throw new InvalidOperationException(string.Format(StringTable.GetString(33126), startText));
 			}
-			DateTime startDate = UnixTimeConverter.ToDateTime(startSeconds);
-			List<Player> players = this.CreatePlayers();
 			return new GameGeneral
 			{
-				StartDate = this.ApplyTimeZone(startDate),
-				Players = players
+				StartDate = this.ApplyTimeZone(UnixTimeConverter.ToDateTime(startSeconds)),
+				Players = this.CreatePlayers()
 			};
 		}
 
@@ -709,8 +705,7 @@ namespace HandHistoryImport
 							Round existingRound = rounds.FirstOrDefault(r => r.No == 2);
 							if (existingRound != null)
 							{
-								Cards boardCards = this.CreateBoardCards(eventElement, CardsType.Flop);
-								existingRound.Cards.Add(boardCards);
+								existingRound.Cards.Add(this.CreateBoardCards(eventElement, CardsType.Flop));
 							}
 						}
 						else
@@ -742,8 +737,7 @@ namespace HandHistoryImport
 							Round existingRound = rounds.FirstOrDefault(r => r.No == 3);
 							if (existingRound != null)
 							{
-								Cards boardCards = this.CreateBoardCards(eventElement, CardsType.Turn);
-								existingRound.Cards.Add(boardCards);
+								existingRound.Cards.Add(this.CreateBoardCards(eventElement, CardsType.Turn));
 							}
 						}
 						else
@@ -775,8 +769,7 @@ namespace HandHistoryImport
 							Round existingRound = rounds.FirstOrDefault(r => r.No == 4);
 							if (existingRound != null)
 							{
-								Cards boardCards = this.CreateBoardCards(eventElement, CardsType.River);
-								existingRound.Cards.Add(boardCards);
+								existingRound.Cards.Add(this.CreateBoardCards(eventElement, CardsType.River));
 							}
 						}
 						else
@@ -912,8 +905,7 @@ namespace HandHistoryImport
 
 		private DateTime GetStartDate()
 		{
-			DateTime startDate = UnixTimeConverter.ToDateTime(long.Parse(this.handElement.Attribute(StringTable.GetString(33102)).Value));
-			return this.ApplyTimeZone(startDate);
+			return this.ApplyTimeZone(UnixTimeConverter.ToDateTime(long.Parse(this.handElement.Attribute(StringTable.GetString(33102)).Value)));
 		}
 
 		private DateTime ApplyTimeZone(DateTime date)
@@ -1154,14 +1146,12 @@ namespace HandHistoryImport
 				handWriter.Write(game, this.limitType);
 				return;
 			}
-			Round lastRound = game.Rounds.Last();
-			Action fold = new Action
+			game.Rounds.Last().Actions.Add(new Action
 			{
 				Player = hero.Name,
 				Type = ActionType.Fold,
 				No = this.actionNumber++
-			};
-			lastRound.Actions.Add(fold);
+			});
 			handWriter.Write(game, this.limitType);
 		}
 

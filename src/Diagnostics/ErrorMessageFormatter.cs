@@ -35,9 +35,9 @@ namespace Diagnostics
                 return this.StoredFileName;
             }
 
-            public void SetFileName(string a)
+            public void SetFileName(string value)
             {
-                this.StoredFileName = a;
+                this.StoredFileName = value;
             }
 
             private string StoredDescription
@@ -51,9 +51,9 @@ namespace Diagnostics
                 return this.StoredDescription;
             }
 
-            public void SetDescription(string a)
+            public void SetDescription(string value)
             {
-                this.StoredDescription = a;
+                this.StoredDescription = value;
             }
 
             private string StoredSourceName
@@ -67,9 +67,9 @@ namespace Diagnostics
                 return this.StoredSourceName;
             }
 
-            public void SetSourceName(string a)
+            public void SetSourceName(string value)
             {
-                this.StoredSourceName = a;
+                this.StoredSourceName = value;
             }
 
             public String Level
@@ -89,9 +89,9 @@ namespace Diagnostics
                 return this.StoredCode;
             }
 
-            public void SetCode(string a)
+            public void SetCode(string value)
             {
-                this.StoredCode = a;
+                this.StoredCode = value;
             }
 
             public string Ante
@@ -111,9 +111,9 @@ namespace Diagnostics
                 return this.StoredKind;
             }
 
-            public void SetKind(string a)
+            public void SetKind(string value)
             {
-                this.StoredKind = a;
+                this.StoredKind = value;
             }
 
             private int StoredHandle
@@ -127,138 +127,136 @@ namespace Diagnostics
                 return this.StoredHandle;
             }
 
-            public void SetHandle(int a)
+            public void SetHandle(int value)
             {
-                this.StoredHandle = a;
+                this.StoredHandle = value;
             }
         }
 
-        protected abstract string FormatDetailed(ReportEntry p0);
-        protected abstract string FormatBrief(ReportEntry p0);
-        protected abstract string FormatLocation(string p0);
+        protected abstract string FormatDetailed(ReportEntry entry);
+        protected abstract string FormatBrief(ReportEntry entry);
+        protected abstract string FormatLocation(string location);
         /// <summary>
         /// Entries that have a description get the detailed form; all others get the brief form.
         /// </summary>
-        public virtual string FormatEntry(ReportEntry a)
+        public virtual string FormatEntry(ReportEntry entry)
         {
-            if (a.HasEntryDescription())
+            if (entry.HasEntryDescription())
             {
-                return FormatDetailed(a);
-            } // if (a.HasEntryDescription())
+                return FormatDetailed(entry);
+            } // if (entry.HasEntryDescription())
 
-            return FormatBrief(a); 
+            return FormatBrief(entry); 
         }
 
-        public virtual string FormatMessage(string a, IntPtr b)
+        public virtual string FormatMessage(string text, IntPtr handle)
         {
             // Tokens are colon-separated, and empty tokens from repeated colons are dropped. With
             // fewer than three tokens, the input is logged and returned unchanged.
-            string[] array = (from x in a.Split(ErrorMessageFormatter.Separators, StringSplitOptions.RemoveEmptyEntries) select x.Trim()).ToArray();
-            if (array.Length < 3)
+            string[] parts = (from x in text.Split(ErrorMessageFormatter.Separators, StringSplitOptions.RemoveEmptyEntries) select x.Trim()).ToArray();
+            if (parts.Length < 3)
             {
-                Diagnostics2.Log2.Error(Errors.LogSource.GetCurrentMethod(), "Unable to find any colons in the player info!\n" + a);
-                return a;
+                Diagnostics2.Log2.Error(Errors.LogSource.GetCurrentMethod(), "Unable to find any colons in the player info!\n" + text);
+                return text;
             }
 
             // Only the first token starting with "Balance" (any case) is used. If there is none,
             // text stays null.
-            string text = array.FirstOrDefault((string x) => x.StartsWith("Balance", StringComparison.OrdinalIgnoreCase))?.Trim();
-            text = text?.Substring(7, text.Length - 7);
+            string balanceText = parts.FirstOrDefault(x => x.StartsWith("Balance", StringComparison.OrdinalIgnoreCase))?.Trim();
+            balanceText = balanceText?.Substring(7, balanceText.Length - 7);
             
-            ulong num;
+            ulong balance;
             // A missing, non-numeric or negative balance yields an empty string, and nothing is
             // stored.
-            if (!ulong.TryParse(text, out num))
+            if (!ulong.TryParse(balanceText, out balance))
                 return string.Empty;
 
             var tables = ServiceLocator.Current.GetInstance<IdentityCaching.IHandIdentityService>();
-            ReportEntry page = tables.FindKeyByHandle(b);
+            ReportEntry entry = tables.FindKeyByHandle(handle);
             // For a handle with no entry yet, only the balance is recorded, and no summary is
             // produced.
-            if (page == null)
+            if (entry == null)
             {
-                tables.AddHandleId(b, num);
+                tables.AddHandleId(handle, balance);
                 return string.Empty;
-            } // if (page == null)
+            } // if (entry == null)
 
             // Text starting with "Player" (any case) gets the player summary. Anything else is
             // treated as table text.
-            if (a.StartsWith("Player", StringComparison.InvariantCultureIgnoreCase))
+            if (text.StartsWith("Player", StringComparison.InvariantCultureIgnoreCase))
             {
-                a = BuildShortMessage(array, b, page);
-                return a;
-            } // if (a.StartsWith("Player"))
+                return BuildShortMessage(parts, handle, entry);
+            } // if (text.StartsWith("Player"))
 
-            a = FormatStandard(array, b, page);
-            return a;
+            return FormatStandard(parts, handle, entry);
         }
 
-        protected virtual string FormatStandard(string[] a, IntPtr b, ReportEntry c)
+        protected virtual string FormatStandard(string[] parts, IntPtr handle, ReportEntry entry)
         {
             ParsedMessage parsedMessage = new ParsedMessage();
-            parsedMessage.SetSourceName(c.GetEntryKey());
-            string text;
+            parsedMessage.SetSourceName(entry.GetEntryKey());
+            string codeAndLevel;
             // The name is one token when the second token starts with "Level", or when there are
             // exactly three tokens ending in a balance. Otherwise it is the first two tokens.
-            if (a[1].StartsWith("Level") || (a.Length == 3 && a[2].StartsWith("Balance", StringComparison.OrdinalIgnoreCase)))
+            if (parts[1].StartsWith("Level") || (parts.Length == 3 && parts[2].StartsWith("Balance", StringComparison.OrdinalIgnoreCase)))
             {
-                parsedMessage.SetFileName(a[0].Trim());
-                text = a[1];
+                parsedMessage.SetFileName(parts[0].Trim());
+                codeAndLevel = parts[1];
             }
             else
             {
-                parsedMessage.SetFileName(a[0].Trim() + " " + a[1].Trim());
-                text = a[2];
+                parsedMessage.SetFileName(parts[0].Trim() + " " + parts[1].Trim());
+                codeAndLevel = parts[2];
             } // else
-            int num = text.IndexOf(' ');
-            parsedMessage.SetCode(text.Substring(0, num).Trim());
-            string text2 = text.Substring(num).Trim();
-            parsedMessage.SetKind(this.NormalizeLevel(text2));
+            int spaceIndex = codeAndLevel.IndexOf(' ');
+            parsedMessage.SetCode(codeAndLevel.Substring(0, spaceIndex).Trim());
+            string level = codeAndLevel.Substring(spaceIndex).Trim();
+            parsedMessage.SetKind(this.NormalizeLevel(level));
             // IntPtr.ToInt32 throws OverflowException when the handle does not fit in 32 bits.
-            parsedMessage.SetHandle(b.ToInt32());
-            return this.BuildStandardText(parsedMessage, c);
+            parsedMessage.SetHandle(handle.ToInt32());
+            return this.BuildStandardText(parsedMessage, entry);
         }
 
         /// <summary>
         /// Four lines, in this order: location, entry key, game tag, code.
         /// </summary>
-        protected virtual string BuildStandardText(ParsedMessage a, ReportEntry b)
+        protected virtual string BuildStandardText(ParsedMessage message, ReportEntry entry)
         {
             return string.Format("{0}\n{1}\n{2}\n{3}", new object[]
 			{
-				this.FormatLocation(a.GetFileName()),
-				a.GetSourceName(),
-				a.GetKind(),
-                a.GetCode(),
+				this.FormatLocation(message.GetFileName()),
+				message.GetSourceName(),
+				message.GetKind(),
+                message.GetCode(),
 			});
         }
 
-        protected virtual string BuildShortMessage(string[] a, IntPtr b, ReportEntry c)
+        protected virtual string BuildShortMessage(string[] parts, IntPtr handle, ReportEntry entry)
         {
             ParsedMessage parsedMessage = new ParsedMessage();
-            int num = a[0].IndexOf(' ');
+            int spaceIndex = parts[0].IndexOf(' ');
             // With more than three tokens, the last three are left out of the name.
-            parsedMessage.SetDescription((a.Length > 3)
-                ? string.Join(Separators[0], a.Take(a.Length - 3).ToArray()).Substring(num).Trim()
-                : a[0].Substring(num).Trim());
+            parsedMessage.SetDescription((parts.Length > 3)
+                ? string.Join(Separators[0], parts.Take(parts.Length - 3).ToArray()).Substring(spaceIndex).Trim()
+                : parts[0].Substring(spaceIndex).Trim());
             // Level, code and an empty ante are the same for every player summary, so the fifth
             // line is always blank.
             parsedMessage.Level = "10/20";
             parsedMessage.SetCode("$40");
             parsedMessage.Ante = string.Empty;
-            parsedMessage.SetSourceName(c.GetEntryKey());
-            return this.BuildDetailedMessage(parsedMessage, c);
+            parsedMessage.SetSourceName(entry.GetEntryKey());
+            return this.BuildDetailedMessage(parsedMessage, entry);
         }
 
-        protected virtual string BuildDetailedMessage(ParsedMessage a, ReportEntry b)
+        protected virtual string BuildDetailedMessage(ParsedMessage message, ReportEntry entry)
         {
             return string.Format("{0}\n{1}\n{2}\n{3}\n{4}", new object[]
 			{
-				this.FormatLocation(a.GetDescription()),
-				a.GetSourceName(),
-                a.Level,
-				a.GetCode(),
-				a.Ante
+				this.FormatLocation(message.GetDescription()),
+				message.GetSourceName(),
+                message.Level,
+				message.GetCode(),
+				message.Ante
 			});
         }
 
@@ -266,51 +264,39 @@ namespace Diagnostics
         /// Matching is exact and case-sensitive. Each pair of labels maps to one tag, so "Holdem"
         /// gives "NLH" and "Spin and Go" gives "S&amp;G".
         /// </summary>
-        protected virtual string NormalizeLevel(string a)
+        protected virtual string NormalizeLevel(string level)
         {
-            string text = a;
-            string result;
-            switch (text)
+            switch (level)
             {
                 case "Pot Limit Omaha":
                 case "PLO":
-                    result = "PLO";
-                    return result;
+                    return "PLO";
                 case "Holdem":
                 case "NLH":
-                    result = "NLH";
-                    return result;
+                    return "NLH";
                 case "All In or Fold":
                 case "I Am Back":
-                    result = "I Am Back";
-                    return result;
+                    return "I Am Back";
                 case "SNG":
                 case "Matchplay":
-                    result = "Matchplay";
-                    return result;
+                    return "Matchplay";
                 case "HOReSE":
                 case "Horse":
-                    result = "Horse";
-                    return result;
+                    return "Horse";
                 case "Lobby":
-                    result = "Lobby";
-                    return result;
+                    return "Lobby";
                 case "Sit N Go":
                 case "Rebuy":
-                    result = "Rebuy";
-                    return result;
+                    return "Rebuy";
                 case "Tourney":
-                    result = "Tourney";
-                    return result;
+                    return "Tourney";
                 case "Spin and Go":
-                    result = "S&G";
-                    return result;
+                    return "S&G";
             }
             
             // Unknown labels are logged and passed through unchanged, not rejected.
-            Diagnostics2.Log2.Error(Errors.LogSource.GetCurrentMethod(), "Invalid table type in OCR -\n" + a);
-            result = a;
-            return result;
+            Diagnostics2.Log2.Error(Errors.LogSource.GetCurrentMethod(), "Invalid table type in OCR -\n" + level);
+            return level;
         }
 
     }

@@ -39,7 +39,7 @@ internal class PageCache : FileStoreBase, IResultWriter
 		{
 			return;
 		}
-		string text = Path.Combine(GetDirectory(), string.Format(Resources.StringTable.GetString(34668), convertedResult.GetTitle(), Resources.StringTable.GetString(34686)));
+		string path = Path.Combine(GetDirectory(), string.Format(Resources.StringTable.GetString(34668), convertedResult.GetTitle(), Resources.StringTable.GetString(34686)));
 		try
 		{
 			SaveContext context = new SaveContext();
@@ -50,7 +50,7 @@ internal class PageCache : FileStoreBase, IResultWriter
 			}
 			// Checks the cache before the disk. A cached document is returned by reference and
 			// edited in place below.
-			context.document = LoadDocument(text);
+			context.document = LoadDocument(path);
 			// First save of this path writes the content as given (renumbered when NeedsTransform
 			// is set) and does not add it to the cache.
 			if (context.document == null)
@@ -59,43 +59,42 @@ internal class PageCache : FileStoreBase, IResultWriter
 				{
 					convertedResult.SetContent(ApplyRevision(convertedResult.GetContent()));
 				}
-				File.WriteAllText(text, convertedResult.GetContent());
-				Log2.Info(LogSource.GetCurrentMethod(), Resources.StringTable.GetString(34696) + text + Resources.StringTable.GetString(34728));
+				File.WriteAllText(path, convertedResult.GetContent());
+				Log2.Info(LogSource.GetCurrentMethod(), Resources.StringTable.GetString(34696) + path + Resources.StringTable.GetString(34728));
 				return;
 			}
-			XmlDocument xmlDocument = new XmlDocument
+			XmlDocument newDocument = new XmlDocument
 			{
 				PreserveWhitespace = true
 			};
-			xmlDocument.LoadXml(convertedResult.GetContent());
-			XmlNode xmlNode = xmlDocument.SelectSingleNode(Resources.StringTable.GetString(34784));
+			newDocument.LoadXml(convertedResult.GetContent());
+			XmlNode article = newDocument.SelectSingleNode(Resources.StringTable.GetString(34784));
 			// Each header value is copied only when both documents have the node and the texts
 			// differ.
-			CopyNodeText(xmlDocument, context.document, Resources.StringTable.GetString(34800));
-			CopyNodeText(xmlDocument, context.document, Resources.StringTable.GetString(34818));
-			CopyNodeText(xmlDocument, context.document, Resources.StringTable.GetString(34846));
-			CopyNodeText(xmlDocument, context.document, Resources.StringTable.GetString(34870));
+			CopyNodeText(newDocument, context.document, Resources.StringTable.GetString(34800));
+			CopyNodeText(newDocument, context.document, Resources.StringTable.GetString(34818));
+			CopyNodeText(newDocument, context.document, Resources.StringTable.GetString(34846));
+			CopyNodeText(newDocument, context.document, Resources.StringTable.GetString(34870));
 			// Appends an article once per id, so saving the same article again adds nothing.
 			if (!ContainsArticle(context.document, convertedResult.GetArticleId()))
 			{
-				XmlNode newChild = context.document.ImportNode(xmlNode, deep: true);
-				context.document.DocumentElement.AppendChild(newChild);
+				context.document.DocumentElement.AppendChild(context.document.ImportNode(article, deep: true));
 			}
 			if (convertedResult.GetNeedsTransform())
 			{
 				// Counted after the append, so a new article's revision is included; the title is
 				// synced only when the count is 1.
-				int num = GetRevisionCount(context.document);
-				SetRevision(context.document, num);
-				if (convertedResult.GetSyncTitle() && num == 1)
+				int revisionCount = GetRevisionCount(context.document);
+				SetRevision(context.document, revisionCount);
+				if (convertedResult.GetSyncTitle() && revisionCount == 1)
 				{
 					SyncTitle(context.document);
 				}
 			}
 			// The cache holds the merged document even if the write below fails.
-			documents.AddOrUpdate(text, context.document, context.KeepDocument);
-			File.WriteAllText(text, context.document.InnerXml);
-			Log2.Info(LogSource.GetCurrentMethod(), this, Resources.StringTable.GetString(34884) + convertedResult.GetArticleId() + Resources.StringTable.GetString(34900) + text + Resources.StringTable.GetString(34932));
+			documents.AddOrUpdate(path, context.document, context.KeepDocument);
+			File.WriteAllText(path, context.document.InnerXml);
+			Log2.Info(LogSource.GetCurrentMethod(), this, Resources.StringTable.GetString(34884) + convertedResult.GetArticleId() + Resources.StringTable.GetString(34900) + path + Resources.StringTable.GetString(34932));
 		}
 		catch (Exception ex)
 		{
@@ -128,12 +127,12 @@ internal class PageCache : FileStoreBase, IResultWriter
 		}
 		if (File.Exists(path))
 		{
-			XmlDocument xmlDocument = new XmlDocument
+			XmlDocument document = new XmlDocument
 			{
 				PreserveWhitespace = true
 			};
-			xmlDocument.Load(path);
-			return xmlDocument;
+			document.Load(path);
+			return document;
 		}
 		return null;
 	}
@@ -142,13 +141,13 @@ internal class PageCache : FileStoreBase, IResultWriter
 	{
 		try
 		{
-			XmlDocument xmlDocument = new XmlDocument();
-			xmlDocument.PreserveWhitespace = true;
-			XmlDocument xmlDocument2 = xmlDocument;
-			xmlDocument2.LoadXml(xml);
-			int value = GetRevisionCount(xmlDocument2);
-			SetRevision(xmlDocument2, value);
-			return xmlDocument2.InnerXml;
+			XmlDocument document = new XmlDocument
+			{
+				PreserveWhitespace = true
+			};
+			document.LoadXml(xml);
+			SetRevision(document, GetRevisionCount(document));
+			return document.InnerXml;
 		}
 		catch (Exception ex)
 		{
@@ -165,32 +164,32 @@ internal class PageCache : FileStoreBase, IResultWriter
 
 	private void SetRevision(XmlDocument document, int revision)
 	{
-		XmlNode xmlNode = document.SelectSingleNode(Resources.StringTable.GetString(35212));
+		XmlNode revisionNode = document.SelectSingleNode(Resources.StringTable.GetString(35212));
 		// A document without the revision node keeps its text unchanged.
-		if (xmlNode != null)
+		if (revisionNode != null)
 		{
-			xmlNode.InnerText = revision.ToString();
+			revisionNode.InnerText = revision.ToString();
 		}
 	}
 
 	private void SyncTitle(XmlDocument document)
 	{
-		XmlNode xmlNode = document.SelectSingleNode(Resources.StringTable.GetString(34870));
-		XmlNode xmlNode2 = document.SelectSingleNode(Resources.StringTable.GetString(35230));
-		if (xmlNode2 != null && xmlNode != null)
+		XmlNode titleNode = document.SelectSingleNode(Resources.StringTable.GetString(34870));
+		XmlNode sourceNode = document.SelectSingleNode(Resources.StringTable.GetString(35230));
+		if (sourceNode != null && titleNode != null)
 		{
-			xmlNode.InnerText = xmlNode2.InnerText;
+			titleNode.InnerText = sourceNode.InnerText;
 		}
 	}
 
 	private static void CopyNodeText(XmlDocument source, XmlDocument target, string xpath)
 	{
-		XmlNode xmlNode = source.SelectSingleNode(xpath);
-		XmlNode xmlNode2 = target.SelectSingleNode(xpath);
+		XmlNode sourceNode = source.SelectSingleNode(xpath);
+		XmlNode targetNode = target.SelectSingleNode(xpath);
 		// Ordinal comparison, so a change in case alone is still copied.
-		if (xmlNode != null && xmlNode2 != null && !xmlNode.InnerText.Equals(xmlNode2.InnerText, StringComparison.Ordinal))
+		if (sourceNode != null && targetNode != null && !sourceNode.InnerText.Equals(targetNode.InnerText, StringComparison.Ordinal))
 		{
-			xmlNode2.InnerText = xmlNode.InnerText;
+			targetNode.InnerText = sourceNode.InnerText;
 		}
 	}
 

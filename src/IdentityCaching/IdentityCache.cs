@@ -13,7 +13,7 @@ namespace IdentityCaching
         /// text, and looked-up texts per key and id. Every dictionary except generatedIds is read
         /// and written only under cacheLock.
         /// </summary>
-        internal class IdentityCache : IdentityCaching.IHandIdentityService
+        internal class IdentityCache : IHandIdentityService
         {
                 private ConcurrentDictionary<string, int> generatedIds;
                 private Dictionary<EntryModels.ReportEntry, HashSet<ulong>> idsByEntry;
@@ -36,8 +36,6 @@ namespace IdentityCaching
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 public virtual int GetNumericId(string value)
                 {
-                        // Carries this call's random id.
-                        var holder = new RandomIdHolder();
                         long parsed;
                         // Text that parses as nonzero hex after the string-table part is removed
                         // maps to a fixed id, with nothing stored. Zero or unparsable text falls
@@ -82,12 +80,12 @@ namespace IdentityCaching
                         var random = new Random(Guid.NewGuid().GetHashCode());
                         // The upper bound of Random.Next is exclusive, so generated ids fall in
                         // 800000000..899999998.
-                        holder.GeneratedId = random.Next(800000000, 899999999);
+                        int generatedId = random.Next(800000000, 899999999);
                         // If another call stored an id for the text meanwhile, that id is kept and
                         // returned.
                         return generatedIds.GetOrAdd(
                                 value,
-                                holder.GeneratedId
+                                generatedId
                         );
                 }
 
@@ -161,9 +159,6 @@ namespace IdentityCaching
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 public virtual void AddId(EntryModels.ReportEntry entry, ulong id)
                 {
-                        // Holds the entry so MatchesKey can compare stored keys against it.
-                        var context = new KeyMatchContext();
-                        context.Key = entry;
                         cacheLock.EnterWriteLock();
 
                         try
@@ -171,28 +166,28 @@ namespace IdentityCaching
                                 HashSet<ulong> ids;
                                 // The first id for an entry creates its set. Later calls reuse the
                                 // set held by the equal stored key.
-                                if (!idsByEntry.ContainsKey(context.Key))
+                                if (!idsByEntry.ContainsKey(entry))
                                 {
                                         ids = new HashSet<ulong>();
                                         idsByEntry.Add(
-                                                context.Key,
+                                                entry,
                                                 ids
                                         );
                                 }
                                 else
                                 {
-                                        ids = idsByEntry[context.Key];
+                                        ids = idsByEntry[entry];
                                         // When the incoming entry has a description, its title is
                                         // copied onto the stored equal key. The stored key object
                                         // is kept, so holders of it see the new title.
-                                        if (context.Key.HasEntryDescription())
+                                        if (entry.HasEntryDescription())
                                         {
                                                 var existing =
                                                         idsByEntry.Keys.FirstOrDefault(
-                                                                context.MatchesKey);
+                                                                x => x.Equals(entry));
                                                 if (existing != null)
                                                 {
-                                                        existing.SetEntryTitle(context.Key.GetEntryTitle());
+                                                        existing.SetEntryTitle(entry.GetEntryTitle());
                                                 }
                                         }
                                 }
@@ -337,22 +332,6 @@ namespace IdentityCaching
                         {
                                 cacheLock.ExitWriteLock();
                         }
-                }
-
-                private sealed class RandomIdHolder
-                {
-                        public int GeneratedId;
-                }
-
-                /// <summary>
-                /// Lets the predicate in AddId compare against the captured entry.
-                /// </summary>
-                private sealed class KeyMatchContext
-                {
-                        public EntryModels.ReportEntry Key;
-
-                        [MethodImpl(MethodImplOptions.NoInlining)]
-                        internal bool MatchesKey(EntryModels.ReportEntry x) { return x.Equals(Key); }
                 }
         }
 }

@@ -18,13 +18,13 @@ internal class RevisionCounter : IRevisionCounter
 		HashSet<string> ids = new HashSet<string>();
 		XmlNodeList children = nodes[nodes.Count - 1].SelectNodes(Resources.StringTable.GetString(35346));
 		XmlNode currentNode = document.SelectSingleNode(Resources.StringTable.GetString(34846));
-		string current = ((currentNode == null) ? string.Empty : currentNode.InnerText);
-		foreach (XmlNode item in children)
+		string current = currentNode?.InnerText ?? string.Empty;
+		foreach (XmlNode child in children)
 		{
-			string status = ((item.Attributes[Resources.StringTable.GetString(35366)] == null) ? Resources.StringTable.GetString(32668) : item.Attributes[Resources.StringTable.GetString(35366)].Value);
-			string before = ((item.Attributes[Resources.StringTable.GetString(35376)] == null) ? Resources.StringTable.GetString(32668) : item.Attributes[Resources.StringTable.GetString(35376)].Value);
-			string after = ((item.Attributes[Resources.StringTable.GetString(35386)] == null) ? Resources.StringTable.GetString(32668) : item.Attributes[Resources.StringTable.GetString(35386)].Value);
-			string id = ((item.Attributes[Resources.StringTable.GetString(30104)] == null) ? string.Empty : item.Attributes[Resources.StringTable.GetString(30104)].Value);
+			string status = child.Attributes[Resources.StringTable.GetString(35366)]?.Value ?? Resources.StringTable.GetString(32668);
+			string before = child.Attributes[Resources.StringTable.GetString(35376)]?.Value ?? Resources.StringTable.GetString(32668);
+			string after = child.Attributes[Resources.StringTable.GetString(35386)]?.Value ?? Resources.StringTable.GetString(32668);
+			string id = child.Attributes[Resources.StringTable.GetString(30104)]?.Value ?? string.Empty;
 			// An id is counted once when it is non-empty and its status is not the default, its
 			// after value is the default, or its before and after differ.
 			if (!string.IsNullOrEmpty(id) && (!status.Equals(Resources.StringTable.GetString(32668)) || after.Equals(Resources.StringTable.GetString(32668)) || !before.Equals(after)) && !ids.Contains(id))

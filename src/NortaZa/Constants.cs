@@ -10,8 +10,8 @@ namespace NortaZa
     /// </summary>
     internal static class Constants
     {
-        public const string KeyMMDatabaseCashPath = "NortaZaCash";
-        public const string KeyMMDatabaseTournamentPath = "NortaZaTournament";
+        public const string CashPipeName = "NortaZaCash";
+        public const string TournamentPipeName = "NortaZaTournament";
         public const string KeyTournament = "Tournament";
 
         public const string CashRecordDate = "Date";
@@ -27,9 +27,9 @@ namespace NortaZa
         public const string KeyHandSequenceNumber = "sequence";
 
         public const string KeySession = "<Session";
-        /// <summary>Six characters: the session's type follows it, up to Data3.</summary>
-        public const string Data2 = "type=\"";
-        public const string Data3 = "\"";
+        /// <summary>Six characters: the session's type follows it, up to ValueEnd.</summary>
+        public const string SessionTypeMarker = "type=\"";
+        public const string ValueEnd = "\"";
 
         public static readonly string KeyTournamentInfoStartForTotals = "<" + StringTable.GetString(31314);
         public static readonly string KeyTournamentInfoEnd = "<" + StringTable.GetString(31364);
@@ -37,7 +37,7 @@ namespace NortaZa
         public static readonly string KeyTournamentIdAttribute = StringTable.GetString(30116) + "=\"";
         public static readonly string KeyTableId = StringTable.GetString(32010) + "=\"";
 
-        public const string HandClosingTag = "<Hand>";
+        public const string HandStartTag = "<Hand>";
         public const string HandEndTag = "</Hand>";
         public const string ResultsTagOpen = "<Results>";
         public const string ResultsTagClose = "</Results>";
@@ -46,6 +46,6 @@ namespace NortaZa
         public const string SocketDataException = "Failed to read a hand-completed record.";
         public const string UnknownDataType = "Unknown data type: ";
         public const string TournamentCleared = "Discarded the open hand group before ";
-        public const string DataMsg = ".";
+        public const string TournamentClearedEnd = ".";
     }
 }

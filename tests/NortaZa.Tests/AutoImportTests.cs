@@ -73,10 +73,10 @@ namespace NortaZa.Tests
 
             Assert.Equal(Entries("other"), XElement.Load(settingsFile).Attribute(S(41268)).Value);
             Assert.Contains(S(42314) + S(54482), log);
-            Assert.Contains("Listening on pipe " + Constants.KeyMMDatabaseCashPath, log);
-            Assert.Contains("Listening on pipe " + Constants.KeyMMDatabaseTournamentPath, log);
-            Assert.Contains("Stopped serving pipe " + Constants.KeyMMDatabaseCashPath, log);
-            Assert.Contains("Stopped serving pipe " + Constants.KeyMMDatabaseTournamentPath, log);
+            Assert.Contains("Listening on pipe " + Constants.CashPipeName, log);
+            Assert.Contains("Listening on pipe " + Constants.TournamentPipeName, log);
+            Assert.Contains("Stopped serving pipe " + Constants.CashPipeName, log);
+            Assert.Contains("Stopped serving pipe " + Constants.TournamentPipeName, log);
         }
 
         [Fact]

@@ -49,7 +49,7 @@ namespace NortaZa.Tests
         };
 
         /// <summary>The three messages as MessageReceiver wraps them.</summary>
-        public static string Wrap(XElement[] messages) => Constants.HandClosingTag + messages[0] + Constants.ResultsTagOpen + messages[1] + Constants.ResultsTagClose + messages[2] + Constants.HandEndTag;
+        public static string Wrap(XElement[] messages) => Constants.HandStartTag + messages[0] + Constants.ResultsTagOpen + messages[1] + Constants.ResultsTagClose + messages[2] + Constants.HandEndTag;
 
         /// <summary>
         /// Converts behind the licence check: after Initialize, the initialized flag is set as a

@@ -40,8 +40,8 @@ namespace NortaZa.Tests
             var group = new ComponentGroup().Configure<ICashFeedService>().Configure<ITournamentFeedService>();
             group.Start();
             XElement[] hand = CashHand();
-            Send(Constants.KeyMMDatabaseCashPath, "<Session type=\"cash\" />", hand[0], hand[1], hand[2]);
-            Send(Constants.KeyMMDatabaseCashPath, hand[0], hand[1], hand[2]);
+            Send(Constants.CashPipeName, "<Session type=\"cash\" />", hand[0], hand[1], hand[2]);
+            Send(Constants.CashPipeName, hand[0], hand[1], hand[2]);
             WaitFor(() => Logged(S(31798)) >= 2);
             group.Stop();
 
@@ -56,7 +56,7 @@ namespace NortaZa.Tests
         {
             var feed = ServiceLocator.Current.GetInstance<ITournamentFeedService>();
             feed.Start();
-            Send(Constants.KeyMMDatabaseTournamentPath, new XElement("ScreenNames", new XElement("ScreenName", A(30116, "Sunday Special"), A(32326, "77"), A(32348, "11"))));
+            Send(Constants.TournamentPipeName, new XElement("ScreenNames", new XElement("ScreenName", A(30116, "Sunday Special"), A(32326, "77"), A(32348, "11"))));
             var cache = ServiceLocator.Current.GetInstance<CacheBase>();
             WaitFor(() => cache.FindTournament("Sunday Special", "77", "11") != null);
             feed.Stop();

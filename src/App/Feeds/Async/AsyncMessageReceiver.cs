@@ -13,12 +13,12 @@ namespace App.Feeds.Async
     /// </summary>
     internal class AsyncMessageReceiver : ReceiverBase, IScreenNameReceiver, MessageSink, IDisposable
     {
-        private PipeHandler _configuration;
+        private PipeHandler _appLogger;
         private bool _isLoggingEnabled;
 
-        public void Initialize(PipeServerModule cardCatcherConfiguration)
+        public void Initialize(PipeServerModule module)
         {
-            _configuration = cardCatcherConfiguration.Handler();
+            _appLogger = module.Handler();
             _isLoggingEnabled = AppSettings.GetIsLoggingEnabled();
         }
 
@@ -35,9 +35,9 @@ namespace App.Feeds.Async
                 {
                     var trimPokerData = TrimSocketData(pokerData);
 
-                    if (_configuration != null && _isLoggingEnabled)
+                    if (_appLogger != null && _isLoggingEnabled)
                     {
-                        _configuration.LogMessage(trimPokerData);
+                        _appLogger.LogMessage(trimPokerData);
                     }
 
                     // Needs the hash prefix and the screen-name key somewhere after position 0.

@@ -28,12 +28,12 @@ namespace App.Feeds.Cash
         /// </summary>
         protected override MessageSink CreateSink(PipeHandler handler)
         {
-            var appService = new PipeServerModule();
-            appService.SetHandler(handler);
-            appService.SetDataType(Constants.KeyTournament);
-            var tournamentDBDataWriter = ServiceLocator.Current.GetInstance<IHandReceiver>();
-            tournamentDBDataWriter.Initialize(appService);
-            return tournamentDBDataWriter;
+            var module = new PipeServerModule();
+            module.SetHandler(handler);
+            module.SetDataType(Constants.KeyTournament);
+            var receiver = ServiceLocator.Current.GetInstance<IHandReceiver>();
+            receiver.Initialize(module);
+            return receiver;
         }
 
         protected override RecordData CreateProtocol()
@@ -47,7 +47,7 @@ namespace App.Feeds.Cash
             return recordData;
         }
 
-        protected override string PipeName => Constants.KeyMMDatabaseCashPath;
+        protected override string PipeName => Constants.CashPipeName;
 
         protected override uint BufferSize => 16384u;
 

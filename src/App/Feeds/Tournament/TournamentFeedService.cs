@@ -16,12 +16,12 @@ namespace App.Feeds.Tournament
         public override string Name => Constants.KeyTournament;
         protected override MessageSink CreateSink(PipeHandler handler)
         {
-            PipeServerModule configuration = new PipeServerModule();
-            configuration.SetHandler(handler);
-            configuration.SetDataType(Constants.KeyTournament);
-            IScreenNameReceiver subscriber = ServiceLocator.Current.GetInstance<IScreenNameReceiver>();
-            subscriber.Initialize(configuration);
-            return subscriber;
+            PipeServerModule module = new PipeServerModule();
+            module.SetHandler(handler);
+            module.SetDataType(Constants.KeyTournament);
+            IScreenNameReceiver receiver = ServiceLocator.Current.GetInstance<IScreenNameReceiver>();
+            receiver.Initialize(module);
+            return receiver;
         }
         protected override RecordData CreateProtocol()
         {
@@ -33,11 +33,11 @@ namespace App.Feeds.Tournament
         /// </summary>
         protected override void InitializeHandler()
         {
-            RecordData database = CreateProtocol();
+            RecordData recordData = CreateProtocol();
             _dataOutputWriter = ServiceLocator.Current.GetInstance<PipeHandler>(ServiceKeys.Tournament.ToString());
-            _dataOutputWriter.Initialize(database);
+            _dataOutputWriter.Initialize(recordData);
         }
-        protected override string PipeName => Constants.KeyMMDatabaseTournamentPath;
+        protected override string PipeName => Constants.TournamentPipeName;
         protected override uint BufferSize => 16384u;
         protected override int RetryDelay => 5000;
     }

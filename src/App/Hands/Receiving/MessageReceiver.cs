@@ -26,7 +26,7 @@ namespace App.Hands.Receiving
         /// Static, so one lock covers every receiver instance. It guards _cachedHands, which the
         /// pipe thread adds to and the delayed tasks read and remove from.
         /// </summary>
-        private static readonly object _balanceLock = new object();
+        private static readonly object _cachedHandsLock = new object();
         private readonly List<PendingHand> _cachedHands = new List<PendingHand>();
         /// <summary>
         /// Summary messages waiting to be grouped. Only the calling thread touches this list, never
@@ -40,9 +40,9 @@ namespace App.Hands.Receiving
 
         #region Public Methods
 
-        public void Initialize(PipeServerModule cardCatcherConfiguration)
+        public void Initialize(PipeServerModule module)
         {
-            _appLogger = cardCatcherConfiguration.Handler();
+            _appLogger = module.Handler();
             _isLoggingEnabled = AppSettings.GetIsLoggingEnabled();
         }
 
@@ -63,10 +63,10 @@ namespace App.Hands.Receiving
 
                 // A hand-completed record is cached and handling stops here. Any other message,
                 // including one whose XML failed to parse, goes on to summary grouping.
-                if (Task2ndStep(trimPokerData)) return;
+                if (CacheHandCompleted(trimPokerData)) return;
 
                 string dataToBeSaved;
-                if (!Task3rdStep(trimPokerData, out dataToBeSaved)) return;
+                if (!TryGroupSummary(trimPokerData, out dataToBeSaved)) return;
 
                 // The catch below covers only decoding and scheduling; failures inside this task
                 // never reach it. Several groups can be in flight at once, so saves may finish out
@@ -78,23 +78,23 @@ namespace App.Hands.Receiving
                     // in _cachedHands.
                     Task.Delay(2000).Wait();
 
-                    var tournamentDataWriter = ServiceLocator.Current.GetInstance<ConverterBase>();
-                    tournamentDataWriter.Initialize(dataToBeSaved);
+                    var converter = ServiceLocator.Current.GetInstance<ConverterBase>();
+                    converter.Initialize(dataToBeSaved);
 
-                    lock (_balanceLock)
+                    lock (_cachedHandsLock)
                     {
                         // If the same sequence number was cached twice, the earliest entry is used
                         // and only that one is removed.
-                        var cachedHand = _cachedHands.FirstOrDefault(x => x.Hand == tournamentDataWriter.HandId());
+                        var cachedHand = _cachedHands.FirstOrDefault(x => x.Hand == converter.HandId());
 
                         if (cachedHand != null && cachedHand.GetElement() != null)
                         {
-                            tournamentDataWriter.SetButtonElement(cachedHand.GetElement());
+                            converter.SetButtonElement(cachedHand.GetElement());
                             _cachedHands.Remove(cachedHand);
                         }
                     }
 
-                    var outputData = tournamentDataWriter.BuildDocument();
+                    var outputData = converter.BuildDocument();
 
                     var outputFormat = AppSettings.GetOutputFormat();
                     var database = AppSettings.GetDatabase();
@@ -114,9 +114,9 @@ namespace App.Hands.Receiving
 
         #region Private Methods
 
-        private bool Task2ndStep(string socketData)
+        private bool CacheHandCompleted(string socketData)
         {
-            // Empty input and messages without the hand-completed prefix are left for Task3rdStep.
+            // Empty input and messages without the hand-completed prefix are left for TryGroupSummary.
             if (string.IsNullOrWhiteSpace(socketData) || !socketData.StartsWith(Constants.KeyHandCompleted, StringComparison.OrdinalIgnoreCase))
             {
                 return false;
@@ -129,15 +129,15 @@ namespace App.Hands.Receiving
                 // cached.
                 string handSeq = root.Attribute(Constants.KeyHandSequenceNumber).Value;
 
-                var _handData = new PendingHand()
+                var pendingHand = new PendingHand()
                 {
                     Hand = handSeq
                 };
-                _handData.SetElement(root);
+                pendingHand.SetElement(root);
 
-                lock (_balanceLock)
+                lock (_cachedHandsLock)
                 {
-                    _cachedHands.Add(_handData);
+                    _cachedHands.Add(pendingHand);
                 }
 
                 return true;
@@ -153,7 +153,7 @@ namespace App.Hands.Receiving
         /// Returns true with the wrapped XML once three summary messages are held. Session messages
         /// are only logged, and empty input is ignored.
         /// </summary>
-        private bool Task3rdStep(string socketData, out string partialXmlData)
+        private bool TryGroupSummary(string socketData, out string partialXmlData)
         {
             partialXmlData = string.Empty;
 
@@ -165,25 +165,26 @@ namespace App.Hands.Receiving
 
             if (socketData.StartsWith(Constants.KeySession, StringComparison.OrdinalIgnoreCase))
             {
-                string tableClass = null;
+                string sessionType = null;
 
-                int firstDoubleQuoteIndex = socketData.IndexOf(Constants.Data2, StringComparison.OrdinalIgnoreCase) + 6;
+                int firstDoubleQuoteIndex = socketData.IndexOf(Constants.SessionTypeMarker, StringComparison.OrdinalIgnoreCase) + Constants.SessionTypeMarker.Length;
 
-                // IndexOf gives -1 when the marker is missing, which leaves the index at 5.
-                if (firstDoubleQuoteIndex >= 6)
+                // IndexOf gives -1 when the marker is missing, which leaves the index one short of
+                // the marker's length.
+                if (firstDoubleQuoteIndex >= Constants.SessionTypeMarker.Length)
                 {
-                    int secondDoubleQuoteIdex = socketData.IndexOf(Constants.Data3, firstDoubleQuoteIndex, StringComparison.OrdinalIgnoreCase);
+                    int secondDoubleQuoteIndex = socketData.IndexOf(Constants.ValueEnd, firstDoubleQuoteIndex, StringComparison.OrdinalIgnoreCase);
 
-                    if (secondDoubleQuoteIdex > 0)
+                    if (secondDoubleQuoteIndex > 0)
                     {
-                        tableClass = socketData.Substring(firstDoubleQuoteIndex, secondDoubleQuoteIdex - firstDoubleQuoteIndex);
+                        sessionType = socketData.Substring(firstDoubleQuoteIndex, secondDoubleQuoteIndex - firstDoubleQuoteIndex);
                     }
                 }
 
                 // With no closing marker, the whole message is logged instead.
-                tableClass = tableClass ?? socketData;
+                sessionType = sessionType ?? socketData;
 
-                Log2.Debug(LogSource.GetCurrentMethod(), Constants.UnknownDataType + tableClass);
+                Log2.Debug(LogSource.GetCurrentMethod(), Constants.UnknownDataType + sessionType);
 
                 return false;
             }
@@ -206,14 +207,14 @@ namespace App.Hands.Receiving
                     string id = string.Empty;
                     if (firstPosition >= keyId.Length)
                     {
-                        int secondPosition = socketData.IndexOf(Constants.Data3, firstPosition, StringComparison.OrdinalIgnoreCase);
+                        int secondPosition = socketData.IndexOf(Constants.ValueEnd, firstPosition, StringComparison.OrdinalIgnoreCase);
 
                         if (secondPosition > 0)
                         {
                             id = socketData.Substring(firstPosition, secondPosition - firstPosition);
                         }
                     }
-                    Log2.Debug(LogSource.GetCurrentMethod(), Constants.TournamentCleared + id + Constants.DataMsg);
+                    Log2.Debug(LogSource.GetCurrentMethod(), Constants.TournamentCleared + id + Constants.TournamentClearedEnd);
                 }
 
                 return false;
@@ -225,11 +226,8 @@ namespace App.Hands.Receiving
             // and if the list size is 3 we can stop collecting
             if (_cachedInfo.Count == 3)
             {
-                var xmlMessageStructure = new
-                {
-                    Message = new StringBuilder()
-                };
-                xmlMessageStructure.Message.AppendLine(Constants.HandClosingTag);
+                var message = new StringBuilder();
+                message.AppendLine(Constants.HandStartTag);
 
                 _cachedInfo.ForEach(delegate (string s)
                 {
@@ -238,19 +236,19 @@ namespace App.Hands.Receiving
                     if (!s.StartsWith(Constants.KeyTournamentInfoStartForTotals, StringComparison.OrdinalIgnoreCase)
                         && !s.StartsWith(Constants.KeyTournamentInfoEnd))
                     {
-                        xmlMessageStructure.Message.AppendLine(Constants.ResultsTagOpen);
-                        xmlMessageStructure.Message.AppendLine(s);
-                        xmlMessageStructure.Message.AppendLine(Constants.ResultsTagClose);
+                        message.AppendLine(Constants.ResultsTagOpen);
+                        message.AppendLine(s);
+                        message.AppendLine(Constants.ResultsTagClose);
                     }
                     else
                     {
-                        xmlMessageStructure.Message.AppendLine(s);
+                        message.AppendLine(s);
                     }
                 });
 
-                xmlMessageStructure.Message.AppendLine(Constants.HandEndTag);
+                message.AppendLine(Constants.HandEndTag);
 
-                partialXmlData = xmlMessageStructure.Message.ToString();
+                partialXmlData = message.ToString();
 
                 // reinitialize the list
                 _cachedInfo.Clear();

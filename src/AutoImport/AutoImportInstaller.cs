@@ -81,13 +81,13 @@ namespace AutoImport
       // An entry counts as stale only when it contains both the Title and the Timestamp
       // text of the same default folder; stale entries are dropped so the fresh ones below replace
       // them.
-      var existingFolders = (from autoImportFolder in oldValue
+      var staleFolders = (from autoImportFolder in oldValue
                              from autoImportFolderToAdd in folders
                              where PathUtils.Contains(autoImportFolder, autoImportFolderToAdd.Timestamp.ToString()) && PathUtils.Contains(autoImportFolder, autoImportFolderToAdd.Title)
                              select autoImportFolder).ToArray();
 
       // Except is set-based, so duplicate surviving entries also collapse to one.
-      oldValue = oldValue.Except(existingFolders).ToArray();
+      oldValue = oldValue.Except(staleFolders).ToArray();
 
       var autoImportFolders = (from x in folders
                                select string.Format(GetEntryFormat(), x.Title, x.Timestamp, GetFolderSuffix())).ToArray();

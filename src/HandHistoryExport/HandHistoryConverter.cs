@@ -35,49 +35,49 @@ namespace HandHistoryExport
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string ExportHand(
-            Documents.PageDocument handHistoryDetails,
+            Documents.PageDocument document,
             string referenceId)
         {
-            HandHistory handHistory = new HandHistoryParser().ParseFullHandHistory(handHistoryDetails.GetContent(), null, false, false);
+            HandHistory handHistory = new HandHistoryParser().ParseFullHandHistory(document.GetContent(), null, false, false);
             // Seat type must be set before NormalizeSeats, which reads MaxPlayers to pick the
             // shift.
-            handHistory.GameDescription.SeatType = HandHistories.Objects.GameDescription.SeatType.FromMaxPlayers(handHistoryDetails.GetRevision(), false);
+            handHistory.GameDescription.SeatType = HandHistories.Objects.GameDescription.SeatType.FromMaxPlayers(document.GetRevision(), false);
             // The owner name is set from the title before seats are shifted.
-            handHistoryDetails.SetOwnerName(BuildHandTitle(handHistory));
+            document.SetOwnerName(BuildHandTitle(handHistory));
             NormalizeSeats(handHistory);
 
-            HandHistoryRenderer generator = new HandHistoryRenderer(referenceId);
-            return generator.FormatHandHistory(handHistory);
+            HandHistoryRenderer renderer = new HandHistoryRenderer(referenceId);
+            return renderer.FormatHandHistory(handHistory);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string BuildHandTitle(HandHistory handHistory)
         {
-            string strHeader =
+            string header =
                 $"Quarefen Hand #{handHistory.HandId}: Table ";
 
             // The game name is reordered first, then "NoLimit" is shortened to "NL" in the result.
-            String hhType = ReorderGameName(HandHistoryRenderer.GetGameTypeName(handHistory.GameDescription.GameType)).Replace("NoLimit", "NL");
+            String gameName = ReorderGameName(HandHistoryRenderer.GetGameTypeName(handHistory.GameDescription.GameType)).Replace("NoLimit", "NL");
             // Tournament titles show the tournament id, and cash titles show the blinds with
             // dollar signs.
             if (handHistory.GameDescription.IsTournament)
             {
-                return strHeader + $"{handHistory.GameDescription.Tournament.TournamentId} " + $"{handHistory.TableName} - {hhType}";
+                return header + $"{handHistory.GameDescription.Tournament.TournamentId} " + $"{handHistory.TableName} - {gameName}";
             }
             else
             {
-                return $"{strHeader}{handHistory.TableName} - ${handHistory.GameDescription.Limit.SmallBlind}/${handHistory.GameDescription.Limit.BigBlind} - {hhType}";
+                return $"{header}{handHistory.TableName} - ${handHistory.GameDescription.Limit.SmallBlind}/${handHistory.GameDescription.Limit.BigBlind} - {gameName}";
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static string ReorderGameName(string gameName)
         {
-            var canNames = new[] { StringTable.GetString(53668), StringTable.GetString(53678), StringTable.GetString(53688) };
+            var markers = new[] { StringTable.GetString(53668), StringTable.GetString(53678), StringTable.GetString(53688) };
             var idx = -1;
-            foreach (var canName in canNames)
+            foreach (var marker in markers)
             {
-                idx = gameName.IndexOf(canName, StringComparison.OrdinalIgnoreCase);
+                idx = gameName.IndexOf(marker, StringComparison.OrdinalIgnoreCase);
                 // Only a match after position 0 ends the search.
                 if (idx > 0)
                 {
@@ -99,17 +99,17 @@ namespace HandHistoryExport
         private static void NormalizeSeats(HandHistory handHistory)
         {
             // normalize seats
-            var db = AppSettings.GetDatabase();
+            var database = AppSettings.GetDatabase();
             // With a hero present, PT4 and HM3 keep seats as parsed.
             if (handHistory.Hero != null)
             {
-                if (db == DataBase.PT4 || db == DataBase.HM3)
+                if (database == DataBase.PT4 || database == DataBase.HM3)
                 {
                     return;
                 }
             }
 
-            var shiftMap = db == DataBase.HM2 ? Hm2SeatShifts : DefaultSeatShifts;
+            var shiftMap = database == DataBase.HM2 ? Hm2SeatShifts : DefaultSeatShifts;
             var maxSeat = handHistory.GameDescription.SeatType.MaxPlayers;
             int shiftValue;
             // A table size missing from the map is logged, and seats stay unchanged.

@@ -17,9 +17,9 @@ namespace PokerHandAnalysis {
 	public static decimal CalculateRake(HandHistory hand)
 		{
 			// With no winnings actions this sum is zero, so the whole pot counts as rake.
-			var num = hand.HandActions.Where(p => p.IsWinningsAction).Sum(p => p.Amount);
+			var winnings = hand.HandActions.Where(p => p.IsWinningsAction).Sum(p => p.Amount);
 
-			return hand.TotalPot.Value - num;
+			return hand.TotalPot.Value - winnings;
 		}
 	}
 }

@@ -9,7 +9,7 @@ namespace ResultExport
         /// Converts a document to text in ExportFormat and appends it to a file named after the
         /// document's owner, inside a fixed folder.
         /// </summary>
-        internal class ResultFileExporter : ResultExport.ExporterBase, Persistence.IResultWriter
+        internal class ResultFileExporter : ExporterBase, Persistence.IResultWriter
         {
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 public void Save(Documents.PageDocument convertedResult)

@@ -117,15 +117,15 @@ namespace NortaZa.HandHistories.Parsers
                 }
             }
 
-            var highestContibution = new KeyValuePair<string, decimal>();
+            var highestContribution = new KeyValuePair<string, decimal>();
             var secondHighestContribution = new KeyValuePair<string, decimal>();
 
             foreach (var pair in playerContribution)
             {
-                if (pair.Value > highestContibution.Value)
+                if (pair.Value > highestContribution.Value)
                 {
-                    secondHighestContribution = highestContibution;
-                    highestContibution = pair;
+                    secondHighestContribution = highestContribution;
+                    highestContribution = pair;
                 }
                 else if (pair.Value > secondHighestContribution.Value)
                 {
@@ -136,7 +136,7 @@ namespace NortaZa.HandHistories.Parsers
             // The uncalled bet is the top contribution minus the runner-up. For example, 10
             // against 4 gives 6. Two equal top contributions give 0, and the method returns
             // without changes.
-            var uncalledBet = highestContibution.Value - secondHighestContribution.Value;
+            var uncalledBet = highestContribution.Value - secondHighestContribution.Value;
             if (uncalledBet <= 0) return;
 
             var potSize = handHistory.WinningActions.Sum(x => x.Amount);
@@ -146,14 +146,14 @@ namespace NortaZa.HandHistories.Parsers
             // bet and must be reduced by it. Callers can force this with winsIncludeUncalledBet.
             if (potSize > totalActionAmount || winsIncludeUncalledBet)
             {
-                var pot = handHistory.HandActions.FirstOrDefault(x => x.HandActionType == HandActionType.WINS && x.PlayerName == highestContibution.Key);
+                var pot = handHistory.HandActions.FirstOrDefault(x => x.HandActionType == HandActionType.WINS && x.PlayerName == highestContribution.Key);
                 if (pot != null)
                 {
                     pot.Amount -= uncalledBet;
-                    var uncalledBetActionPlayer = handHistory.Players[highestContibution.Key];
+                    var uncalledBetActionPlayer = handHistory.Players[highestContribution.Key];
                     if (uncalledBetActionPlayer == null)
                     {
-                        throw new InvalidHandException(string.Empty, "unable to find player with PlayerName: " + highestContibution.Key + " in calculating uncalled bets.");
+                        throw new InvalidHandException(string.Empty, "unable to find player with PlayerName: " + highestContribution.Key + " in calculating uncalled bets.");
                     }
                     if (uncalledBetActionPlayer.Win > 0)
                     {
@@ -168,7 +168,7 @@ namespace NortaZa.HandHistories.Parsers
                 }
             }
 
-            var lastPlayerAction = handHistory.HandActions.LastOrDefault(x => x.PlayerName == highestContibution.Key && x.IsGameAction);
+            var lastPlayerAction = handHistory.HandActions.LastOrDefault(x => x.PlayerName == highestContribution.Key && x.IsGameAction);
             if (lastPlayerAction == null)
                 throw new InvalidOperationException("unable to find last player action in calculating uncalled bets.");
             // The pot adjustment above has already run even when the player's last action was a
@@ -178,7 +178,7 @@ namespace NortaZa.HandHistories.Parsers
 
             // It is inserted after the last action of that street, not after the player's own
             // action, so it follows everyone's play on the street.
-            var uncalledBetAction = new HandAction(highestContibution.Key, HandActionType.UNCALLED_BET, uncalledBet, lastPlayerAction.Street);
+            var uncalledBetAction = new HandAction(highestContribution.Key, HandActionType.UNCALLED_BET, uncalledBet, lastPlayerAction.Street);
             var lastStreetAction = handHistory.HandActions.Street(lastPlayerAction.Street).LastOrDefault();
             var pos = handHistory.HandActions.IndexOf(lastStreetAction);
             handHistory.HandActions.Insert(pos + 1, uncalledBetAction);
@@ -289,9 +289,9 @@ namespace NortaZa.HandHistories.Parsers
                         group h by h.Street into grouped
                         where grouped.Key > Street.Preflop && grouped.Key < Street.Showdown
                         select grouped.ToArray();
-            foreach (var list in query)
+            foreach (var streetActions in query)
             {
-                ProcessStreetActions(list);
+                ProcessStreetActions(streetActions);
             }
         }
         /// <summary>
@@ -299,9 +299,9 @@ namespace NortaZa.HandHistories.Parsers
         /// so it is relabelled as a bet. An all-in keeps its own type and has its source type
         /// changed instead.
         /// </summary>
-        private static void ProcessStreetActions(HandAction[] list)
+        private static void ProcessStreetActions(HandAction[] streetActions)
         {
-            foreach (var action in list)
+            foreach (var action in streetActions)
             {
                 if (action.IsBet())
                 {

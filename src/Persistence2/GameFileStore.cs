@@ -10,19 +10,19 @@ using RM6G84efXb4mMKNAuPr;
 using Microsoft.Practices.ServiceLocation;
 using MiPGDuI0VdhKHfxQxpN;
 
-namespace jX5k9BeJH66eO8n5niu
+namespace Persistence2
 {
     /// <summary>
     /// Default implementation of a handler to save converted data to  storage.
     /// </summary>
-    internal class daluqBem9gnNYlQ1sfx : IYZ435ed9M2soJ2Zvf5
+    internal class GameFileStore : IYZ435ed9M2soJ2Zvf5
     {
         private ConcurrentDictionary<string, XmlDocument> savedDocuments;
         /// <summary>
-        /// Initializes a new instance of the <see cref="daluqBem9gnNYlQ1sfx"/> class.
+        /// Initializes a new instance of the <see cref="GameFileStore"/> class.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public daluqBem9gnNYlQ1sfx()
+        public GameFileStore()
         {
 
             this.savedDocuments = new System.Collections.Concurrent.ConcurrentDictionary<string, System.Xml.XmlDocument>();
@@ -150,7 +150,7 @@ namespace jX5k9BeJH66eO8n5niu
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void OE2vB0UaZv()
+        public void ClearCache()
         {
             // After clearing, later saves reload hands from their files.
             this.savedDocuments.Clear();

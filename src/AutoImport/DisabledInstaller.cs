@@ -5,7 +5,7 @@ using ParserFactories;
 namespace AutoImport
 {
     /// <summary>
-    /// Reading: the installer of ParserKind.Disabled; it is never enabled and installs nothing.
+    /// The installer of ParserKind.Disabled; it is never enabled and installs nothing.
     /// </summary>
     internal class DisabledInstaller : IHandParser
     {

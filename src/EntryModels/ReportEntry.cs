@@ -35,7 +35,7 @@ namespace EntryModels
 
         public string GetDisplayName() => displayName;
 
-        /// <summary>Reading: sets the display name, which the converter takes as the tournament code.</summary>
+        /// <summary>Sets the display name, which the converter takes as the tournament code.</summary>
         public void SetDisplayName(string value) => displayName = value;
 
         public override bool Equals(object obj) => obj is ReportEntry other && other.entryKey == entryKey;

@@ -7,7 +7,7 @@ using NortaZa.iPoker.Model;
 namespace HandHistoryImport
 {
     /// <summary>
-    /// Reading: writes a fast-fold game, as it stands once a hero fold may have been added, to the
+    /// Writes a fast-fold game, as it stands once a hero fold may have been added, to the
     /// debug log (code, limit, and each round's actions), so the completed hand can be traced.
     /// </summary>
     internal class HandWriter

@@ -6,7 +6,7 @@ using Errors;
 namespace HandHistoryPlugin
 {
     /// <summary>
-    /// Reading: the installer of ParserKind.SilentMode; the same installation, but a failure is
+    /// The installer of ParserKind.SilentMode; the same installation, but a failure is
     /// logged instead of stopping the program's start.
     /// </summary>
     internal class HandHistoryInstaller : AutoImportInstaller

@@ -6,7 +6,7 @@ namespace NortaZa
     internal static class HostEnvironment
     {
         /// <summary>
-        /// Reading: whether the host has no application-data folder, so there are no tracker
+        /// Whether the host has no application-data folder, so there are no tracker
         /// settings to install into.
         /// </summary>
         public static bool IsApplicationDataMissing()
@@ -15,7 +15,7 @@ namespace NortaZa
         }
 
         /// <summary>
-        /// Reading: the name shown for a seat whose player has none, by its seat number.
+        /// The name shown for a seat whose player has none, by its seat number.
         /// </summary>
         public static string GetDefaultPlayerName(int id)
         {

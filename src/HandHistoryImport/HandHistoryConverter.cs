@@ -205,7 +205,7 @@ namespace HandHistoryImport
 			this.textTransformer = ServiceLocator.Current.GetInstance<ITextTransformer>();
 			this.shownCards = new Dictionary<int, string>();
 			this.uncalledBets = new Dictionary<int, decimal>();
-			this.tableNameResolver = ServiceLocator.Current.GetInstance<ITableNameResolver>(ParserFactory.GetOutputFileName(data, this.outputFormat));
+			this.tableNameResolver = ServiceLocator.Current.GetInstance<ITableNameResolver>(ParserFactory.GetServiceKey(data, this.outputFormat));
 		}
 
 		public string HandId()

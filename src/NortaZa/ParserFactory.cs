@@ -10,7 +10,7 @@ namespace NortaZa
         /// The key of the result writer, and of the table-name formatter, for one database and one
         /// output format, such as "HM2.IPoker".
         /// </summary>
-        public static string GetOutputFileName(DataBase database, OutputFormat outputFormat)
+        public static string GetServiceKey(DataBase database, OutputFormat outputFormat)
         {
             return database + "." + outputFormat;
         }

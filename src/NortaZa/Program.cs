@@ -79,10 +79,10 @@ namespace NortaZa
             registry.Add<ITournamentFeedService>(() => tournamentFeed);
             foreach (DataBase database in Enum.GetValues(typeof(DataBase)))
             {
-                registry.Add<ITableNameResolver>(() => new SymbolFormatter(), ParserFactory.GetOutputFileName(database, OutputFormat.IPoker));
-                registry.Add<ITableNameResolver>(() => new SymbolFormatter(), ParserFactory.GetOutputFileName(database, OutputFormat.BodogPoker));
-                registry.Add<IResultWriter>(() => new PageCache(), ParserFactory.GetOutputFileName(database, OutputFormat.IPoker));
-                registry.Add<IResultWriter>(() => new ResultFileExporter(), ParserFactory.GetOutputFileName(database, OutputFormat.BodogPoker));
+                registry.Add<ITableNameResolver>(() => new SymbolFormatter(), ParserFactory.GetServiceKey(database, OutputFormat.IPoker));
+                registry.Add<ITableNameResolver>(() => new SymbolFormatter(), ParserFactory.GetServiceKey(database, OutputFormat.BodogPoker));
+                registry.Add<IResultWriter>(() => new PageCache(), ParserFactory.GetServiceKey(database, OutputFormat.IPoker));
+                registry.Add<IResultWriter>(() => new ResultFileExporter(), ParserFactory.GetServiceKey(database, OutputFormat.BodogPoker));
             }
             ServiceLocator.SetLocatorProvider(() => registry);
             return registry;

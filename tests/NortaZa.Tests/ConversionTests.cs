@@ -22,7 +22,7 @@ namespace NortaZa.Tests
         {
             var converter = ServiceLocator.Current.GetInstance<ConverterBase>();
             converter.Initialize(Wrap(CashHand()));
-            ServiceLocator.Current.GetInstance<IResultWriter>(ParserFactory.GetOutputFileName(DataBase.HM2, NortaZa.OutputFormat.IPoker)).Save(converter.BuildDocument());
+            ServiceLocator.Current.GetInstance<IResultWriter>(ParserFactory.GetServiceKey(DataBase.HM2, NortaZa.OutputFormat.IPoker)).Save(converter.BuildDocument());
 
             Assert.Equal(1, Logged("The licence server did not register Cash."));
             Assert.Equal(1, Logged(S(31798)));

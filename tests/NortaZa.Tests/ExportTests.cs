@@ -54,7 +54,7 @@ namespace NortaZa.Tests
         public void TextExportOfTheOutputSettingWritesTheHandTitledByItsId()
         {
             Setting("OutputFormat", "BodogPoker");
-            var writer = ServiceLocator.Current.GetInstance<IResultWriter>(ParserFactory.GetOutputFileName(AppSettings.GetDatabase(), AppSettings.GetOutputFormat()));
+            var writer = ServiceLocator.Current.GetInstance<IResultWriter>(ParserFactory.GetServiceKey(AppSettings.GetDatabase(), AppSettings.GetOutputFormat()));
             var document = Convert(CashHand());
             writer.Save(document);
 

@@ -13,7 +13,7 @@ namespace NortaZa.Tests
     {
         private static readonly IntPtr Handle = new IntPtr(7);
 
-        private static ErrorMessageFormatter Formatter() => (ErrorMessageFormatter)ServiceLocator.Current.GetInstance<ITableNameResolver>(ParserFactory.GetOutputFileName(DataBase.HM2, OutputFormat.IPoker));
+        private static ErrorMessageFormatter Formatter() => (ErrorMessageFormatter)ServiceLocator.Current.GetInstance<ITableNameResolver>(ParserFactory.GetServiceKey(DataBase.HM2, OutputFormat.IPoker));
 
         private static IHandIdentityService Identities() => ServiceLocator.Current.GetInstance<IHandIdentityService>();
 

@@ -43,7 +43,7 @@ namespace NortaZa.Tests
         public void OutputSettingSelectsTheStoreThatSavesAndMergesTheHands()
         {
             PageCache.EnsureDirectories();
-            var writer = ServiceLocator.Current.GetInstance<IResultWriter>(ParserFactory.GetOutputFileName(AppSettings.GetDatabase(), AppSettings.GetOutputFormat()));
+            var writer = ServiceLocator.Current.GetInstance<IResultWriter>(ParserFactory.GetServiceKey(AppSettings.GetDatabase(), AppSettings.GetOutputFormat()));
             var first = Convert(CashHand());
             writer.Save(first);
             writer.Save(Page(E(34784, new XAttribute("game", "2"))));

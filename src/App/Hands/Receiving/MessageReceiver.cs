@@ -99,7 +99,7 @@ namespace App.Hands.Receiving
                     var outputFormat = AppSettings.GetOutputFormat();
                     var database = AppSettings.GetDatabase();
 
-                    var outputWriter = ServiceLocator.Current.GetInstance<IResultWriter>(ParserFactory.GetOutputFileName(database, outputFormat));
+                    var outputWriter = ServiceLocator.Current.GetInstance<IResultWriter>(ParserFactory.GetServiceKey(database, outputFormat));
 
                     outputWriter.Save(outputData);
                 });

@@ -229,20 +229,20 @@ namespace App.Hands.Receiving
                 var message = new StringBuilder();
                 message.AppendLine(Constants.HandStartTag);
 
-                _cachedInfo.ForEach(delegate (string s)
+                _cachedInfo.ForEach(delegate (string summary)
                 {
                     // Totals-start and info-end messages go in unchanged; any other message is
                     // wrapped in results tags.
-                    if (!s.StartsWith(Constants.KeyTournamentInfoStartForTotals, StringComparison.OrdinalIgnoreCase)
-                        && !s.StartsWith(Constants.KeyTournamentInfoEnd))
+                    if (!summary.StartsWith(Constants.KeyTournamentInfoStartForTotals, StringComparison.OrdinalIgnoreCase)
+                        && !summary.StartsWith(Constants.KeyTournamentInfoEnd))
                     {
                         message.AppendLine(Constants.ResultsTagOpen);
-                        message.AppendLine(s);
+                        message.AppendLine(summary);
                         message.AppendLine(Constants.ResultsTagClose);
                     }
                     else
                     {
-                        message.AppendLine(s);
+                        message.AppendLine(summary);
                     }
                 });
 
